@@ -1,0 +1,14 @@
+using System;
+
+namespace evdaro.Reports
+{
+    public class NoSpaceForSectionsException : Exception 
+    {
+        public int SectionsNeeded;
+
+        public NoSpaceForSectionsException(int sectionsNeeded)
+        {
+            SectionsNeeded = sectionsNeeded;
+        }
+    }
+}

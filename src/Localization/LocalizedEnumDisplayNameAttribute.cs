@@ -1,0 +1,14 @@
+using System;
+using System.ComponentModel;
+
+namespace evdaro.Localization
+{
+	[AttributeUsage(AttributeTargets.All)]
+	public class LocalizedEnumDisplayNameAttribute : DisplayNameAttribute
+	{
+		public LocalizedEnumDisplayNameAttribute(string displayNameKey) 
+		{
+			DisplayNameValue = evdaro.Wpf.Localization.GetText(Wpf.Strings.ResourceManager, displayNameKey);
+		}
+	}
+}

@@ -1,0 +1,4 @@
+namespace evdaro.ReportsWpf
+{
+    public enum PaperSizes { A4, Letter }
+}

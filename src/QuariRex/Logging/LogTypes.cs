@@ -1,0 +1,4 @@
+namespace evdaro.Logging
+{
+    public enum LogTypes { Information, Success, Warning, Error, Exception }
+}

@@ -1,0 +1,4 @@
+namespace evdaro.Communication.MainBackup
+{
+    public enum MainBackupTypes { None, Main, Backup }
+}

@@ -1,0 +1,4 @@
+namespace evdaro.NetworkCommunication
+{
+    public enum enumConnectionState { Connected, Disconnected, Connecting }
+}

@@ -1,0 +1,4 @@
+namespace evdaro.Communication.Serial
+{
+    public enum SerialPins { DatasetReady, ClearToSend, CarrierDetected, DataTerminalReady }
+}

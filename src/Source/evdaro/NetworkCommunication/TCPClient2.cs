@@ -1,0 +1,84 @@
+using System.Net.Sockets;
+using System.Timers;
+using System.Windows.Forms;
+using Timer=System.Timers.Timer;
+
+namespace evdaro.NetworkCommunication
+{
+    public class TCPClient2 : TCPClient
+    {
+        private System.Timers.Timer disconnecttimer = new System.Timers.Timer(1000);
+        private System.Timers.Timer responsetimer = new System.Timers.Timer(4000);
+
+        public TCPClient2(Form parent)
+            : base(parent)
+        {
+            init();
+        }
+
+        public TCPClient2(Form parent, string host, int port)
+            : base(parent, host, port)
+        {
+            init();
+        }
+
+        private void init()
+        {
+            disconnecttimer.AutoReset = true;
+            disconnecttimer.Elapsed += new ElapsedEventHandler(disconnectMaintain);
+            disconnecttimer.Start();
+            responsetimer.AutoReset = false;
+            responsetimer.Elapsed += new ElapsedEventHandler(responseTimedOut);
+        }
+
+       
+
+        protected override void OnStateChanged()
+        {
+            switch (State)
+            {
+                case enumConnectionState.Connected:
+                    responsetimer.Stop();
+                    responsetimer.Start();
+                    break;
+                default:
+                    responsetimer.Stop();
+                    break;
+            }
+            base.OnStateChanged();
+        }
+
+        protected override void OnLineReceived(string line)
+        {
+            if (line == "PONG")
+            {
+                responsetimer.Stop();
+            }
+            else
+            {
+                base.OnLineReceived(line);
+            }
+        }
+
+        protected override void OnLineSent(string line)
+        {
+            if (line != "PING")
+                base.OnLineSent(line);
+        }
+
+        void responseTimedOut(object sender, ElapsedEventArgs e)
+        {
+            Disconnect();
+            if (AutoReconnect)
+            {
+                State = enumConnectionState.Connecting;
+                Connect();
+            }
+        }
+
+        void disconnectMaintain(object sender, ElapsedEventArgs e)
+        {
+                Send("PING");
+        }
+    }
+}

@@ -1,0 +1,9 @@
+namespace evdaro.NetworkCommunication
+{
+    public class FTP
+    {
+        public FTP()
+        {
+        }
+    }
+}
