@@ -1,5 +1,4 @@
 using QuariRex.Localization;
-using Microsoft.WindowsAPICodePack.Dialogs;
 using System.Windows;
 using System.Windows.Shell;
 

@@ -11,6 +11,7 @@ namespace evdaro.Settings {
 
 	using evdaro.Wpf;
 	using evdaro.Assorted;
+	using Environment = System.Environment;
 	using evdaro.Serialization;
 
 

@@ -13,6 +13,7 @@ using evdaro.Communication.Serial;
 using evdaro.Communication.Tcp;
 using evdaro.Communication.Udp;
 using evdaro.Logging;
+using Stopwatch = System.Diagnostics.Stopwatch;
 
 namespace evdaro.Communication
 {

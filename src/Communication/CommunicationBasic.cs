@@ -12,7 +12,6 @@ using System.Windows;
 using System.ComponentModel.Design;
 using System.Globalization;
 using System.Resources;
-using WeifenLuo.WinFormsUI.Docking;
 using System.Net.Sockets;
 using System.ComponentModel.Design.Serialization;
 

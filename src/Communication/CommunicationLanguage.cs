@@ -4,7 +4,6 @@ using System.Windows.Controls;
 using System.Windows;
 using System.ComponentModel.Design;
 using System.Resources;
-using WeifenLuo.WinFormsUI.Docking;
 using System.Net.Sockets;
 using System.ComponentModel.Design.Serialization;
 

@@ -1,4 +1,3 @@
-using C1.WPF.Excel;
 using System;
 using System.Collections.Generic;
 using System.Diagnostics;

@@ -1,4 +1,3 @@
-using C1.C1Zip;
 using evdaro.Assorted;
 using System;
 using System.Collections.Generic;

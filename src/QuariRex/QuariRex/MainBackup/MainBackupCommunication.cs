@@ -7,6 +7,7 @@ using System.Windows.Media;
 using evdaro.Assorted;
 using evdaro.Competition;
 using evdaro.Settings;
+using Environment = System.Environment;
 
 namespace evdaro.Communication.MainBackup
 {
