@@ -120,7 +120,7 @@ namespace evdaro.Reports
                     || row.RowTooTallForPage(report, y)
                     || row.RequiresPageBreakBefore)
                 {
-                    report.PrintableAreaRows = report.GetPrintableAreaRows();
+                    report.PrintableAreaRows = report.DrawHeadersAndAdjustPrintableArea();
                     y = report.PrintableAreaRows.Top;
                 }
             }

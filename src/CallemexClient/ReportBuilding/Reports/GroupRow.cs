@@ -32,13 +32,13 @@ namespace evdaro.Reports
             this.RequiresPageBreakBefore = requiresPageBreakBefore;
         }
 
-        internal override bool EnsureSpace(Report report, float y)
+        internal override bool RowTooTallForPage(Report report, float y)
         {
             float height = report.Settings.RowLineHeight;
             return y + (height * 4) > report.PrintableAreaRows.Bottom;
         }
 
-        internal override float Draw(Report report, float y)
+        internal override float RenderRow(Report report, float y)
         {
             report.AddBookmark(0, this.text, y);
             float x,height; float width = report.PrintableAreaRows.Width;
@@ -84,13 +84,13 @@ namespace evdaro.Reports
             this.RequiresPageBreakBefore = requiresPageBreakBefore;
         }
 
-        internal override bool EnsureSpace(Report report, float y)
+        internal override bool RowTooTallForPage(Report report, float y)
         {
             float height = report.Settings.RowLineHeight;
             return y + (height * 4) > report.PrintableAreaRows.Bottom;
         }
 
-        internal override float Draw(Report report, float y)
+        internal override float RenderRow(Report report, float y)
         {
             float x, height; float width = report.PrintableAreaRows.Width;
             x = report.Settings.MarginLeft;

@@ -47,9 +47,9 @@ namespace evdaro.Printouts
 
                     foreach (System.Collections.Generic.KeyValuePair<string, string> pair in this.PlaceholderReplacements)
                     {
-                        if (c.Text.Contains(evdaro.Printouts._strings.GenericPrint.PLACEHOLDER_LEFT + pair.Key + evdaro.Printouts._strings.GenericPrint.PLACEHOLDER_LEFT))
+                        if (c.Text.Contains(evdaro.Printouts._strings.GenericPrint.PLACEHOLDER_LEFT + pair.Key + evdaro.Printouts._strings.GenericPrint.PLACEHOLDER_RIGHT))
                         {
-                            c.Text = c.Text.Replace(evdaro.Printouts._strings.GenericPrint.PLACEHOLDER_LEFT + pair.Key + evdaro.Printouts._strings.GenericPrint.PLACEHOLDER_LEFT, pair.Value);
+                            c.Text = c.Text.Replace(evdaro.Printouts._strings.GenericPrint.PLACEHOLDER_LEFT + pair.Key + evdaro.Printouts._strings.GenericPrint.PLACEHOLDER_RIGHT, pair.Value);
                         }
                     }
                     

@@ -82,7 +82,7 @@ namespace evdaro.Printouts
                 {
                     this.pdf.CurrentPage = i;
                     printStyle.CreationDateElement.Text = tmp.Replace("{date}", System.DateTime.Now.ToShortDateString());
-                    printStyle.CreationDateElement.Text = printStyle.CreationDateElement.Text.Replace("{fulldate}", System.DateTime.Now.ToShortDateString());
+                    printStyle.CreationDateElement.Text = printStyle.CreationDateElement.Text.Replace("{fulldate}", System.DateTime.Now.ToLongDateString());
                     printStyle.CreationDateElement.Draw();
                 }
             }

@@ -31,6 +31,8 @@ namespace evdaro.Reports
 		protected Dictionary<string, string> placeholders = new Dictionary<string, string>();
 
 		public float SpaceX = 1.0f;
+		public string GroupTitle = "";
+		public string Group2Title = "";
 
 		public delegate void UserDrawEventHandler(ref bool needNextPage);
 		public UserDrawEventHandler UserDraw;
@@ -218,13 +220,13 @@ namespace evdaro.Reports
 			while (CurrentRow < Rows.Count)
 			{
 				Row R = Rows[CurrentRow];
-				if (this.PrintableAreaRows == RectangleF.Empty || R.NewPageNeeded(this, y) || R.RequiresPageBreakBefore)
+				if (this.PrintableAreaRows == RectangleF.Empty || R.RowTooTallForPage(this, y) || R.RequiresPageBreakBefore)
 				{
 					this.PrintableAreaRows = DrawHeadersAndAdjustPrintableArea();
 					y = this.PrintableAreaRows.Top;
 				}
 
-				y = R.Draw(this, y);
+				y = R.RenderRow(this, y);
 				if (R is GroupRow)
 					CurrentRowInGroup = -1;
 				CurrentRowInGroup++;
@@ -420,7 +422,7 @@ namespace evdaro.Reports
 
 				foreach (Column c in chr.Columns)
 				{
-					c.Draw(this, x, y);
+					c.DrawColumn(this, x, y);
 					x += c.Width + (c.Width > 0 ? SpaceX : 0);
 				}
 				y += Settings.RowLineHeight;
