@@ -24,17 +24,17 @@ namespace evdaro.Excel
         /// <summary>gets int of range</summary>
         /// <param name="range">range to get int from</param>
         /// <returns>int</returns>
-        public static int GetInt(this ExcelRange range) { return GetInt(range.Value); }
+        public static int GetInt(this ExcelRange range) { return Assorted.ExcelHelper.GetInt(range.Value); }
 
         /// <summary>gets decimal of range</summary>
         /// <param name="range">range to get decimal from</param>
         /// <returns>decimal</returns>
-        public static decimal GetDecimal(this ExcelRange range) { return GetDecimal(range.Value); }
+        public static decimal GetDecimal(this ExcelRange range) { return Assorted.ExcelHelper.GetDecimal(range.Value); }
 
         /// <summary> gets datetime of range</summary>
         /// <param name="range">range to get date from</param>
         /// <returns>datetime</returns>
-        public static DateTime GetDate(this ExcelRange range) { return GetDate(range.Value); }
+        public static DateTime GetDate(this ExcelRange range) { return Assorted.ExcelHelper.GetDate(range.Value); }
 
 
 

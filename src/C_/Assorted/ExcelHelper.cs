@@ -13,7 +13,7 @@ namespace evdaro.Assorted
 			return GetString(obj.Value);
 		}
 
-		public static string GetString(object obj)
+		public static string GetString(this object obj)
 		{
 			if (obj != null)
 				return obj.ToString();
