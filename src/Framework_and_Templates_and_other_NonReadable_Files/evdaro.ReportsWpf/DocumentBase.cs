@@ -123,7 +123,7 @@ namespace evdaro.ReportsWpf
             bool found = false;
             foreach (var queue in server.GetPrintQueues())
             {
-                if (!queue.Name.ToLower().Contains("fax"))
+                if (!queue.Name.ToLower().Contains("pdf"))
                     continue;
                 if (queue.IsPendingDeletion || queue.Name.ToLower().StartsWith("microsoft"))
                     continue;

@@ -42,6 +42,7 @@ namespace evdaro.ReportsWpf
             OnPropertyChanged("PageOfPage");
             OnPropertyChanged("PageOfPages");
             OnPropertyChanged("PageXofY");
+            OnPropertyChanged(""); // every property: the footer texts (BottomLeft1 ...) hold [p] and [tp]
         }
 
         /// <summary>

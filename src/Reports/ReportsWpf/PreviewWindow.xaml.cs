@@ -54,7 +54,7 @@ namespace evdaro.ReportsWpf
             };
             if (sfd.ShowDialog() == true)
             {
-                _report.ExportToXps(sfd.FileName);
+                _report.PrintDocumentToXps(sfd.FileName);
             }
         }
 

@@ -72,7 +72,7 @@ namespace evdaro.ReportsWpf
                 {
                     foreach(var preElement in preElements)
                     {
-                        postElementContainer.Items.Add(new ContentPresenter() { Content=preElement.Content, ContentTemplate=preElement.ContentTemplate });
+                        preElementContainer.Items.Add(new ContentPresenter() { Content=preElement.Content, ContentTemplate=preElement.ContentTemplate });
                     }
                 }
                 if (postElements != null)
