@@ -58,6 +58,24 @@ namespace QuariRex.Localization {
         }
         
         /// <summary>
+        ///   Looks up a localized string similar to AlgendsAdvance2.
+        /// </summary>
+        public static string AlgendsAdvance2 {
+            get {
+                return ResourceManager.GetString("AlgendsAdvance2", resourceCulture);
+            }
+        }
+        
+        /// <summary>
+        ///   Looks up a localized string similar to AlgendsData.
+        /// </summary>
+        public static string AlgendsDataFolder {
+            get {
+                return ResourceManager.GetString("AlgendsDataFolder", resourceCulture);
+            }
+        }
+        
+        /// <summary>
         ///   Looks up a localized string similar to Attention!.
         /// </summary>
         public static string Attention {
