@@ -11,7 +11,7 @@ namespace evdaro.Assorted
 
 			string retVal = ex.Message + " [Exception Type: " + ex.GetType().Name + "]";
 			if (ex.InnerException != null)
-				retVal += System.Environment.NewLine + paddingLeft + ToCombinedString(ex.InnerException, paddingLeft + "   ", includeStackTrace: false, stackTraceCountCharacters: int.MaxValue) + "]";
+				retVal += System.Environment.NewLine + paddingLeft + ToCombinedString(ex.InnerException, paddingLeft + "   ", includeStackTrace: false, stackTraceCountCharacters: int.MaxValue);
 
 			if (includeStackTrace)
 				retVal += System.Environment.NewLine + System.Environment.NewLine + (stackTraceCountCharacters == int.MaxValue ? ex.StackTrace : ex.StackTrace.Substring(0, Math.Min(ex.StackTrace.Length, stackTraceCountCharacters)));

@@ -10,7 +10,7 @@ using evdaro.Assorted;
 namespace evdaro.UserInterface
 {
 	[Localizable(true)]
-	public class FormHeader2 : System.Windows.Forms.Panel
+	public class FormHeader : System.Windows.Forms.Panel
 	{
 		private string title = "";
 		Font fontTitle = new Font("Segoe UI", 12, FontStyle.Bold | FontStyle.Italic);
@@ -23,7 +23,7 @@ namespace evdaro.UserInterface
 		bool dockingAtTop = true;
 		private string title2 = "";
 
-		public FormHeader2()
+		public FormHeader()
 		{
 			BackColor = Color.FromKnownColor(KnownColor.White);
 			Height = 40;

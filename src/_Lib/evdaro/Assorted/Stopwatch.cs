@@ -88,7 +88,7 @@ namespace evdaro.Assorted
 				return "n/a";
 			}
 			TimeSpan ts = stopWatch.Elapsed;
-			return text.Replace(@"%1", ts.TotalSeconds.ToString(@"0") 
+			return text.Replace(@"%1", Math.Truncate(ts.TotalSeconds).ToString(@"0") 
 				+ "." + ts.Milliseconds.ToString(@"000") + "sec");
 		}
 
@@ -113,7 +113,7 @@ namespace evdaro.Assorted
 				return "n/e";
 			}
 			TimeSpan ts = stopWatch.Elapsed;
-			return text.Replace(@"%t", ts.TotalSeconds.ToString(@"0")
+			return text.Replace(@"%1", Math.Truncate(ts.TotalSeconds).ToString(@"0")
 				+ "." + ts.Milliseconds.ToString(@"000") + "sec");
 		}
 
