@@ -148,7 +148,7 @@ namespace evdaro.NetworkCommunication
             }
             catch (Exception)
             {
-                OnConnectionClosed();
+                Disconnect(); // after a local Disconnect() the socket is gone and Closed was already raised
                 return;
             }
 

@@ -195,6 +195,7 @@ namespace evdaro.NetworkCommunication
             try
             {
                 rec = sock.EndReceiveFrom(iar, ref ep);
+                if (rec == 0) throw new SocketException((int)SocketError.ConnectionReset); // peer closed the connection
             }
             catch (Exception)
             {
