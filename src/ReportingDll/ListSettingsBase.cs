@@ -184,7 +184,7 @@ namespace evdaro.Reports
             set {_FooterTopLeft = value;}
         }
 
-        private string _FooterTopMiddle = Language.dic("Page {0} of {1}");
+        private string _FooterTopMiddle = Language.dic("Page [BLAD] of [TOTAALBLADEN]");
         [System.ComponentModel.Category(catFooter)]
         public string FooterTopMiddle
         {
@@ -192,7 +192,7 @@ namespace evdaro.Reports
             set {_FooterTopMiddle = value;}
         }
 
-        private string _FooterTopRight = Language.dic("Printed: {0}");
+        private string _FooterTopRight = Language.dic("Printed: [DATUM] [TIJD]");
         [System.ComponentModel.Category(catFooter)]
         public string FooterTopRight
         {
