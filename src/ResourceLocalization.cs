@@ -55,6 +55,8 @@ namespace evdaro.Localization
                 case enumLanguage.Russian: this.languagePrintOUts = CultureInfo.GetCultureInfo("ru-RU"); break;
                 case enumLanguage.Norwegian: this.languagePrintOUts = CultureInfo.GetCultureInfo("nb-NO"); break;
                 case enumLanguage.Italian: this.languagePrintOUts = CultureInfo.GetCultureInfo("it-IT"); break;
+                case enumLanguage.Spanish: this.languagePrintOUts = CultureInfo.GetCultureInfo("es-ES"); break;
+                case enumLanguage.French: this.languagePrintOUts = CultureInfo.GetCultureInfo("fr-CH"); break;
                 case enumLanguage.DefaultWindows: this.languagePrintOUts = Thread.CurrentThread.CurrentUICulture; break;
 
             }

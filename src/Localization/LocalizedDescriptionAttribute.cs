@@ -8,7 +8,7 @@ namespace evdaro.Localization
 		public LocalizedDescriptionAttribute(string descriptionKey)
 		{
 			string resourceKey = descriptionKey + "Description";
-			DescriptionValue = evdaro.Wpf.Localization.GetText(Strings.ResourceManager, resourceKey);
+			DescriptionValue = WpfLocalization.GetText(Strings.ResourceManager, resourceKey);
 		}
 	}
 }

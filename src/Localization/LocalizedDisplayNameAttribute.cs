@@ -6,7 +6,7 @@ namespace evdaro.Localization
 	{
 		public LocalizedDisplayNameAttribute(string displayNameKey)
 		{
-			DisplayNameValue = evdaro.Wpf.Localization.GetText(Wpf.Strings.ResourceManager, displayNameKey);
+			DisplayNameValue = WpfLocalization.GetText(Wpf.Strings.ResourceManager, displayNameKey);
 		}
 	}
 }

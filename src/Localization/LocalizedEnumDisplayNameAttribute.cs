@@ -8,7 +8,7 @@ namespace evdaro.Localization
 	{
 		public LocalizedEnumDisplayNameAttribute(string displayNameKey) 
 		{
-			DisplayNameValue = evdaro.Wpf.Localization.GetText(Wpf.Strings.ResourceManager, displayNameKey);
+			DisplayNameValue = WpfLocalization.GetText(Wpf.Strings.ResourceManager, displayNameKey);
 		}
 	}
 }

@@ -17,6 +17,12 @@ namespace QuariRex
 
 	internal static class Translator
 	{
+		/// <summary>The app's text for the key (QuariRex.Localization.Strings, with the Excel overrides).</summary>
+		public static string Translate(string key)
+		{
+			return AppLocalization.GetLocalizedText(key);
+		}
+
 		/// <summary>The app's text for the key, null where the key is missing.</summary>
 		public static string Map(this string key)
 		{
