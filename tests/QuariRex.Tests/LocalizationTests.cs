@@ -3,9 +3,13 @@ using System.Collections.Generic;
 using System.ComponentModel;
 using System.Data;
 using System.Globalization;
+using System.IO;
+using System.Reflection;
+using System.Resources;
 using System.Threading;
 using evdaro.Competition;
 using evdaro.Localization;
+using OfficeOpenXml;
 using Xunit;
 using L = evdaro.Localization.Localization;
 
@@ -63,6 +67,43 @@ namespace QuariRex.Tests
             loc.DataTable.Rows.Add("Start", "", "Bib <param1\\nat {1}");
             Assert.Equal("Bib 7" + Environment.NewLine + "at 12:00", loc.GetString("Start", "7", "12:00"));
             Assert.Equal("<Error Loading 'Nope'>", loc.GetString("Nope"));
+        }
+
+        class AppTexts : WpfLocalization
+        {
+            public override ResourceManager GetResourceManager() { return QuariRex.Localization.Strings.ResourceManager; }
+        }
+
+        [Fact]
+        public void WpfLocalizationPrefersTheOverrideFile()
+        {
+            // The override file the program looks for at start: Localization/<exe>.<language>.xlsx, key in column A, text in column C.
+            var file = Path.Combine("Localization", Path.GetFileNameWithoutExtension(Assembly.GetEntryAssembly().Location) + ".en.xlsx");
+            Directory.CreateDirectory("Localization");
+            using (var package = new ExcelPackage())
+            {
+                var ws = package.Workbook.Worksheets.Add("Texts");
+                ws.Cells[1, 1].Value = "Key";
+                ws.Cells[2, 1].Value = "QuariRex.Localization.Strings.Brightness";
+                ws.Cells[2, 3].Value = "Brightness";
+                package.SaveAs(new FileInfo(file));
+            }
+            var init = typeof(WpfLocalization).TypeInitializer;
+            try
+            {
+                WithUICulture("en-US", () => init.Invoke(null, null));
+                var texts = new AppTexts();
+                Assert.Equal("Brightness", texts.GetText("Brightness"));
+                Assert.Equal("Uhr", texts.GetText("Clock"));
+                Assert.Equal("<Nope not found>", texts.GetText("Nope"));
+                Assert.Equal("da", texts.GetLanguageByName("DA").Name);
+                Assert.Equal("English (US)", texts.GetLanguageByCulture(new CultureInfo("en-US")).FriendlyName);
+            }
+            finally
+            {
+                File.Delete(file);
+                init.Invoke(null, null);
+            }
         }
 
         [Fact]
