@@ -1,0 +1,76 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using evdaro.Competition;
+using evdaro.Serialization;
+using Xunit;
+
+namespace QuariRex.Tests
+{
+    public class CompetitionFileTests
+    {
+        public class Athlete { public string Name; public int[] Laps; public Race Race { get; set; } }
+
+        public class Race
+        {
+            public string Title { get; set; }
+            public DateTime Date;
+            public List<Athlete> Athletes { get; set; } = new List<Athlete>();
+            public Athlete Leader;
+            [DoNotSerialize] public string Note = "default";
+        }
+
+        [Fact]
+        public void CompetitionManagerCreatesSavesLoadsAndBacksUpTheFile()
+        {
+            var dir = Path.Combine(Path.GetTempPath(), Guid.NewGuid().ToString("N"));
+            var file = Path.Combine(dir, "race.cmp");
+            Directory.CreateDirectory(dir);
+            try
+            {
+                var manager = new CompetitionManager<Race>(false);
+                manager.Create(file);
+                manager.Competition.Title = "Sprint";
+                manager.Competition.Athletes.Add(new Athlete { Name = "Anna", Laps = new[] { 61, 59 } });
+                manager.Save();
+
+                var other = new CompetitionManager<Race>(false);
+                string loaded = null;
+                other.EventLoaded += (s, e) => loaded = e.Filename;
+                other.Load(file);
+                Assert.Equal(file, loaded);
+                Assert.Equal("Sprint", other.Competition.Title);
+                Assert.Equal("Anna", other.Competition.Athletes[0].Name);
+                Assert.Equal(new[] { 61, 59 }, other.Competition.Athletes[0].Laps);
+
+                other.CreateAutomaticBackup();
+                var backup = Assert.Single(Directory.GetFiles(Path.Combine(dir, "AutomaticBackup")));
+                Assert.EndsWith(" _ race.cmp", backup);
+                Assert.Equal(File.ReadAllBytes(file), File.ReadAllBytes(backup));
+            }
+            finally { Directory.Delete(dir, true); }
+        }
+
+        [Fact]
+        public void GraphFileKeepsListsAndSharedReferencesAndSkipsDoNotSerialize()
+        {
+            var race = new Race { Title = "Relay", Date = new DateTime(2024, 5, 1, 10, 30, 0), Note = "changed" };
+            race.Athletes.Add(new Athlete { Name = "Ben", Race = race });
+            race.Athletes.Add(new Athlete { Name = "Cleo" });
+            race.Leader = race.Athletes[1];
+            var file = Path.GetTempFileName();
+            try
+            {
+                race.ToGraph(file);
+                var back = BinarySerialization.FromGraph<Race>(file);
+                Assert.Equal(("Relay", race.Date), (back.Title, back.Date));
+                Assert.Equal(new[] { "Ben", "Cleo" }, back.Athletes.ConvertAll(a => a.Name));
+                Assert.Same(back.Athletes[1], back.Leader);
+                Assert.Same(back, back.Athletes[0].Race);
+                Assert.Null(back.Athletes[1].Laps);
+                Assert.Equal("default", back.Note);
+            }
+            finally { File.Delete(file); }
+        }
+    }
+}
