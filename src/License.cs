@@ -40,7 +40,7 @@ namespace evdaro.Licensing
         /// <param name="data">decrypted xml - data</param>
         public static void Write(string filename, string password, string data)
         {
-            FileStream fileStream = new FileStream(filename, FileMode.OpenOrCreate, FileAccess.Write);
+            FileStream fileStream = new FileStream(filename, FileMode.Create, FileAccess.Write);
 
             // Create a new DES crypto provider
             var cryptoProvider = new DESCryptoServiceProvider();

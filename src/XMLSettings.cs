@@ -59,20 +59,24 @@ namespace evdaro.Settings {
 			} catch (Exception e) {
 			}
 
+			StreamWriter tw = null;
 			try {
-				var tw = new StreamWriter(filename);
+				tw = new StreamWriter(filename);
 				var xml = new XmlSerializer(GetType(), xmlAttributeOverrideWhenLoaded);
 				xml.Serialize(tw, this);
 				tw.Flush();
 				tw.Close();
 			} catch (Exception e) {
+				tw?.Close();
+				backupcopy = "";
 				if (Debugger.IsAttached)
 					throw e;
 				else {
 					System.Windows.Forms.MessageBox.Show("Error on serializing settings: \n" + e.ToCombinedString());
 					try {
-						var tw = new StreamWriter(filename, true);
+						tw = new StreamWriter(filename, true);
 						tw.WriteLine("Error serializing settings: " + e.ToCombinedString());
+						tw.Close();
 					} catch (Exception e3) {
 					}
 				}
