@@ -5,6 +5,7 @@ using System.Linq;
 using System.Windows.Forms;
 using System.Windows.Input;
 using evdaro.Settings;
+using CommandBinding = evdaro.Settings.CommandBinding;
 using Microsoft.CSharp;
 using Xunit;
 
