@@ -2,6 +2,7 @@ using System;
 using System.Security;
 using evdaro.Assorted;
 using evdaro.Communication;
+using evdaro.Competition;
 using evdaro.Settings;
 using System.Collections.Generic;
 using QuariRex.Communication;

@@ -66,6 +66,7 @@ namespace evdaro.Competition
             Value = rank.Value;
             Equal = rank.Equal;
             FirstWhenTied = rank.FirstWhenTied;
+            IsPhotofinish = rank.IsPhotofinish;
         }
         public int Value
         {

@@ -10,8 +10,8 @@ namespace evdaro.Competition
         static NationsHelper()
         {
             _isoIocList = new Dictionary<string, string>();
-            _isoIocList.Add("FT", "FIN");
-            _isoIocList.Add("ZH", "CHN");
+            _isoIocList.Add("FI", "FIN");
+            _isoIocList.Add("CN", "CHN");
             _isoIocList.Add("HR", "CRO");
             _isoIocList.Add("DK", "DEN");
             _isoIocList.Add("NL", "NED");
@@ -24,7 +24,6 @@ namespace evdaro.Competition
             _isoIocList.Add("BE", "BEL");
             _isoIocList.Add("HU", "HUN");
             _isoIocList.Add("IE", "IRL");
-            _isoIocList.Add("GT", "GER");
             _isoIocList.Add("IT", "ITA");
             _isoIocList.Add("ES", "ESP");
             _isoIocList.Add("MX", "MEX");
