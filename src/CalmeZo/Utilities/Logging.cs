@@ -207,6 +207,7 @@ namespace evdaro.Logging
 			try
 			{
 				sw = new StreamWriter("log.txt");
+				sw.AutoFlush = true;
 			}
 			catch (Exception)
 			{}
@@ -329,7 +330,7 @@ namespace evdaro.Logging
 			}
 
 			// logging is restarted with autodatetime false necessarily, else new file would be defined
-			Start(Path.GetDirectoryName(Filename), Path.GetFileName(Filename), false);
+			Start(Path.GetDirectoryName(Filename), Path.GetFileNameWithoutExtension(Filename), false);
 		}
 
 		public static string CurrentDateTimeAsFilenameStyle  => System.DateTime.Now.ToString("yyyyMMdd_HHmmss");
@@ -414,6 +415,10 @@ namespace evdaro.Logging
 			try
 			{
 				if (showOnUi)
+					RaiseLogOccured();
+
+				// a method of its own: where LogEventArgs cannot load (no WPF brushes, e.g. on Mono) only this call fails, into the catch below
+				void RaiseLogOccured()
 				{
 					var ev = LogOccured;
 					if (ev != null)
