@@ -45,7 +45,7 @@ namespace evdaro.Wpf {
 			if (TimeZone.IsDaylightSavingTime(buildDate, TimeZone.CurrentTimeZone.GetDaylightChanges(buildDate.Year)))
 				buildDate = buildDate.AddHours(1);
 
-			version += "Version: " +
+			version += " (" +
 						buildDate.ToLongDateString()
 						+ ")";
 
