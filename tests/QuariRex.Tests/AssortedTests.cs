@@ -148,5 +148,43 @@ namespace QuariRex.Tests
             var sf = new SerializableFont { FontFamily = family, Size = 9, Style = FontStyle.Italic };
             Assert.Equal(family + ", 9, Italic", new SerializableFontConverter().ConvertTo(sf, typeof(string)));
         }
+
+        [Fact]
+        public void EnvironmentFileNamesHashesAndLinkerTimestamp()
+        {
+            Assert.Equal("x_y", " x/y ".ToSafeFilename());
+            Assert.Equal("noname", "".ToSafeFilename());
+            Assert.Equal("M_llerA", evdaro.Assorted.Environment.GetSaveStringForDatabaseName("Müller/"));
+            var file = System.IO.Path.GetTempFileName();
+            try
+            {
+                System.IO.File.WriteAllText(file, "abc");
+                Assert.Equal("900150983cd24fb0d6963f7d28e17f72", evdaro.Assorted.Environment.BytesToString(evdaro.Assorted.Environment.GetMd5Hash(file)));
+                var pe = new byte[2048];
+                BitConverter.GetBytes(128).CopyTo(pe, 60);
+                BitConverter.GetBytes(86400).CopyTo(pe, 136);
+                System.IO.File.WriteAllBytes(file, pe);
+                Assert.Equal(new DateTime(1970, 1, 2, 0, 0, 0, DateTimeKind.Utc), evdaro.Assorted.Environment.GetLinkerTimestampUtc(file));
+            }
+            finally { System.IO.File.Delete(file); }
+        }
+
+        [Fact]
+        public void ScreenshotOfTheScreenScaledAndSaved()
+        {
+            var screen = Screen.PrimaryScreen.Bounds.Size;
+            using (var full = Screenshot.GetScreenshot())
+                Assert.Equal(screen, full.Size);
+            using (var small = Screenshot.GetScreenshot(new Size(100, 1000)))
+                Assert.Equal(new Size(100, (int)(100f / screen.Width * screen.Height)), small.Size);
+            var file = System.IO.Path.GetTempFileName();
+            try
+            {
+                Screenshot.SaveScrenshot(file);
+                using (var png = Image.FromFile(file))
+                    Assert.Equal((System.Drawing.Imaging.ImageFormat.Png.Guid, screen), (png.RawFormat.Guid, png.Size));
+            }
+            finally { System.IO.File.Delete(file); }
+        }
     }
 }
