@@ -49,7 +49,7 @@ namespace evdaro.UserInterface
 			{
 				uint dpiX, dpiY;
 				Assorted.Environment.GetDpi(Screen.FromRectangle(DisplayRectangle), Assorted.Environment.DpiType.Effective, out dpiX, out dpiY);
-				this.Height = 240 * (int)(dpiX / 96u);
+				this.Height = (int)(240 * dpiX / 96u);
                 caption.Visible = false;
                 editorLicenses.Visible = false;
 			}

@@ -39,9 +39,9 @@ namespace evdaro.UserInterface
             if (path != null)
 			{
 				Uri uri = new Uri(a.CodeBase);
-				FileInfo fi = new FileInfo(uri.AbsolutePath);
+				FileInfo fi = new FileInfo(uri.LocalPath);
 				lvi.SubItems.Add(fi.CreationTime.ToLongDateString());
-				lvi.SubItems.Add(uri.AbsolutePath);
+				lvi.SubItems.Add(uri.LocalPath);
 			}
 			lvAssemblies.Items.Add(lvi);
 		}

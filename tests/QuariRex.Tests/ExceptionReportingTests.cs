@@ -118,7 +118,12 @@ namespace QuariRex.Tests
                 Assert.Equal("support@example.org", Find(form, "linkMail").Text);
             });
             ShowAndClose(() => new AssemblyInformation().ShowDialog(),
-                form => Assert.Equal(entry.Name, All(form).OfType<ListView>().Single().Items[0].Text));
+                form =>
+                {
+                    var item = All(form).OfType<ListView>().Single().Items[0];
+                    Assert.Equal(entry.Name, item.Text);
+                    Assert.Equal(Assembly.GetEntryAssembly().Location, item.SubItems[3].Text);
+                });
         }
 
         static System.Collections.Generic.IEnumerable<Control> All(Control c) => c.Controls.Cast<Control>().SelectMany(x => new[] { x }.Concat(All(x)));
