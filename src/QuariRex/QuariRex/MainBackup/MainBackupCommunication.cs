@@ -124,7 +124,7 @@ namespace evdaro.Communication.MainBackup
                     Environment.MachineName,
                     Settings.InstanceName,
                     CurrentType,
-                    DateTime.Now,
+                    Time.FromDateTime(DateTime.Now),
                     !string.IsNullOrEmpty(header) ? header + "\t" : "",
                     text);
                 byte[] sendBytes = System.Text.Encoding.UTF8.GetBytes(text);
@@ -212,7 +212,7 @@ namespace evdaro.Communication.MainBackup
             // This is a direct invocation so just invoke the delegate
             else
                 OnDataReceived_Intern(e);
-            d.OnEvent(this, e, synchronizationObject);
+            Events.OnEvent(d, this, e, synchronizationObject);
         }
 
         private void OnDataReceived_Intern(DataReceivedEventArgs e)
@@ -237,7 +237,7 @@ namespace evdaro.Communication.MainBackup
         public void OnConnectionStateChanged(bool isUdpConnected)
         {
             IsUdpConnected = isUdpConnected;
-            ConnectionStateChanged?.OnEvent<ConnectionStateChanged>(this, new ConnectionStateChanged() { IsUdpConnected = isUdpConnected });
+            Events.OnEvent(ConnectionStateChanged, this, new ConnectionStateChanged() { IsUdpConnected = isUdpConnected });
 
             ChangeType(CurrentType);
         }
@@ -251,7 +251,7 @@ namespace evdaro.Communication.MainBackup
         {
             CurrentType = t;
             this.Settings.Type = t;
-            TypeChanged?.OnEvent<TypeChangedEventArgs>(this, new TypeChangedEventArgs() { Type = t });
+            Events.OnEvent(TypeChanged, this, new TypeChangedEventArgs() { Type = t });
 
             if (t == MainBackupTypes.Main)
             {
