@@ -91,7 +91,7 @@ namespace Stubs.C1Excel
         {
             if (string.IsNullOrEmpty(format) || format == "General" || format == "@")
                 return "";
-            var f = Regex.Replace(format, "\\[[^\\]]*\\]", "");
+            var f = Regex.Replace(Regex.Replace(format, "\\[([hms]+)\\]", "$1", RegexOptions.IgnoreCase), "\\[[^\\]]*\\]", "");
             if (!IsDateFormat(f))
                 return f;
             bool ampm = Regex.IsMatch(f, "AM/PM|A/P", RegexOptions.IgnoreCase);
