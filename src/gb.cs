@@ -7,8 +7,37 @@ internal static class gb
     static readonly Dictionary<int, string> table = new Dictionary<int, string>
     {
         // evdaro.Communication: TCP, UDP, serial, packets
+        { 60201, "Error on receiving: " },          // UdpReceive: receive, connect, close errors (as UdpSend words them)
+        { 60160, "Error on Connecting: " },
+        { 60174, "Error during closing: " },
+        { 60402, "COM1" },                          // SerialPort: default port name
+        { 60404, "The port is closed." },           // read error of a closed port: not reported
+        { 60361, "Error while reading: " },
+        { 60379, "Serialization error while writing: " }, { 60340, "I/O error while writing: " },
+        { 60293, "Error while writing, " }, { 60306, ": " }, { 60337, " (" }, { 60342, ")" },
+        { 60310, " read" }, { 60007, " write" },   // thread names: port name + ...
+        { 60019, "Error on connecting: " },
+        { 60025, "Error on closing: " },
+        { 59991, "Error on stopping the threads: " },
 
         // evdaro.Communication.Wpf strings
+        { 54884, "evdaro.Communication.Wpf.GlobalResources.Strings" },   // Strings.ResourceManager base name
+        // the Strings properties read the key of their own name
+        { 54856, "AppendLineEnds" }, { 54873, "Baudrate" }, { 54816, "BroadcastAllNicsSeperately" }, { 54845, "BroadcastClient" },
+        { 54797, "BroadcastClientSettings" }, { 55013, "BroadcastServer" }, { 55029, "BroadcastServerSettings" }, { 54989, "BroadcastSettings" },
+        { 54947, "Connect" }, { 54955, "Databits" }, { 54962, "Description" }, { 54974, "DeviceType" },
+        { 54923, "Disconnect" }, { 54928, "Enabled" }, { 54936, "Encoding" }, { 54631, "EnhancedSettings" },
+        { 54646, "Even" }, { 54649, "GeneralSettings" }, { 54601, "KeepAliveFailureInterval" }, { 54560, "KeepAliveInterval" },
+        { 54582, "Layer" }, { 54584, "LineBeginDelimiter" }, { 54541, "LineEndDelimiter" }, { 54556, "LocalPort" },
+        { 54762, "Mark" }, { 54765, "None" }, { 54768, "Odd" }, { 54772, "One" },
+        { 54776, "OnePointFive" }, { 54731, "OtherSettings" }, { 54741, "Parity" }, { 54750, "Port" },
+        { 54689, "RemoteHost" }, { 54702, "RemoteHostOnly" }, { 54719, "RemotePort" }, { 54660, "RequestToSend" },
+        { 54678, "RequestToSendXOnXOff" }, { 54377, "Serial" }, { 54386, "SerializationMode" }, { 54336, "SerialSettings" },
+        { 54353, "Settings" }, { 54360, "Space" }, { 54306, "Startbits" }, { 54312, "Stopbits" },
+        { 54327, "TcpClient" }, { 54333, "TcpClientSettings" }, { 54291, "TcpServer" }, { 54297, "TcpServerSettings" },
+        { 54511, "TcpSettings" }, { 54523, "Two" }, { 54527, "Type" }, { 54466, "UdpReceiver" },
+        { 54478, "UdpReceiveSettings" }, { 54435, "UdpSender" }, { 54441, "UdpSendSettings" }, { 54457, "UdpSettings" },
+        { 54405, "UseHardwareHandshakeWhenNone" }, { 60256, "UseHardwareHandshakeWhenNoneDescription" }, { 60232, "UseStreamSerialization" }, { 60193, "XOnXOff" },
 
         // evdaro.NetworkCommunication: TCPServer, TCPClient, UDP
         { 42788, "PONG" },                          // TCPServer2 keep-alive line, answered-for by TCPClient2

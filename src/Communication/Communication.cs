@@ -13,6 +13,7 @@ using evdaro.Communication.Serial;
 using evdaro.Communication.Tcp;
 using evdaro.Communication.Udp;
 using evdaro.Logging;
+using evdaro.NetworkCommunication;
 using Stopwatch = System.Diagnostics.Stopwatch;
 
 namespace evdaro.Communication
@@ -874,7 +875,7 @@ namespace evdaro.Communication
             switch (settings.Layer)
             {
                 case CommunicationSettings.enumLayer.BroadcastClient:
-                    return BroadcastClient.udp;
+                    return BroadcastClient.tempCommunication;
                 case CommunicationSettings.enumLayer.BroadcastServer:
                     return BroadcastServer.udp;
             }
@@ -1082,7 +1083,7 @@ namespace evdaro.Communication
         public void SetSerialPin(SerialPins pin, bool isSet)
         {
             if (Serial != null)
-                Serial.SetSerialPin(pin, isSet);
+                Serial.SetPin(pin, isSet);
         }
 
     }

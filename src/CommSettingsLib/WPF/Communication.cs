@@ -6,6 +6,7 @@ using evdaro.Communication.Tcp;
 using evdaro.Communication.Udp;
 using evdaro.Communication.Broadcast;
 using evdaro.Communication.Packets;
+using evdaro.NetworkCommunication;
 using System.Security.Policy;
 
 namespace evdaro.Communication

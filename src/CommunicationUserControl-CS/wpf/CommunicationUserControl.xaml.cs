@@ -6,6 +6,7 @@ namespace evdaro.Communication.Wpf
     using System.Windows.Controls;
     using System.Windows.Media.Animation;
     using evdaro.Communication.Tcp;
+    using evdaro.NetworkCommunication;
 
     /// <summary>
     /// A user control for the smart <see cref="Communication"/> type.
@@ -63,12 +64,12 @@ namespace evdaro.Communication.Wpf
             this.port.ClientConnectionStateChanged += this.OnClientConnectionStateChanged;
             this.port.LineSent += this.OnLineSent;
             this.port.ObjectReceived += this.OnObjectReceived;
-            this.BytesReceivedTextBlock.Visibility = this.port.Settings.SerializationMode == evdaro.Communication.CommunicationSettings.enumSerializationMode.Line ? Visibility.Visible : Visibility.Collapsed;
-            this.BytesReceivedListBox.Visibility = this.port.Settings.SerializationMode == evdaro.Communication.CommunicationSettings.enumSerializationMode.Line ? Visibility.Visible : Visibility.Collapsed;
-            this.LineReceivedTextBlock.Visibility = this.port.Settings.SerializationMode == evdaro.Communication.CommunicationSettings.enumSerializationMode.Line ? Visibility.Visible : Visibility.Collapsed;
-            this.LineReceivedListBox.Visibility = this.port.Settings.SerializationMode == evdaro.Communication.CommunicationSettings.enumSerializationMode.Line ? Visibility.Visible : Visibility.Collapsed;
-            this.ObjectReceivedTextBlock.Visibility = this.port.Settings.SerializationMode != evdaro.Communication.CommunicationSettings.enumSerializationMode.Line ? Visibility.Visible : Visibility.Collapsed;
-            this.ObjectReceivedListBox.Visibility = this.port.Settings.SerializationMode != evdaro.Communication.CommunicationSettings.enumSerializationMode.Line ? Visibility.Visible : Visibility.Collapsed;
+            this.BytesReceivedTextBlock.Visibility = this.port.Settings.SerializationMode == StreamSerializationModes.None ? Visibility.Visible : Visibility.Collapsed;
+            this.BytesReceivedListBox.Visibility = this.port.Settings.SerializationMode == StreamSerializationModes.None ? Visibility.Visible : Visibility.Collapsed;
+            this.LineReceivedTextBlock.Visibility = this.port.Settings.SerializationMode == StreamSerializationModes.None ? Visibility.Visible : Visibility.Collapsed;
+            this.LineReceivedListBox.Visibility = this.port.Settings.SerializationMode == StreamSerializationModes.None ? Visibility.Visible : Visibility.Collapsed;
+            this.ObjectReceivedTextBlock.Visibility = this.port.Settings.SerializationMode != StreamSerializationModes.None ? Visibility.Visible : Visibility.Collapsed;
+            this.ObjectReceivedListBox.Visibility = this.port.Settings.SerializationMode != StreamSerializationModes.None ? Visibility.Visible : Visibility.Collapsed;
             this.ClientConnectionBorder.Visibility = this.port.Settings.Layer == CommunicationSettings.enumLayer.TcpServer || this.port.Settings.Layer == CommunicationSettings.enumLayer.BroadcastServer ? Visibility.Visible : Visibility.Collapsed;
 
             this.UpdateClientsList();
@@ -147,9 +148,9 @@ namespace evdaro.Communication.Wpf
             if (ui == null) return;
             ui.Invoke(new Action(() =>
             {
-                this.AddToListBox(this.ClientsHistoryListBox, (e.ConnectionState == ConnectionState.Connected ? "Conn from " : "Disc from ") + e.Client.ToString());
+                this.AddToListBox(this.ClientsHistoryListBox, (e.ConnectionState == enumConnectionState.Connected ? "Conn from " : "Disc from ") + e.Client.ToString());
                 this.UpdateClientsList();
-                if (e.ConnectionState == ConnectionState.Connected) this.clientConnectedStoryBoard.Begin();
+                if (e.ConnectionState == enumConnectionState.Connected) this.clientConnectedStoryBoard.Begin();
                 else this.clientDisconnectedStoryBoard.Begin();
             }), null);
         }

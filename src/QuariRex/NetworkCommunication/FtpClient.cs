@@ -1,4 +1,4 @@
 namespace evdaro.NetworkCommunication
 {
-    public enum enumConnectionState { Connected, Disconnected, Connecting, Disconnecting }
+    public enum enumConnectionState { Connected, Disconnected, Connecting, Disconnecting, ConnectionError }
 }

@@ -8,6 +8,7 @@ using System.IO;
 using System.IO.Ports;
 using evdaro.Communication.Wpf;
 using System.Threading;
+using evdaro.NetworkCommunication;
 
 namespace evdaro.Communication.Serial
 {

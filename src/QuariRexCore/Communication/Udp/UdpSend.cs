@@ -4,6 +4,7 @@ using System.ComponentModel;
 using System.Net.Sockets;
 using evdaro.Assorted;
 using evdaro.Communication.Tcp;
+using evdaro.NetworkCommunication;
 
 namespace evdaro.Communication.Udp
 {

@@ -5,6 +5,7 @@ using System.Net;
 using System.Net.Sockets;
 using System.Windows.Forms;
 using evdaro.Properties;
+using evdaro.NetworkCommunication;
 
 namespace evdaro.Communication.Tcp
 {
@@ -56,7 +57,7 @@ namespace evdaro.Communication.Tcp
         /// </summary>
         protected BinaryStreamSerializationProcessor binaryStreamSerialization = null;
         protected JsonStreamSerializationProcessor jsonStreamSerialization = null;
-        private CRLFReaderWriter lineSerialization = null;
+        private LineDecoder lineSerialization = null;
 
         /// <summary>
         /// Settings, sockets mode etc.
@@ -91,14 +92,13 @@ namespace evdaro.Communication.Tcp
 
         #region Constructor Destructor
 
-        internal TcpServerClient(Form objForm, Socket handlerSocket, CommunicationSettings settings, Communication communication)
+        internal TcpServerClient(ISynchronizeInvoke objForm, Socket handlerSocket, CommunicationSettings settings, Communication communication)
         {
             objSync = objForm;
             this.settings = settings;
             this.handlerSocket = handlerSocket;
             this.communication = communication;
             this.RemoteEndpoint = (IPEndPoint)this.handlerSocket.RemoteEndPoint;
-            Connect();
             //Retrieve the hostName from the IP address.  
             System.Net.Dns.BeginGetHostEntry(this.RemoteEndpoint.Address, new AsyncCallback(BeginGetHostEntryCallback), null);
         }
@@ -236,9 +236,9 @@ namespace evdaro.Communication.Tcp
             {
                 case StreamSerializationModes.None: // CR LF mode
                     if (lineSerialization == null)
-                       lineSerialization = new CRLFReaderWriter(settings);
+                       lineSerialization = new LineDecoder(settings);
 
-                    foreach (LineReceivedEventArgs position in lineSerialization.Writer(bytes, bytes.Length))
+                    foreach (LineReceivedEventArgs position in lineSerialization.GetLines(bytes, bytes.Length))
                     {
                         OnLineReceived(position);
                     }
@@ -251,7 +251,7 @@ namespace evdaro.Communication.Tcp
                     }
                     // Buffer the bytes received to lookup eventual indicated length of the serialized object.
                     // Returns a list of deserialized objects.
-                    foreach (object serializedObject in binaryStreamSerialization.Writer(bytes, bytesRec))
+                    foreach (object serializedObject in binaryStreamSerialization.GetClassesFromBytes(bytes, bytesRec))
                     {
                         OnObjectReceived(serializedObject);
                     }
@@ -264,7 +264,7 @@ namespace evdaro.Communication.Tcp
                     }
                     // Buffer the bytes received to lookup eventual indicated length of the serialized object.
                     // Returns a list of deserialized objects.
-                    foreach (object serializedObject in jsonStreamSerialization.Writer(bytes, bytesRec))
+                    foreach (object serializedObject in jsonStreamSerialization.GetClassesFromBytes(bytes, bytesRec))
                     {
                         OnObjectReceived(serializedObject);
                     }
@@ -316,6 +316,7 @@ namespace evdaro.Communication.Tcp
         {
             byte[] bytesToSend = settings.encodingParsed.GetBytes(settings.lineBeginParsed + line + settings.lineEndParsed);
             Send(bytesToSend);
+            OnLineSent(line);
         }
 
         /// <summary>
@@ -327,7 +328,7 @@ namespace evdaro.Communication.Tcp
                 bytes = new byte[0];
             try
             {
-                handlerSocket.BeginSend(bytes, 0, bytes.Length, SocketFlags.None, null, null);
+                handlerSocket.BeginSend(bytes, 0, bytes.Length, SocketFlags.None, SendCallback, null);
             }
             catch (Exception ex) // can easily crash when socket connection crashed, hence exceptions are advised
             {

@@ -3,6 +3,7 @@ using evdaro.Assorted;
 using evdaro.Communication.Broadcast;
 using evdaro.Communication.Packets;
 using evdaro.Communication.Tcp;
+using evdaro.NetworkCommunication;
 
 namespace evdaro.Communication
 {
@@ -54,7 +55,7 @@ namespace evdaro.Communication
             connect = settings.RemoteHost != remoteHost || settings.RemotePort != remotePort;
             string log = "BroadcastServerInformation mit IP-RemotePort " + remoteHost + ":" + remotePort.ToString() + ": ";
             OnBroadcastServerInformationReceived(broadcastInformation, remoteHost, remotePort);
-            if (ConnectionState != ConnectionStates.NotConnected)
+            if (ConnectionState != enumConnectionState.Disconnected)
             {
                 if (connect)
                 {
@@ -88,11 +89,11 @@ namespace evdaro.Communication
         /// <summary>
         /// Occurs when a broadcast advertisement has been received.
         /// </summary>
-        public event EventHandler<BroadcastAdvertisementReceivedEventArgs> BroadcastServerInformationReceived;
+        public event EventHandler<BroadcastAdvertisementReceivedEventArgs> BroadcastAdvertisementReceived;
 
         private void OnBroadcastServerInformationReceived(BroadcastServerInformation broadcastInformation, string remoteHost, int remotePort)
         {
-            BroadcastServerInformationReceived.OnEvent(this, new BroadcastAdvertisementReceivedEventArgs { BroadcastInformation = broadcastInformation, RemoteHost = remoteHost, RemotePort = remotePort }, synchronizationObject);
+            Events.OnEvent(BroadcastAdvertisementReceived, this, new BroadcastAdvertisementReceivedEventArgs { BroadcastInformation = broadcastInformation, RemoteHost = remoteHost, RemotePort = remotePort }, synchronizationObject);
         }
 
         public override void Connect(bool isNotReconnect)

@@ -8,6 +8,7 @@ using System.IO;
 using System.Net.NetworkInformation;
 using evdaro.Assorted;
 using System.ComponentModel;
+using evdaro.NetworkCommunication;
 
 namespace evdaro.Communication.Udp
 {
@@ -48,7 +49,7 @@ namespace evdaro.Communication.Udp
                             IPAddress iPv4Mask = unicastIPAddressInformation.IPv4Mask;
                             if (iPv4Mask != null)
                             {
-                                IPAddress broadcastAddress = UdpSend.GetBroadcastAddress(address, iPv4Mask);
+                                IPAddress broadcastAddress = UdpSend.GetBroadCast(address, iPv4Mask);
                                 this.socket.BeginSendTo(bytes, 0, bytes.Length, SocketFlags.None, new IPEndPoint(broadcastAddress, remotePort), null, null);
                             }
                         }
