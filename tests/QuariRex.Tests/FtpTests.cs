@@ -10,35 +10,44 @@ using Xunit;
 
 namespace QuariRex.Tests
 {
-    // Each test starts Debian's pyftpdlib on 127.0.0.1 with a user and a folder, and stops it after.
-    // Port 21: FtpSettings has no port (GetUri builds ftp://user:password@host/...).
+    // Each test starts Debian's pyftpdlib with a user and a folder, and stops it after. FtpSettings has no port
+    // (GetUri builds ftp://user:password@host/...), so the server takes port 21: on 127.0.0.1, or, while another
+    // test run holds that, on the next loopback address where it can.
     public class FtpTests : IDisposable
     {
         readonly string root = Path.Combine(Path.GetTempPath(), "qrftp" + Guid.NewGuid().ToString("N"));
-        readonly Process server;
         readonly Form form = new Form();
+        string host;
+        Process server;
 
         public FtpTests()
         {
             Directory.CreateDirectory(Path.Combine(root, "srv", "up"));
             Directory.CreateDirectory(Path.Combine(root, "local"));
-            var psi = new ProcessStartInfo("/usr/bin/python3", "-m pyftpdlib -i 127.0.0.1 -p 21 -w -u quser -P qpass -d " + Path.Combine(root, "srv"))
-            { UseShellExecute = false, RedirectStandardError = true };
-            server = Process.Start(psi);
-            server.BeginErrorReadLine();
-            WaitFor(() => { try { new TcpClient("127.0.0.1", 21).Close(); return true; } catch (SocketException) { return false; } });
+            for (int i = 1; server == null; i++)
+            {
+                host = "127.0.0." + i;
+                var started = new ManualResetEventSlim();
+                var process = Process.Start(new ProcessStartInfo("/usr/bin/python3", $"-m pyftpdlib -i {host} -p 21 -w -u quser -P qpass -d " + Path.Combine(root, "srv"))
+                { UseShellExecute = false, RedirectStandardError = true });
+                process.ErrorDataReceived += (s, e) => { if (e.Data?.Contains(">>> starting FTP server") == true) started.Set(); };
+                process.BeginErrorReadLine();
+                WaitFor(() => started.IsSet || process.HasExited);
+                server = started.IsSet ? process : null;
+            }
             var handle = form.Handle;
         }
 
         public void Dispose()
         {
-            server.Kill();
+            if (!server.HasExited)
+                server.Kill();
             server.WaitForExit(3000);
             form.Dispose();
             Directory.Delete(root, true);
         }
 
-        static FtpSettings Host(string password) => new FtpSettings { Host = "127.0.0.1", User = "quser", Password = password, Directory = "up" };
+        FtpSettings Host(string password) => new FtpSettings { Host = host, User = "quser", Password = password, Directory = "up" };
 
         string Local(string name, string text)
         {
