@@ -13,6 +13,31 @@ internal static class gb
         // evdaro.NetworkCommunication: TCPServer, TCPClient, UDP
 
         // database: DataAbstraction, DataRow, DataConversions, AsyncDatabase, DatabaseProviders
+        { 48868, "" },
+        { 48193, "NULL" },
+        { 47303, "localhost" },
+        { 47309, "root" },
+        { 47312, ": " }, { 47316, ", user " }, { 47324, ", password " }, { 47269, ", timeout " }, { 47282, "s" },
+        { 47134, "(inactive) " }, { 47338, ", database " }, { 47343, ", compress " }, { 47355, ", active " }, { 47297, "" },
+        { 49128, "MOD" }, { 49130, "%" }, { 49132, "?" },
+        { 49138, "bit" }, { 49142, "tinyint(1)" },
+        { 49091, "ntext" }, { 49093, "text" },
+        { 49096, "numeric(18,4)" }, { 49106, "decimal(18,4)" },
+        { 49116, "datetime" }, { 49067, "DATETIME" },
+        { 49033, "COUNTER" }, { 49070, "IDENTITY(1,1)" }, { 49080, "AUTO_INCREMENT" },
+        { 48731, "COUNTER PRIMARY KEY" }, { 49040, "INT IDENTITY(1,1) PRIMARY KEY" }, { 48758, "INT AUTO_INCREMENT PRIMARY KEY" },
+        { 48683, "FIX(" }, { 48686, ")" }, { 48684, "TRUNCATE(" }, { 48698, ",0)" },
+        { 48701, "SELECT TABLE_SCHEMA FROM information_schema.TABLES WHERE TABLE_NAME='" }, { 48847, "'" },
+        { 48810, "SELECT name FROM master..sysdatabases" },
+        { 48793, "USE [" }, { 48796, "]" },
+        { 48482, "SELECT COUNT(*) FROM INFORMATION_SCHEMA.TABLES WHERE TABLE_NAME='" }, { 48416, "'" },
+        { 48421, "Server=" }, { 48429, ";" }, { 48435, "Database=" }, { 48441, "User ID=" }, { 48384, ";Password=" },
+        { 48397, "Server=" }, { 48405, ";Database=" }, { 48610, ";User ID=" }, { 48616, ";Password=" }, { 48629, ";" },
+        { 48635, "Compress=true;" }, { 48589, "Connection Timeout=" },
+        { 48548, "System.Data.SqlClient" }, { 48574, "System.Data.OleDb" }, { 48524, "MySql.Data.MySqlClient" }, { 48229, "System.Data.SqlServerCe.4.0" },
+        { 47259, "The database providers could not be read: " }, { 48968, "Database providers" },
+        { 48978, "dataGridView" }, { 48988, "$this" }, { 48934, "DatabaseProviders" },
+        { 48948, ", " }, { 48952, "AsyncMultipleDatabase " }, { 48911, ";" }, { 48909, "START TRANSACTION;" }, { 49122, ";COMMIT;" },
 
     };
 

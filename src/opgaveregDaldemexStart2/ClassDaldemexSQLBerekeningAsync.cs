@@ -235,7 +235,6 @@ namespace evdaro.Database
                             dbCommand.ExecuteNonQuery();
                         }
                         trans.Commit();
-                        dbCommand.Dispose();
                         dbCommand.Connection.Close();
                         Stopwatch.Stop();
                         TimeSpan ts = Stopwatch.Elapsed;

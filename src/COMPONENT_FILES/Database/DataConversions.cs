@@ -16,13 +16,13 @@ public static class DataConversions
       int ordinal = reader.GetOrdinal(col);
       if (reader.IsDBNull(ordinal))
          return 0;
-      return reader.GetInt16(ordinal);
+      return reader.GetInt32(ordinal);
    }
    public static bool GetBool(DbDataReader reader, string col)
    {
       if (reader[col] == DBNull.Value)
          return false;
-      if ((int)reader[col] == 0)
+      if (Convert.ToInt32(reader[col]) == 0)
          return false;
       return true;
    }

@@ -29,7 +29,7 @@ public class DataRow
    {
       if (dataRow[column] == null || dataRow[column] == DBNull.Value)
          return false;
-      if ((int)dataRow[column] == 0)
+      if (Convert.ToInt32(dataRow[column]) == 0)
          return false;
       return true;
    }

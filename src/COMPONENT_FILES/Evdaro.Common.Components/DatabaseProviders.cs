@@ -51,6 +51,7 @@ public class DatabaseProviders : Form
       this.dataGridView.Font = null;
       this.dataGridView.Name = gb.dic(48978);
       this.dataGridView.ReadOnly = true;
+      this.dataGridView.AllowUserToAddRows = false; // no new-row line in the read-only grid (Mono's grid fails binding with it)
       AccessibleDescription = null;
       AccessibleName = null;
       resources.ApplyResources(this, gb.dic(48988));
