@@ -1,8 +1,10 @@
 using System;
 using System.Collections.Generic;
 using System.Data;
+using System.Data.Common;
 using System.Globalization;
 using System.Linq;
+using System.Reflection;
 using System.Threading;
 using System.Windows.Forms;
 using evdaro.Database;
@@ -14,6 +16,15 @@ namespace QuariRex.Tests
     // Against the MariaDB that .ci/run starts on 127.0.0.1 (databases quarirex_test and quarirex_test2, user quarirex).
     public class DatabaseTests
     {
+        // The program registers the provider in App.config. The tests run in the test host's AppDomain (xunit.runner.json),
+        // whose config is the host's, so the same line goes into Mono's provider table here.
+        static DatabaseTests()
+        {
+            DbProviderFactories.GetFactoryClasses();
+            var providers = (DataTable)typeof(DbProviderFactories).GetField("_providerTable", BindingFlags.NonPublic | BindingFlags.Static).GetValue(null);
+            providers.Rows.Add("MySqlConnector", "ADO.NET provider for MySQL and MariaDB", "MySql.Data.MySqlClient", "MySqlConnector.MySqlConnectorFactory, MySqlConnector");
+        }
+
         static readonly DatabaseSettingsBasic Server = new DatabaseSettingsBasic { Host = "127.0.0.1", User = "quarirex", Password = "quarirex" };
 
         static DataAbstraction Db(string database = "quarirex_test") => new DataAbstraction(DataAbstraction.enumDataAccess.MySQL, Server, database);
