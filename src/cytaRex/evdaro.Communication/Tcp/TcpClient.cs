@@ -71,6 +71,8 @@ namespace evdaro.Communication.Tcp
             {
                 if (isNotReconnect) reconnect = true;
                 if (!reconnect) return;
+                if (reconnectTimer != null) reconnectTimer.Dispose();
+                reconnectTimer = null;
                 old = socket;
                 s = socket = new Socket(AddressFamily.InterNetwork, SocketType.Stream, ProtocolType.Tcp);
             }
