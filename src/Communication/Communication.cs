@@ -516,7 +516,7 @@ namespace evdaro.Communication
                     {
                         jsonStreamSerializationProcessor = new JsonStreamSerializationProcessor(settings);
 
-                        binaryStreamSerializationProcessor.DeserializationException += TcpServer_DeserializationException;
+                        jsonStreamSerializationProcessor.DeserializationException += TcpServer_DeserializationException;
                     }
 
                     foreach (var abject in jsonStreamSerializationProcessor.GetClassesFromBytes(e.Bytes, e.Bytes.Length))

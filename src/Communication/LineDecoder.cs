@@ -6,7 +6,7 @@ namespace evdaro.Communication
     /// <summary>
     /// How a stream is cut into messages: None = text lines (the default).
     /// </summary>
-    public enum StreamSerializationModes { None, Binary, Json, String, TLV }
+    public enum StreamSerializationModes { None, Binary, Json, String }
 
     /// <summary>
     /// Cuts received bytes into lines at the settings' line end bytes, strips the line begin bytes

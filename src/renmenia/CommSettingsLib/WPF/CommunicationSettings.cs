@@ -310,7 +310,7 @@ namespace evdaro.Communication
         public CommunicationSettings(enumLayer layer, bool useSerialization)
         {
             this.Layer = layer;
-            this.SerializationMode = useSerialization ? StreamSerializationModes.TLV : StreamSerializationModes.None;
+            this.SerializationMode = useSerialization ? StreamSerializationModes.Binary : StreamSerializationModes.None;
         }
 
         public static CommunicationSettings CreateBroadcastClient(int broadcastPort)
