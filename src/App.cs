@@ -1,6 +1,9 @@
 using QuariRex.Localization;
+using System.Linq;
 using System.Windows;
 using System.Windows.Shell;
+using evdaro.Settings;
+using QuariRex.Communication;
 
 namespace QuariRex
 {
@@ -15,7 +18,7 @@ namespace QuariRex
 
         public Data daldemexClockData;
 
-        public DLN dln = new DLN();
+        internal AssassinMachine dln;
 
         public No_AS_Control no_AS ;
 
@@ -45,6 +48,38 @@ namespace QuariRex
         }
 
         public bool IsLoaded { get; set; } = false;
+
+        public Settings Settings { get; private set; }
+
+        ClockCommunication exchangePort;
+
+        SoftwareCountdown softwareCountdown;
+
+        protected override void OnStartup(StartupEventArgs e)
+        {
+            base.OnStartup(e);
+
+            Settings = XMLSettings.LoadFromMyDocuments<Settings>("QuariRex", e.Args.FirstOrDefault());
+
+            dln = new AssassinMachine();
+            dln.Connect();
+
+            exchangePort = new ClockCommunication();
+            exchangePort.Connect();
+
+            softwareCountdown = new SoftwareCountdown();
+
+            MainWindow = mainWindow = new MainWindow();
+            mainWindow.Show();
+        }
+
+        protected override void OnExit(ExitEventArgs e)
+        {
+            Settings.Save();
+            exchangePort?.Disconnect();
+            dln?.Disconnect();
+            base.OnExit(e);
+        }
     }
 
 }

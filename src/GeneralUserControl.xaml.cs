@@ -61,8 +61,8 @@ namespace QuariRex
             _App = Application.Current as App;
             if (_App != null)
             {
-                PortControl.DataContext = _App.Communicator;
-                _App.Communicator.LineReceived += new EventHandler<LineReceivedEventArgs>(Communicator_LineReceived);
+                PortControl.DataContext = _App.dln;
+                _App.dln.LineReceived += new EventHandler<LineReceivedEventArgs>(Communicator_LineReceived);
 
                 for (int n = 0; n < 10; n++)
                 {
@@ -151,9 +151,9 @@ namespace QuariRex
         {
             if (!line.StartsWith(">y" + '\u00a2'))
                 return;
-            if (line.Length < 5)
+            if (line.Length < 6)
                 return;
-            var val = (decimal)(int.Parse(line.Substring(2, 3))) / 100;
+            var val = (decimal)(int.Parse(line.Substring(3, 3))) / 100;
             RelaisTextBox.Text = val.ToString("0.00");
         }
 
@@ -162,10 +162,10 @@ namespace QuariRex
             if( !line.StartsWith( ">G§" ) )
 				return;
 
-			if (line.Length < 3)
+			if (line.Length < 4)
 				return;
 
-			var addr = line.Substring(2, 1);
+			var addr = line.Substring(3, 1);
 			int index = 0;
 
 			int.TryParse( addr, out index );
@@ -200,7 +200,7 @@ namespace QuariRex
                     int prog = int.Parse(line.Substring(nClockPos, 1));
                     if (line.Substring(nClockPos - 1, 1) != ";")
                     {
-                        prog = prog * 10 + int.Parse(line.Substring(nClockPos - 1, 1));
+                        prog = int.Parse(line.Substring(nClockPos - 1, 1)) * 10 + prog;
                     }
                     StatusProgram actProgram = _StatusPrograms.FirstOrDefault(p => p.Number == prog);
                     ProgramsComboBox.SelectionChanged -= AnyProgramComboBoxSelection;
@@ -230,7 +230,7 @@ namespace QuariRex
                                 {
                                     QuariRex.MainWindow main = _App.MainWindow as QuariRex.MainWindow;
                                     main.TabControl.SelectedItem = main.ProgramsTabItem;
-                                    main.ProgramsControl.AnyProgram_Click(null, null);
+                                    main.ProgramsControl.LoadProgramsButton_Click(null, null);
                                 }
                             }
                         }
@@ -327,20 +327,20 @@ namespace QuariRex
 
         private void BrightnessSlider_ValueChanged(object sender, RoutedPropertyChangedEventArgs<double> e)
         {
-            _App.Communicator.SimpleCommand(_App.Communicator.GetBrightnessPacket((int)(sender as Slider).Value), BrightnessStatusControl, null);
+            _App.dln.SendEncapsulated(_App.dln.GetBrightnessPacket((int)(sender as Slider).Value), BrightnessStatusControl, null);
         }
 
         private void MasterMode_Checked(object sender, RoutedEventArgs e)
         {
             if (_App != null)
             {
-                _App.Communicator.SetMasterMode(true);
+                _App.dln.SetMasterMode(true);
             }
         }
 
         private void SlaveMode_Checked(object sender, RoutedEventArgs e)
         {
-            _App.Communicator.SetMasterMode(false);
+            _App.dln.SetMasterMode(false);
         }
 
         private void SetClock_Click(object sender, RoutedEventArgs e)
@@ -348,43 +348,46 @@ namespace QuariRex
             Time t = new Time(ClockTextBox.Text, true);
             if (t.Value > 0)
             {
-                _App.Communicator.SimpleCommand(_App.Communicator.GetSetClockPacket(t), SetClockStatusControl, new Control[] { SetClockButton });
+                _App.dln.SendEncapsulated(_App.dln.GetSetClockPacket(t), SetClockStatusControl, new Control[] { SetClockButton });
             }
         }
 
         private void ReadProgram_Click(object sender, RoutedEventArgs e)
         {
-            _App.Communicator.SimpleCommand(_App.Communicator.GetReadProgramStatusPacket(), ReadProgramStatusControl, new Control[] { sender as Control });
+            _App.dln.SendEncapsulated(_App.dln.GetReadProgramStatusPacket(), ReadProgramStatusControl, new Control[] { sender as Control });
         }
 
         private void AnyCountdownComboBoxSelection(object sender, SelectionChangedEventArgs e)
         {
-            _App.Communicator.SimpleCommand(_App.Communicator.GetSetCountdownPacket((((sender as ComboBox).SelectedItem) as StatusCountdown).Number), CountdownStatusControl, new Control[] { sender as Control });
-            _App.Communicator.SimpleCommand(_App.Communicator.GetReadProgramStatusPacket(), CountdownStatusControl, new Control[] { sender as Control });
+            _App.dln.SendEncapsulated(_App.dln.GetSetCountdownPacket((((sender as ComboBox).SelectedItem) as StatusCountdown).Number), CountdownStatusControl, new Control[] { sender as Control });
+            _App.dln.SendEncapsulated(_App.dln.GetReadProgramStatusPacket(), CountdownStatusControl, new Control[] { sender as Control });
         }
 
         private void AnyProgramComboBoxSelection(object sender, SelectionChangedEventArgs e)
         {
-            _App.Communicator.SimpleCommand( _App.Communicator.GetSetProgramPacket((((sender as ComboBox).SelectedItem) as StatusProgram).Number), ProgramStatusControl, new Control[] { sender as Control });
-            _App.Communicator.SimpleCommand(_App.Communicator.GetReadProgramStatusPacket(), ProgramStatusControl, new Control[] { sender as Control });
+            _App.dln.SendEncapsulated( _App.dln.GetSetProgramPacket((((sender as ComboBox).SelectedItem) as StatusProgram).Number), ProgramStatusControl, new Control[] { sender as Control });
+            _App.dln.SendEncapsulated(_App.dln.GetReadProgramStatusPacket(), ProgramStatusControl, new Control[] { sender as Control });
         }
 
         private void PcClock_Click(object sender, RoutedEventArgs e)
         {
-            _App.Communicator.SimpleCommand(_App.Communicator.GetSetClockPacket(Time.FromDateTime(DateTime.Now)), SetPcClockStatusControl, new Control[] { sender as Control });
+            _App.dln.SendEncapsulated(_App.dln.GetSetClockPacket(Time.FromDateTime(DateTime.Now)), SetPcClockStatusControl, new Control[] { sender as Control });
         }
 
         private void ClockTextBox_KeyUp(object sender, System.Windows.Input.KeyEventArgs e)
         {
             if (e.Key == System.Windows.Input.Key.Return)
             {
-                SetClock_Click(null, null);
+                if (sender == RelaisTextBox)
+                    SetRelaisDelay_Click(SetRelaisDelayButton, null);
+                else
+                    SetClock_Click(null, null);
             }
         }
 
         private void ShowLive_Event(object sender, RoutedEventArgs e)
         {
-            QuariRex.Communication.AcknowledgablePacketBase temp = _App.Communicator.ShowLive();
+            QuariRex.Communication.AcknowledgablePacketBase temp = _App.dln.ShowLive();
 
             ShowLiveButton.IsEnabled = false;
             Task.Factory.StartNew(() => WaitForShowLiveEnabled());
@@ -406,9 +409,9 @@ namespace QuariRex
 
         private void SetAddress_Click( object sender, RoutedEventArgs e )
         {
-            _App.Communicator.SimpleCommand( _App.Communicator.GetSetDeviceAddressPacket(AddressComboBox.SelectedIndex ), SetAddressProcessingControl, new Control[] { sender as Control, AddressComboBox } );
-            _App.Communicator.SimpleCommand( _App.Communicator.SetMasterMode( false ), SetAddressProcessingControl, new Control[] { sender as Control, AddressComboBox } );
-            _App.Communicator.SimpleCommand( _App.Communicator.GetMasterModePacket(), SetAddressProcessingControl, new Control[] { sender as Control, AddressComboBox } );
+            _App.dln.SendEncapsulated( _App.dln.GetSetDeviceAddressPacket(AddressComboBox.SelectedIndex ), SetAddressProcessingControl, new Control[] { sender as Control, AddressComboBox } );
+            _App.dln.SendEncapsulated( _App.dln.SetMasterMode( false ), SetAddressProcessingControl, new Control[] { sender as Control, AddressComboBox } );
+            _App.dln.SendEncapsulated( _App.dln.GetMasterModePacket(), SetAddressProcessingControl, new Control[] { sender as Control, AddressComboBox } );
         }
 
         private void SetRelaisDelay_Click( object sender, RoutedEventArgs e )
@@ -416,13 +419,13 @@ namespace QuariRex
             decimal value;
             if( decimal.TryParse( RelaisTextBox.Text, out value ) )
             {
-                _App.Communicator.SimpleCommand( _App.Communicator.GetSetRelaisPacket( value ), SetRelaisStatusControl, new Control[] { sender as Control, SetRelaisDelayButton } );
+                _App.dln.SendEncapsulated( _App.dln.GetSetRelaisPacket( value ), SetRelaisStatusControl, new Control[] { sender as Control, SetRelaisDelayButton } );
             }
         }
 
         private void ReadRelay_Click( object sender, RoutedEventArgs e )
         {
-            _App.Communicator.SimpleCommand( _App.Communicator.GetReadRelaisPacket(), ReadRelaisStatusControl, new Control[] { sender as Control } );
+            _App.dln.SendEncapsulated( _App.dln.GetReadRelaisPacket(), ReadRelaisStatusControl, new Control[] { sender as Control } );
         }
     }
 
@@ -440,7 +443,7 @@ namespace QuariRex
         {
             get
             {
-                return string.Format("Prog{0:S1}Hint", Number).Map();
+                return string.Format("Program{0}Help", Number).Map();
             }
         }
     }

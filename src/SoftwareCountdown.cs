@@ -37,7 +37,7 @@ namespace QuariRex
 
             if (swtSet.Enabled)
             {
-                app.ComPort.PortConnectionStateChanged += ComPort_PortConnectionStateChanged;
+                app.dln.PortConnectionStateChanged += ComPort_PortConnectionStateChanged;
 
                 thtTimer = new Thread(ThreadCountingFunc);
                 thtTimer.IsBackground = true;
@@ -48,7 +48,7 @@ namespace QuariRex
 
         private void ComPort_PortConnectionStateChanged(object sender, PortConnectionStateChangedEventArgs e)
         {
-            app.ComPort.GetSoftwareStartMode(false);
+            app.dln.GetSoftwareStartMode(false);
         }
 
         internal void startCountDownForFrame(int countDown, int bib)
@@ -212,19 +212,19 @@ namespace QuariRex
                         lastTmrStart = dtmLastStartTime;
                     }
 
-                    formattedOutput = app.ComPort.GetFormattedSoftwareTimerAndStartMsg(currentTime, newSTmrOut.CountDown, newSTmrOut.StartReglementMode, newSTmrOut.Horn, newSTmrOut.Bib, newSTmrOut.Relais);
+                    formattedOutput = app.dln.GetFormattedSoftwareTimerAndStartMsg(currentTime, newSTmrOut.CountDown, newSTmrOut.StartReglementMode, newSTmrOut.Horn, newSTmrOut.Bib, newSTmrOut.Relais);
 
                     if (formattedOutput != sLastOutput)
                     {
-                        app.ComPort.SendEncapsulated(formattedOutput);
+                        app.dln.SendEncapsulated(formattedOutput);
 
                         sLastOutput = formattedOutput;
 
-                        formattedOutput = app.ComPort.GetFormattedRelaisMsg(currentTime, newSTmrOut.CountDown, newSTmrOut.StartReglementMode, newSTmrOut.Horn, newSTmrOut.Bib, newSTmrOut.Relais);
+                        formattedOutput = app.dln.GetFormattedRelaisMsg(currentTime, newSTmrOut.CountDown, newSTmrOut.StartReglementMode, newSTmrOut.Horn, newSTmrOut.Bib, newSTmrOut.Relais);
 
                         System.Windows.Application.Current.Dispatcher.Invoke(() =>
                         {
-                            GeneralUserControl.ComPort?.UpdateLastSentString(formattedOutput);
+                            GeneralUserControl.Instance?.RawShowLive(formattedOutput);
                         });
                     }
 
@@ -234,7 +234,7 @@ namespace QuariRex
                 }
                 catch (ThreadAbortException)
                 {
-                    app.ComPort.SendEncapsulated(Strings.dic(34287));
+                    app.dln.SendEncapsulated(Strings.dic(34287));
                     break;
                 }
                 catch (Exception)

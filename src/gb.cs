@@ -6,6 +6,9 @@ internal static class gb
 {
     static readonly Dictionary<int, string> table = new Dictionary<int, string>
     {
+        // QuariRex start clock: acknowledgable packets (property names for PropertyChanged)
+        { 34028, "State" }, { 34038, "LineReceived" }, { 33985, "TimestampSent" },
+
         // evdaro.Communication: TCP, UDP, serial, packets
 
         // evdaro.Communication.Wpf strings

@@ -13,7 +13,7 @@ namespace QuariRex.Communication
     /// <summary>
     /// Contains all commands for the original Daldemex clock.
     /// </summary>
-    class AssassinMachine : DummyMachine
+    class AssassinMachine : StartClockCommunication
     {
         const int valuesPerPacket = 16;
         const int valuesPerNamePacket = 2000;
@@ -137,7 +137,7 @@ namespace QuariRex.Communication
         }
         internal void SendEncapsulated(List<AcknowledgablePacketBase> packets, ProcessingIconControl b, params Control[] controls)
         {
-            b.StartProcessing();
+            b.ShowProcessing();
             SetControlsEnabled(controls, false);
 
             Task tskSend = new Task(
@@ -149,7 +149,7 @@ namespace QuariRex.Communication
                         {
                             Application.Current.Dispatcher.Invoke(new Action(() =>
                             {
-                                b.SetSuccess();
+                                b.ShowDone();
                                 SetControlsEnabled(controls, true);
                             }));
 
@@ -160,14 +160,14 @@ namespace QuariRex.Communication
                         {
                             Application.Current.Dispatcher.Invoke(new Action(() =>
                             {
-                                b.SetProcessing();
+                                b.ShowProcessing();
                             }));
                         }
                         else if (packets.Any(A => A.State == PacketStates.TimeoutEncounered))
                         {
                             Application.Current.Dispatcher.Invoke(new Action(() =>
                             {
-                                b.SetError();
+                                b.ShowFailed();
                                 SetControlsEnabled(controls, true);
                             }));
 
@@ -181,7 +181,7 @@ namespace QuariRex.Communication
 
                     Application.Current.Dispatcher.Invoke(new Action(() =>
                     {
-                        b.ResetStatus();
+                        b.Hide();
                     }));
                 }
                 ));
@@ -284,6 +284,107 @@ namespace QuariRex.Communication
             string stringToSend = v.ToString(Strings.dic(33914), evdaro.Assorted.Environment.ciUs).Replace(Strings.dic(33917), "").Replace(Strings.dic(33859), "");
 
             return SendLine(Strings.dic(33857) + stringToSend, Strings.dic(33862));
+        }
+
+        // Commands of the general panel (GeneralUserControl), in the form of the table's "$8..." commands.
+
+        internal AcknowledgablePacketBase GetBrightnessPacket(int brightness)
+        {
+            return SendLine("$8M40" + brightness.ToString(), "$7M40");
+        }
+
+        internal AcknowledgablePacketBase SetMasterMode(bool master)
+        {
+            return SendLine("$8M41" + (master ? "1" : "0"), "$7M41");
+        }
+
+        internal AcknowledgablePacketBase GetMasterModePacket()
+        {
+            return SendLine("$8D41", ">G§");
+        }
+
+        internal AcknowledgablePacketBase GetSetClockPacket(Time t)
+        {
+            return SendLine("$8M42" + t.ToDateTime().ToString("HHmmss"), "$7M42");
+        }
+
+        internal AcknowledgablePacketBase GetReadProgramStatusPacket()
+        {
+            return SendLine("$8D43", "#A;Start;Getrunken");
+        }
+
+        internal AcknowledgablePacketBase GetSetCountdownPacket(int countdown)
+        {
+            return SendLine("$8M44" + countdown.ToString(), "$7M44");
+        }
+
+        internal AcknowledgablePacketBase GetSetProgramPacket(int program)
+        {
+            return SendLine("$8M45" + program.ToString("00"), "$7M45");
+        }
+
+        internal AcknowledgablePacketBase ShowLive()
+        {
+            return SendLine("$8D46", ((char)0x0F).ToString());
+        }
+
+        internal AcknowledgablePacketBase GetSetDeviceAddressPacket(int address)
+        {
+            return SendLine("$8M47" + address.ToString(), "$7M47");
+        }
+
+        internal AcknowledgablePacketBase GetSetRelaisPacket(decimal seconds)
+        {
+            return SendLine("$8M48" + ((int)(seconds * 100)).ToString("000"), "$7M48");
+        }
+
+        internal AcknowledgablePacketBase GetReadRelaisPacket()
+        {
+            return SendLine("$8D48", ">y" + '\u00a2');
+        }
+
+        // Memory of start times (MemoryTimesControl): the clock answers with Protocol's lines.
+
+        internal AcknowledgablePacketBase ReadMemory()
+        {
+            return SendLine("$8D49", Protocol.MemoryTimePrefix);
+        }
+
+        internal AcknowledgablePacketBase ClearMemory()
+        {
+            return SendLine("$8M49", "$7M49");
+        }
+
+        // Messages of the exchange port (ClockCommunication) passed on to the clock.
+
+        internal AcknowledgablePacketBase SetStartClockVersion(int version)
+        {
+            return SendLine("$8M50" + version.ToString(), "$7M50");
+        }
+
+        internal AcknowledgablePacketBase SetStarted(List<int> bibs)
+        {
+            return SendLine("$8M51" + string.Concat(bibs.Select(b => b.ToString("0000"))), "$7M51");
+        }
+
+        internal AcknowledgablePacketBase RefreshRelaisHooter(int nrOfRelais, int hooterDuration)
+        {
+            return SendLine("$8M52" + nrOfRelais.ToString() + hooterDuration.ToString("000"), "$7M52");
+        }
+
+        internal AcknowledgablePacketBase SaveAck()
+        {
+            return SendLine("$8M53OK", null);
+        }
+
+        internal AcknowledgablePacketBase SaveNak()
+        {
+            return SendLine("$8M53NOK", null);
+        }
+
+        internal AcknowledgablePacketBase SetStartClockMode(int mode)
+        {
+            return SendLine("$8M54" + mode.ToString(), "$7M54");
         }
 
         internal string GetFormattedSoftwareTimerAndStartMsg(Time CurrentTime, Time CountDown, StartReglementTimerModes StartReglementMode, SoftwareTimerOutputs HornMode, int uiBib, bool Relais)

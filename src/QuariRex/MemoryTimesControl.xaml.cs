@@ -30,7 +30,7 @@ namespace QuariRex
       if(this.app==null)
         return;
 
-      app.Communication.LineReceived+=dln_LineReceived;
+      app.dln.LineReceived+=dln_LineReceived;
 
       this.MemoryTimesDataGrid.ItemsSource=this.times;
     }
@@ -56,7 +56,7 @@ namespace QuariRex
       this.ReadMemoryButton.Visibility=Visibility.Hidden;
       this.times.Clear();
       this.lastTime=DateTime.Now;
-      app.Communication.ReadMemory();
+      app.dln.ReadMemory();
 
       new Task(CheckTimerDaemon).Start();
     }
@@ -89,7 +89,7 @@ namespace QuariRex
 
     void Button_Click(object sender,RoutedEventArgs e)
     {
-      app.Communication.ClearMemory();
+      app.dln.ClearMemory();
     }
 
     void CheckTimerDaemon()

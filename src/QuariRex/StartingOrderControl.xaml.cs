@@ -88,7 +88,7 @@ namespace QuariRex
         {
             // Save Starting order
             List<int> listBibs = new List<int>(list.Select(s => s.Bib).ToList());
-            p.dln.PostNews(p.dln.PostStartingOrders(listBibs)
+            p.dln.SendEncapsulated(p.dln.GetNameMessages(listBibs)
                     , SaveStatusControl
                     , sender as Control
                 );

@@ -148,7 +148,7 @@ namespace QuariRex
             }
             var predicate = FilterPredicate();
             var startTimes = list.Where(s => predicate(s)).ToList();
-            p.dln.PostNews(p.dln.PostStarttimes(startTimes)
+            p.dln.SendEncapsulated(p.dln.GetStarttimes(startTimes)
                     , SaveStarttimesStatusControl
                     , sender as Control
                 );
@@ -160,7 +160,7 @@ namespace QuariRex
         private void SaveStarttimeSender2_Click(object sender, RoutedEventArgs e)
         {
             Time time = new Time(FirstStarttimeTextBox.Text, true);
-            p.dln.PostNews(p.dln.PostTime(time)
+            p.dln.SendEncapsulated(p.dln.GetTimeTimeOfDay(time)
                     , SaveStarttimeStatusControl
                     , sender as Control
                 );
@@ -170,7 +170,7 @@ namespace QuariRex
         void SaveStarttimes(object sender, IEnumerable<Starttime> startTimes, ProcessingIconControl statusControl)
         {
             List<int> listBibs = new List<int>(startTimes.Select(s => s.Bib).ToList());
-            p.dln.PostNews(p.dln.PostStartingOrders(listBibs)
+            p.dln.SendEncapsulated(p.dln.GetNameMessages(listBibs)
                     , statusControl
                     , sender as Control
                 );

@@ -85,6 +85,10 @@ namespace QuariRex.Communication {
 class AcknowledgablePacketUnknownSuccess : AcknowledgablePacketBase {
 }
 
+// a line sent without an acknowledgement (AssassinMachine.GetSendReceive)
+class MachineReceivePacket : AcknowledgablePacketBase {
+}
+
 class AcknowledgablePacketKnownSuccess : AcknowledgablePacketBase {
 	public string SuccessResponse {
 		get;

@@ -38,9 +38,9 @@ class StartClockCommunication
 
 	#region Specific Functionality
 
-	public AcknowledgablePacketBase SendAndEnqueue(string line, string successResponse = null) {
+	public AcknowledgablePacketBase SendLine(string line, string successResponse = null) {
 		var packet = string.IsNullOrEmpty(successResponse) ? (AcknowledgablePacketBase)new AcknowledgablePacketUnknownSuccess() { LineToSend = line } : new AcknowledgablePacketKnownSuccess() { LineToSend = line, SuccessResponse = successResponse };
-		return ThreadEnqueue(packet);
+		return SendPacket(packet);
 	}
 
 	public Queue<AcknowledgablePacketBase> PacketQueue {
@@ -52,7 +52,7 @@ class StartClockCommunication
 		}
 	}
 
-	public AcknowledgablePacketBase ThreadEnqueue(AcknowledgablePacketBase packet) {
+	public AcknowledgablePacketBase SendPacket(AcknowledgablePacketBase packet) {
 		this.Packets.Insert(0, packet);
 		this.PacketQueue.Enqueue(packet);
 

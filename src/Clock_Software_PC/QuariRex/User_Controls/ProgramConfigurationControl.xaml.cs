@@ -33,7 +33,7 @@ namespace QuariRex
                 return;
             }
 
-            app.Connection.LineReceived += LineReceived;
+            app.dln.LineReceived += LineReceived;
             ProgramComboBox.ItemsSource = app.Settings.Programs;
         }
 
@@ -44,6 +44,7 @@ namespace QuariRex
             // Received program countdown interval
             if (receivedLine.StartsWith("$8S11"))
             {
+                receivedLine = receivedLine.Substring(3); // the fields below count from after "$8S"
                 Countdown countdown = app.Settings.Programs.FirstOrDefault(x => x.Number == int.Parse(receivedLine.Substring(2, 1))).Countdowns
                                         .FirstOrDefault(x => x.Number == int.Parse(receivedLine.Substring(3, 1)));
 
@@ -64,6 +65,7 @@ namespace QuariRex
             // Received program detail
             else if (receivedLine.StartsWith("$8S12"))
             {
+                receivedLine = receivedLine.Substring(3);
                 Program program = app.Settings.Programs.FirstOrDefault(x => x.Number == int.Parse(receivedLine.Substring(2, 1)));
 
                 //Check if no OK or NOK 
@@ -92,7 +94,7 @@ namespace QuariRex
             }
             
             // Set ProgressBar
-            ProgressBar.Value = ProgressBar.Maximum - app.Connection.PendingRequests.Count;
+            ProgressBar.Value = ProgressBar.Maximum - app.dln.PacketQueue.Count;
 
             // Enable buttons when ready
             if (ProgressBar.Maximum == ProgressBar.Value)
@@ -125,19 +127,19 @@ namespace QuariRex
                 // Loop all programs
                 for (int i = 0; i < 31; i++)
                 {
-                    app.Connection.QueueRequest("$8D12" + program.Number.ToString() + i.ToString("00"), "$7G12" + program.Number.ToString() + i.ToString("00"));
+                    app.dln.SendLine("$8D12" + program.Number.ToString() + i.ToString("00"), "$7G12" + program.Number.ToString() + i.ToString("00"));
                 }
 
                 // Loop all countdowns
                 foreach (Countdown countdown in program.Countdowns)
                 {
-                    app.Connection.QueueRequest("$8D11" + program.Number.ToString() + countdown.Number.ToString(), "$7G11" + program.Number.ToString() + countdown.Number.ToString());
+                    app.dln.SendLine("$8D11" + program.Number.ToString() + countdown.Number.ToString(), "$7G11" + program.Number.ToString() + countdown.Number.ToString());
                 }
             }
 
             // Set progressbar
             ProgressBar.Minimum = 0;
-            ProgressBar.Maximum = app.Connection.PendingRequests.Count;
+            ProgressBar.Maximum = app.dln.PacketQueue.Count;
         }
 
         private void Clear()
@@ -169,18 +171,18 @@ namespace QuariRex
 
                     if (detail != null)
                     {
-                        requests.Add(app.Connection.QueueRequest("$8M12" + p.Number.ToString() + (10 - detail.Seconds).ToString("000") + ((int)detail.Light).ToString() + ((int)detail.Horn).ToString(), "$7M12"));
+                        requests.Add(app.dln.SendLine("$8M12" + p.Number.ToString() + (10 - detail.Seconds).ToString("000") + ((int)detail.Light).ToString() + ((int)detail.Horn).ToString(), "$7M12"));
                     }
                 }
 
                 // Upload countdowns
                 foreach (Countdown countdown in p.Countdowns)
                 {
-                    requests.Add(app.Connection.QueueRequest("$8M11" + p.Number.ToString() + countdown.Number.ToString() + (countdown.Interval.Value > 0 ? countdown.Interval.Minutes.ToString() + countdown.Interval.Seconds.ToString("000") : ""), "$7M11"));
+                    requests.Add(app.dln.SendLine("$8M11" + p.Number.ToString() + countdown.Number.ToString() + (countdown.Interval.Value > 0 ? countdown.Interval.Minutes.ToString() + countdown.Interval.Seconds.ToString("000") : ""), "$7M11"));
                 }
 
                 // Run request
-                app.Connection.RunRequests(requests, SaveStatusControl, SaveToStartClockButton);
+                app.dln.SendEncapsulated(requests, SaveStatusControl, SaveToStartClockButton);
             }
         }
     }
