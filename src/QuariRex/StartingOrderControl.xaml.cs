@@ -8,6 +8,7 @@ using System.Windows.Controls.Primitives;
 using System.Windows.Documents;
 using Microsoft.Win32;
 using QuariRex.Localization;
+using Strings = QuariRex.Localization.Strings;
 using evdaro.Assorted;
 using System.IO.Packaging;
 using System.Runtime.Remoting.Messaging;

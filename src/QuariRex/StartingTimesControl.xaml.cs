@@ -10,6 +10,7 @@ using System.Windows.Data;
 using System.Windows.Documents;
 using Microsoft.Win32;
 using QuariRex.Localization;
+using Strings = QuariRex.Localization.Strings;
 using evdaro.Assorted;
 using evdaro.Competition;
 using System.IO.Packaging;

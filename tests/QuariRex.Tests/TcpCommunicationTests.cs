@@ -9,6 +9,8 @@ using Xunit;
 
 namespace QuariRex.Tests
 {
+    using Communication = evdaro.Communication.Communication; // QuariRex.Communication is a namespace too
+
     // A TcpServer port and a TcpClient port of evdaro.Communication on 127.0.0.1, a free port.
     public class TcpCommunicationTests : IDisposable
     {

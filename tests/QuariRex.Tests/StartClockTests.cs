@@ -1,0 +1,49 @@
+using System;
+using System.Reflection;
+using System.Runtime.Serialization;
+using evdaro.Competition;
+using Xunit;
+
+namespace QuariRex.Tests
+{
+    public class StartClockTests
+    {
+        static readonly Assembly Program = typeof(QuariRex.Program).Assembly;
+
+        static string Format(string method, Time time, Time countdown, int mode, int horn, int bib, bool relay)
+        {
+            var type = Program.GetType("QuariRex.Communication.AssassinMachine");
+            var machine = FormatterServices.GetUninitializedObject(type); // the formatters read nothing of the port
+            return (string)type.GetMethod(method, BindingFlags.NonPublic | BindingFlags.Instance).Invoke(machine, new object[] {
+                time, countdown, Enum.ToObject(Program.GetType("StartReglementTimerModes"), mode),
+                Enum.ToObject(Program.GetType("SoftwareTimerOutputs"), horn), bib, relay });
+        }
+
+        [Fact]
+        public void SoftwareCountdownLineHasItsFieldsWhereTheLiveDisplayReadsThem()
+        {
+            string line = Format("GetFormattedSoftwareTimerAndStartMsg", new Time("9:05:07", true), new Time("1:30", false), 2, 1, 12, true);
+            Assert.Equal('\x0F', line[0]);
+            Assert.Equal("09:05:07", line.Substring(3, 8));
+            Assert.Equal("1:30", line.Substring(12, 4));
+            Assert.Equal("21", line.Substring(17, 2));
+            Assert.Equal(" 12", line.Substring(20, 3));
+            Assert.Equal("▲", line.Substring(23, 1));
+
+            // relay off, seconds only; the program's own display line (GeneralUserControl) has the same layout
+            line = Format("GetFormattedRelaisMsg", new Time("14:00:00", true), new Time("0:05", false), 0, 0, 0, false);
+            Assert.Equal("14:00:00", line.Substring(3, 8));
+            Assert.Equal("   5", line.Substring(12, 4));
+            Assert.Equal("    ", line.Substring(20, 4));
+        }
+
+        [Fact]
+        public void MemoryLineGivesBibStartAndDifference()
+        {
+            var time = new MemoryTime("$T  12 S< 10:15:30.1234 D 0:30.5000");
+            Assert.Equal("12", time.Bib);
+            Assert.Equal(new Time("10:15:30.1234", true).Value, time.Starttime.Value);
+            Assert.Equal(305000, time.Difference.Value);
+        }
+    }
+}
