@@ -38,6 +38,12 @@ namespace QuariRex.Tests
         }
 
         [Fact]
+        public void ProgramChoiceShowsItsHelpText()
+        {
+            Assert.Equal("Prog. 51 (" + QuariRex.Localization.Strings.Program51Help + ")", new StatusProgram { Number = 51 }.ToString());
+        }
+
+        [Fact]
         public void MemoryLineGivesBibStartAndDifference()
         {
             var time = new MemoryTime("$T  12 S< 10:15:30.1234 D 0:30.5000");
