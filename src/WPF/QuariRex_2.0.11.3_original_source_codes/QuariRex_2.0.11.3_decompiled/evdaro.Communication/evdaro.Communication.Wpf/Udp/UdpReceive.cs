@@ -107,6 +107,7 @@ namespace evdaro.Communication.Udp
             }
             switch (this.settings.SerializationMode)
             {
+                case StreamSerializationModes.None: // plain lines, the default of Communication and its factories
                 case StreamSerializationModes.String:
                     IPEndPoint endpoint = (IPEndPoint)this.ReceivedRemoteEndpoint;
                     string hostNameOrAddress = endpoint.Address.ToString();
