@@ -80,7 +80,7 @@ namespace QuariRex.Tests
             receiver.SendBytes(Encoding.UTF8.GetBytes("pong\r"), ((IPEndPoint)receiver.LastReceivedUdpEndpoint).Address.ToString());
             Assert.Equal("pong", Take(lines));
             Assert.Equal("pong\r", Take(sent));
-            Assert.False(sent.TryTake(out _, 200), "LineSent raised twice");
+            Assert.Empty(sent); // Communication raises it; the layer does not raise it again
         }
 
         [Fact]
