@@ -235,6 +235,7 @@ namespace evdaro.Communication.Serial
             try
             {   
                 port.Write(bytes, 0, bytes.Length);
+                OnLineSent(settings.encodingParsed.GetString(bytes));
             }
             catch (Exception)
             {
