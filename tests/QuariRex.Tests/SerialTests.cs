@@ -64,9 +64,10 @@ namespace QuariRex.Tests
 
                 port.SendEncapsulated("Start 7");
                 Assert.Equal("Start 7\r", Take(sent));
+                Assert.Equal("Start 7\r", ReadAtLeast(other, 8));
                 port.SendEncapsulatedSynchronous("Ziel 7");
                 Assert.Equal("Ziel 7\r", Take(sent));
-                Assert.Equal("Start 7\rZiel 7\r", ReadAtLeast(other, 15));
+                Assert.Equal("Ziel 7\r", ReadAtLeast(other, 7));
 
                 otherWrite.Write(Encoding.UTF8.GetBytes("Zeit 12\r"), 0, 8);
                 otherWrite.Flush();
