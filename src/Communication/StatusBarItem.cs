@@ -6,6 +6,7 @@ using System.Windows.Controls;
 using System.Windows.Media;
 using System.Windows.Input;
 using System.Windows.Media.Imaging;
+using evdaro.NetworkCommunication;
 
 namespace evdaro.Communication.Wpf
 {

@@ -245,8 +245,8 @@ namespace evdaro.UserInterfaces
 			"TCP Server",
 			"UDP Send",
 			"UDP Receive",
-			"Broadcast Client",
-			"Broadcast Server"});
+			"Broadcast Server",
+			"Broadcast Client"});
 			this.comBoxLayer.Location = new System.Drawing.Point(56, 0);
 			this.comBoxLayer.Name = "comBoxLayer";
 			this.comBoxLayer.Size = new System.Drawing.Size(184, 21);

@@ -33,6 +33,7 @@ namespace evdaro.UserInterfaces
 			comBoxLayer.SelectedIndex = (int)settings.Layer;
 
 			// fill the combobox serial settings with Port names
+			comboBoxSerialPort.Items.Clear();
 			comboBoxSerialPort.Items.AddRange(SerialPort.GetPortNames());
 			if (comboBoxSerialPort.Items.Count > 0)
 			{

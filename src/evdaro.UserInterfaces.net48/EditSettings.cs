@@ -20,6 +20,11 @@ namespace evdaro.UserInterface
         {
         }
 
+        public EditSettings(string title, MultipleCommunicationSettings settings)
+            : this(title, settings.Ports)
+        {
+        }
+
         public EditSettings(string title, IEnumerable<CommunicationSettings> settings)
         {
             Text = title;

@@ -1,4 +1,5 @@
 using evdaro.Communication;
+using evdaro.NetworkCommunication;
 using System;
 using System.Windows;
 using System.Windows.Controls;

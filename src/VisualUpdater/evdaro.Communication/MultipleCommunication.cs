@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.ComponentModel;
+using evdaro.NetworkCommunication;
 
 namespace evdaro.Communication
 {
@@ -197,7 +198,7 @@ namespace evdaro.Communication
 			evdaro.Assorted.Events.OnEvent(LineSent, sender, e, SynchronizationObject);
 		}
 
-		internal MultipleCommunicationSettings ToSettings()
+		public MultipleCommunicationSettings GetSettings()
 		{
 			return new MultipleCommunicationSettings { Ports = Ports.Select(x => { return x.Settings; }).ToArray() };
 		}
