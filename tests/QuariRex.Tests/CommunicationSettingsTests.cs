@@ -62,6 +62,16 @@ namespace QuariRex.Tests
             Assert.Equal("Serial (UTF8, /dev/ttyS0, 2400)", made[0].GetOverview());
         }
 
+        [Fact]
+        public void EveryEncodingOfferedInThePropertyGridIsTheOneAPortUses()
+        {
+            foreach (string name in new EncodingConverter().GetStandardValues(null).Cast<string>().Except(new[] { "UTF8", "Default" }))
+            {
+                var port = new Communication(new CommunicationSettings { Encoding = name });
+                Assert.NotEqual(65001, port.Settings.encodingParsed.CodePage);
+            }
+        }
+
         static T Find<T>(Control parent, string name) where T : Control
         {
             return (T)parent.Controls.Find(name, true).Single();

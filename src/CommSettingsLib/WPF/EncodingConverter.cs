@@ -20,7 +20,7 @@ namespace evdaro.Communication
         {
             return new TypeConverter.StandardValuesCollection(new string[]
             {
-                "UTF8", "Unicode", "Default","ASCII","Latin 1","Baltic (ISO)","Cyrillic (Windows)","GB2312"
+                "UTF8", "Unicode", "Default","ASCII","iso-8859-1","iso-8859-4","windows-1251","GB2312"
             });
         }
 
