@@ -8,6 +8,7 @@ using System.Windows.Controls.Primitives;
 using System.Windows.Documents;
 using Microsoft.Win32;
 using QuariRex.Localization;
+using Strings = QuariRex.Localization.Strings;
 using evdaro.Assorted;
 using System.IO.Packaging;
 using System.Runtime.Remoting.Messaging;
@@ -88,7 +89,7 @@ namespace QuariRex
         {
             // Save Starting order
             List<int> listBibs = new List<int>(list.Select(s => s.Bib).ToList());
-            p.dln.PostNews(p.dln.PostStartingOrders(listBibs)
+            p.dln.SendEncapsulated(p.dln.GetNameMessages(listBibs)
                     , SaveStatusControl
                     , sender as Control
                 );

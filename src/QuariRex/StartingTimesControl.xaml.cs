@@ -10,6 +10,7 @@ using System.Windows.Data;
 using System.Windows.Documents;
 using Microsoft.Win32;
 using QuariRex.Localization;
+using Strings = QuariRex.Localization.Strings;
 using evdaro.Assorted;
 using evdaro.Competition;
 using System.IO.Packaging;
@@ -148,7 +149,7 @@ namespace QuariRex
             }
             var predicate = FilterPredicate();
             var startTimes = list.Where(s => predicate(s)).ToList();
-            p.dln.PostNews(p.dln.PostStarttimes(startTimes)
+            p.dln.SendEncapsulated(p.dln.GetStarttimes(startTimes)
                     , SaveStarttimesStatusControl
                     , sender as Control
                 );
@@ -160,7 +161,7 @@ namespace QuariRex
         private void SaveStarttimeSender2_Click(object sender, RoutedEventArgs e)
         {
             Time time = new Time(FirstStarttimeTextBox.Text, true);
-            p.dln.PostNews(p.dln.PostTime(time)
+            p.dln.SendEncapsulated(p.dln.GetTimeTimeOfDay(time)
                     , SaveStarttimeStatusControl
                     , sender as Control
                 );
@@ -170,7 +171,7 @@ namespace QuariRex
         void SaveStarttimes(object sender, IEnumerable<Starttime> startTimes, ProcessingIconControl statusControl)
         {
             List<int> listBibs = new List<int>(startTimes.Select(s => s.Bib).ToList());
-            p.dln.PostNews(p.dln.PostStartingOrders(listBibs)
+            p.dln.SendEncapsulated(p.dln.GetNameMessages(listBibs)
                     , statusControl
                     , sender as Control
                 );
