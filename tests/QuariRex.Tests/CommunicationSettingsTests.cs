@@ -46,7 +46,7 @@ namespace QuariRex.Tests
             {
                 new[] { "Serial (/dev/ttyS0,2400,None,8,None,One)", "Serial (/dev/ttyS0)", "/dev/ttyS0" },
                 new[] { "Exchange - TcpClient (127.0.0.1, Port 9101)", "TcpClient (Exchange - 127.0.0.1:9101)", "127.0.0.1:9101" },
-                new[] { "TcpServer (Port 9101 / TLV serialized)", "TcpServer (9101 / TLV serialized)", "9101" },
+                new[] { "TcpServer (Port 9101 / Binary serialized)", "TcpServer (9101 / Binary serialized)", "9101" },
                 new[] { "DISABLED UdpSender (127.0.0.1:4444)", "UdpSender (127.0.0.1:4444)", "127.0.0.1:4444" },
                 new[] { "UdpReceiver (All,Port 4444)", "UdpReceiver (4444)", "4444" },
             };
@@ -58,7 +58,7 @@ namespace QuariRex.Tests
                 if (i < expected.Length)
                     Assert.Equal(expected[i], new[] { loaded.ToString(), loaded.ToShortString(), loaded.ToCompactString() });
             }
-            Assert.Equal("BroadcastClient (Broadcast-Port 10001, :4445 / TLV serialized)", made[6].ToShortString());
+            Assert.Equal("BroadcastClient (Broadcast-Port 10001, :4445 / Binary serialized)", made[6].ToShortString());
             Assert.Equal("Serial (UTF8, /dev/ttyS0, 2400)", made[0].GetOverview());
         }
 
