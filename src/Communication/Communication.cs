@@ -760,6 +760,16 @@ namespace evdaro.Communication
                     if (TcpServer != null) TcpServer.SendBytes(bytes);
 
                     break;
+                case CommunicationSettings.enumLayer.BroadcastClient:
+
+                    if (BroadcastClient != null) BroadcastClient.Send(bytes);
+
+                    break;
+                case CommunicationSettings.enumLayer.BroadcastServer:
+
+                    if (BroadcastServer != null) BroadcastServer.SendBytes(bytes);
+
+                    break;
             }
 
             Events.OnEvent(this.LineSent, this, new LineSentEventArgs() { Line = line }, synchronizationObject);
@@ -800,6 +810,16 @@ namespace evdaro.Communication
                 case CommunicationSettings.enumLayer.TcpServer:
 
                     if (TcpServer != null) TcpServer.SendBytes(bytes);
+
+                    break;
+                case CommunicationSettings.enumLayer.BroadcastClient:
+
+                    if (BroadcastClient != null) BroadcastClient.Send(bytes);
+
+                    break;
+                case CommunicationSettings.enumLayer.BroadcastServer:
+
+                    if (BroadcastServer != null) BroadcastServer.SendBytes(bytes);
 
                     break;
             }

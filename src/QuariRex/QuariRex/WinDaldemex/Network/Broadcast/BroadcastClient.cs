@@ -36,7 +36,6 @@ namespace evdaro.Communication
         {
             Settings.RemoteHost = "";
             Settings.RemotePort = 0;
-            Connect(true);
         }
 
         private void tempCommunication_ObjectReceived(object sender, ObjectReceivedEventArgs e)
