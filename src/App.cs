@@ -57,12 +57,13 @@ namespace QuariRex
 
         protected override void OnStartup(StartupEventArgs e)
         {
+            evdaro.ExceptionHandling.ExceptionHandler.Attach();
             base.OnStartup(e);
 
             Settings = XMLSettings.LoadFromMyDocuments<Settings>("QuariRex", e.Args.FirstOrDefault());
+            evdaro.Assorted.Environment.SetLanguage(Settings.Language);
 
             dln = new AssassinMachine();
-            dln.Connect();
 
             exchangePort = new ClockCommunication();
             exchangePort.Connect();
@@ -70,6 +71,7 @@ namespace QuariRex
             softwareCountdown = new SoftwareCountdown();
 
             MainWindow = mainWindow = new MainWindow();
+            dln.Connect();
             mainWindow.Show();
         }
 

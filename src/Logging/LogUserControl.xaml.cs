@@ -19,6 +19,11 @@ namespace evdaro.Logging
 		}
 		void LogUserControl_Loaded(object sender, RoutedEventArgs e)
 		{
+			if (Logging != null)
+			{
+				Logging.LogOccured -= Logging_LogOccured;
+				Logging.LogOccured += Logging_LogOccured;
+			}
 		}
 		public void SetLogging(Logging log)
 		{
