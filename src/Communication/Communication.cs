@@ -580,7 +580,11 @@ namespace evdaro.Communication
                             case StreamSerializationModes.Binary:
 
                                 if (binaryStreamSerializationProcessor == null)
+                                {
                                     binaryStreamSerializationProcessor = new BinaryStreamSerializationProcessor(settings);
+
+                                    binaryStreamSerializationProcessor.DeserializationException += TcpServer_DeserializationException;
+                                }
 
                                 bytes = binaryStreamSerializationProcessor.GetSerializedObject(obj);
 
@@ -588,7 +592,11 @@ namespace evdaro.Communication
                             case StreamSerializationModes.Json:
 
                                 if (jsonStreamSerializationProcessor == null)
+                                {
                                     jsonStreamSerializationProcessor = new JsonStreamSerializationProcessor(settings);
+
+                                    jsonStreamSerializationProcessor.DeserializationException += TcpServer_DeserializationException;
+                                }
 
                                 bytes = jsonStreamSerializationProcessor.GetSerializedObject(obj);
 

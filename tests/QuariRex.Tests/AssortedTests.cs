@@ -32,6 +32,8 @@ namespace QuariRex.Tests
             Assert.Equal(("Muster", "Max"), (last, first));
             StringExtensions.ParseFirstnameLastname("Max Muster", out first, out last);
             Assert.Equal(("Max", "Muster"), (first, last));
+            StringExtensions.ParseLastnameFirstnameWithComma("Brönnimann, Renée", out first, out last);
+            Assert.Equal(("Brönnimann", "Renée"), (last, first));
             Assert.Equal("abcdefgh", new string("abcdefgh".Shuffle().OrderBy(c => c).ToArray()));
             Assert.Equal("", "".Shuffle());
         }

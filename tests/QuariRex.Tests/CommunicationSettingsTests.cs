@@ -151,6 +151,7 @@ namespace QuariRex.Tests
                 while (root.Parent != null) root = root.Parent;
                 var items = root.GridItems.Cast<GridItem>().SelectMany(c => c.GridItems.Cast<GridItem>()).ToList();
                 Assert.Contains(items, g => g.Label == "TCP server settings");
+                Assert.Contains(items, g => g.Label == "Serial settings");
                 Assert.Equal(group.Ports.Select(p => p.Settings), several.Controls.OfType<PropertyGrid>().Single().SelectedObjects);
                 one.Close();
                 several.Close();

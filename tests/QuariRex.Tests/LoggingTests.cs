@@ -26,6 +26,7 @@ namespace QuariRex.Tests
             log.Log("send failed", "TCP", new Exception("outer", new InvalidOperationException("inner")));
             log.Restart();
             log.Log(LogTypes.Success, "after restart");
+            log.Log("plain text");
             log.Close();
 
             var file = Directory.GetFiles(dir).Single();
@@ -38,6 +39,7 @@ namespace QuariRex.Tests
             Assert.Contains("<0> outer", text);
             Assert.Contains("<1> inner", text);
             Assert.Contains("Success/: after restart", text);
+            Assert.Contains("Information/: plain text", text);
             Assert.Equal(2, Regex.Matches(text, "== Logging ended on ").Count);
             Directory.Delete(dir, true);
         }

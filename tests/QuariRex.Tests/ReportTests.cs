@@ -64,6 +64,9 @@ namespace QuariRex.Tests
             printout.Prepare(settings);
             RectangleF free = printout.Print(1);
             Assert.True(free.Height > 0);
+            var oneLine = new evdaro.Printouts.Report();
+            oneLine.Prepare(new evdaro.Printouts.BasicStyle.BasicSettings { HeaderLine1 = "Club Championship", HeaderColumn1 = "Venue" });
+            Assert.Equal(oneLine.Print(1).Top, free.Top); // a header column is HeaderColumnHeight high, whatever its lines
             printout.Print(2);
             string file = Path.GetTempFileName();
             printout.Finish(file, false);

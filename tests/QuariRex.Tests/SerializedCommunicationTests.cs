@@ -71,11 +71,16 @@ namespace QuariRex.Tests
             ConnectBoth();
             server.DeserializationException += (s, e) => errors.Add(e.Exception);
             server.ObjectReceived += (s, e) => objects.Add(e.Object);
+            client.DeserializationException += (s, e) => errors.Add(e.Exception);
 
             client.SendBytes(new byte[] { 9, 9, 9 }.Concat(Communication.Delimiter).ToArray());
             client.Send(new Time(42));
             Assert.NotNull(Take(errors));
             Assert.Equal(42, ((Time)Take(objects)).Value);
+
+            // the client's processor was made when it sent: it reports corrupt data too
+            server.SendBytes(new byte[] { 9, 9, 9 }.Concat(Communication.Delimiter).ToArray());
+            Assert.NotNull(Take(errors));
         }
 
         [Fact]

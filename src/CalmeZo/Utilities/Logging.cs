@@ -376,7 +376,7 @@ namespace evdaro.Logging
 
 		public void Log(string txt, bool showOnUi = false)
 		{
-			Log(LogTypes.Information, txt, null, showOnUi);
+			Log(LogTypes.Information, txt, (object)null, showOnUi);
 		}
 
 		public void LogLine(String line)

@@ -88,13 +88,13 @@ namespace evdaro.Printouts
     }
 
     /// <summary>
-    /// A text column whose lines are separated by "&lt;br /&gt;", one line each RectMillimeter.Height.
+    /// A text column whose lines are separated by "&lt;br /&gt;", spread over its height.
     /// </summary>
     public class ElementColumn : ElementText
     {
-        public ElementColumn(BaseStyle parent, int page, string text, PointF topLeft, float left, float top, PointF bottomRight, float right, float lineHeight,
+        public ElementColumn(BaseStyle parent, int page, string text, PointF topLeft, float left, float top, PointF bottomRight, float right, float bottom,
             StringAlignment alignment, Font font, Color color, enumVisibleOnPages visibleOnPages)
-            : base(parent, page, text, topLeft, left, top, bottomRight, right, lineHeight * Lines(text).Length, alignment, font, color, visibleOnPages)
+            : base(parent, page, text, topLeft, left, top, bottomRight, right, bottom, alignment, font, color, visibleOnPages)
         {
         }
 

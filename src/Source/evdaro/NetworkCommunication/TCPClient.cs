@@ -262,7 +262,16 @@ namespace evdaro.NetworkCommunication
         void SendCallback(IAsyncResult iar)
         {
             SendInfo sentinfo = (SendInfo)iar.AsyncState;
-            if (sock.EndSend(iar) < sentinfo.bytes)
+            int sent;
+            try
+            {
+                sent = sock.EndSend(iar);
+            }
+            catch (Exception)
+            {
+                return; // socket closed: ReceiveCallback handles the lost connection
+            }
+            if (sent < sentinfo.bytes)
                 return;
             OnLineSent(sentinfo.line);
         }

@@ -307,8 +307,8 @@ namespace evdaro.Assorted
 			int pos = combinedString.IndexOf(",");
 			if (pos >= 0)
 			{
-				firstname = combinedString.Substring(0, pos).Trim();
-				lastname = combinedString.Substring(pos + 1).Trim();
+				lastname = combinedString.Substring(0, pos).Trim();
+				firstname = combinedString.Substring(pos + 1).Trim();
 			}
 			else
 			{

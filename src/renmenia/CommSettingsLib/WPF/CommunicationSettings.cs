@@ -87,7 +87,7 @@ namespace evdaro.Communication
             get { return enabled; }
             set { enabled = value; OnPropertyChanged("Enabled"); }
         }
-        [LocalizedCategory(catSerial)]
+        [LocalizedCategory("Serial")]
         [LocalizedDisplayName("SerialSettings")]
         public SerialSettings SerialSettings
         {
