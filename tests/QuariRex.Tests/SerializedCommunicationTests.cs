@@ -72,14 +72,15 @@ namespace QuariRex.Tests
             server.DeserializationException += (s, e) => errors.Add(e.Exception);
             server.ObjectReceived += (s, e) => objects.Add(e.Object);
             client.DeserializationException += (s, e) => errors.Add(e.Exception);
+            var garbage = new byte[] { 9, 9, 9 }.Concat(Communication.Delimiter).ToArray();
 
-            client.SendBytes(new byte[] { 9, 9, 9 }.Concat(Communication.Delimiter).ToArray());
+            client.SendBytes(garbage);
             client.Send(new Time(42));
             Assert.NotNull(Take(errors));
             Assert.Equal(42, ((Time)Take(objects)).Value);
 
             // the client's processor was made when it sent: it reports corrupt data too
-            server.SendBytes(new byte[] { 9, 9, 9 }.Concat(Communication.Delimiter).ToArray());
+            server.SendBytes(garbage);
             Assert.NotNull(Take(errors));
         }
 
