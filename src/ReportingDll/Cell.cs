@@ -142,7 +142,7 @@ namespace evdaro.Reports
             report.DrawString(
                 text
                 , font
-                , Color.Black
+                , foregroundColor == Color.Empty ? Color.Black : foregroundColor
                 , alignment
                 , x
                 , y

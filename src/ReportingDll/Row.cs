@@ -115,7 +115,6 @@ namespace evdaro.Reports
             //SubRows
             foreach (Row row in SubRows)
             {
-                y = row.RenderRow(report, y);
                 if (report.PrintableAreaRows == RectangleF.Empty
                     || row.RowTooTallForPage(report, y)
                     || row.RequiresPageBreakBefore)
@@ -123,6 +122,7 @@ namespace evdaro.Reports
                     report.PrintableAreaRows = report.DrawHeadersAndAdjustPrintableArea();
                     y = report.PrintableAreaRows.Top;
                 }
+                y = row.RenderRow(report, y);
             }
 
             return y;

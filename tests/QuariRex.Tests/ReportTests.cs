@@ -51,6 +51,47 @@ namespace QuariRex.Tests
             Assert.Contains(DateTime.Now.ToShortDateString(), text);
         }
 
+        static Report OneColumnReport()
+        {
+            var report = new Report(new ListSettingsBase());
+            new ColumnHeaderRow(report, new Column("Name", 60, true, StringAlignment.Near, FontStyle.Regular, Color.Empty, Color.Empty));
+            return report;
+        }
+
+        [Fact]
+        public void SubRowThatNeedsANewPageIsDrawnOnIt()
+        {
+            var report = OneColumnReport();
+            var row = new SingleRow(report, new Cell("Runner 1"));
+            new SingleRow(row, new Cell("Protest 1")).RequiresPageBreakBefore = true;
+            string file = Path.GetTempFileName();
+            report.PrintPdf(file, false);
+            string[] pages = PdfText(file).Split('\f');
+            File.Delete(file);
+
+            Assert.Contains("Runner 1", pages[0]);
+            Assert.DoesNotContain("Protest 1", pages[0]);
+            Assert.Contains("Protest 1", pages[1]);
+        }
+
+        [Fact]
+        public void CellIsDrawnInItsForegroundColour()
+        {
+            var report = OneColumnReport();
+            new SingleRow(report, new Cell("RUNNER ONE", FontStyle.Bold, StringAlignment.Near, Color.Red));
+            string file = Path.GetTempFileName();
+            report.PrintPdf(file, false);
+            Process.Start(new ProcessStartInfo("pdftoppm", "-r 72 -singlefile \"" + file + "\" \"" + file + "\"") { UseShellExecute = false }).WaitForExit();
+            byte[] ppm = File.ReadAllBytes(file + ".ppm");
+            File.Delete(file);
+            File.Delete(file + ".ppm");
+
+            bool red = false;
+            for (int i = ppm.Length % 3; i < ppm.Length; i += 3) // P6 pixels are the last bytes, three each
+                red |= ppm[i] > 200 && ppm[i + 1] < 80 && ppm[i + 2] < 80;
+            Assert.True(red);
+        }
+
         [Fact]
         public void PrintoutFillsHeaderColumnsAndFooterPlaceholders()
         {
