@@ -128,7 +128,7 @@ namespace evdaro.ReportsWpf
                     throw new NotSupportedException();
             }
             var size = GetPaperSize();
-            return new PageMediaSize(name, size.Width, size.Height);
+            return Landscape ? new PageMediaSize(name, size.Height, size.Width) : new PageMediaSize(name, size.Width, size.Height);
         }
     }
        

@@ -88,13 +88,14 @@ namespace evdaro.ReportsWpf
                     MessageBox.Show("Element container empty height.  Have you defined a tall enough MinHeight in the FirstPageTemplate and PageTemplate", "Error", MessageBoxButton.OK, MessageBoxImage.Error);
                     return Document;
                 }
+                int itemsAtPageTop = elementContainer.Items.Count;
                 while (workElements.Count > 0)
                 {
                     ContentPresenter element = workElements.Peek();
                     if (element is PageBreakElement)
                     {
                         workElements.Dequeue();
-                        if (elementContainer.Items.Count > 0 && columnHeaderElement != null)
+                        if (elementContainer.Items.Count > 0)
                         {
                             break;
                         }
@@ -109,7 +110,7 @@ namespace evdaro.ReportsWpf
                     }
                     element.Measure(new Size(elementContainer.ActualWidth, double.PositiveInfinity));
                     var desiredHeight = Math.Ceiling(element.DesiredSize.Height);
-                    if (height + desiredHeight <= elementContainer.ActualHeight)
+                    if (height + desiredHeight <= elementContainer.ActualHeight || elementContainer.Items.Count == itemsAtPageTop)
                     {
                         elementContainer.Items.Add(element);
                         height += desiredHeight;
