@@ -69,15 +69,17 @@ namespace evdaro.Printouts
 
         public override object EditValue(System.ComponentModel.ITypeDescriptorContext context, System.IServiceProvider provider, object value)
         {
-            System.Windows.Forms.FontDialog fd = new System.Windows.Forms.FontDialog();
-            fd.Font = ((SerializableFont)value).ToFont();
-
-            if (fd.ShowDialog() == DialogResult.OK)
+            using (System.Windows.Forms.FontDialog fd = new System.Windows.Forms.FontDialog())
             {
+                fd.Font = ((SerializableFont)value).ToFont();
 
-                return new SerializableFont(fd.Font);
+                if (fd.ShowDialog() == DialogResult.OK)
+                {
+
+                    return new SerializableFont(fd.Font);
+                }
+                return value;
             }
-            return value;
         }
 
         public override void PaintValue(System.Drawing.Design.PaintValueEventArgs e)
@@ -108,6 +110,10 @@ namespace evdaro.Printouts
                 SerializableFont sf = ((SerializableFont)value);
 
                 return sf.FontFamily + ", " + sf.Size.ToString() + ", " + sf.Style.ToString();
+            }
+            else if (destinationType == typeof(SerializableFont) && (value is Font || value is SerializableFont))
+            {
+                return value is Font ? new SerializableFont((Font)value) : value;
             }
             else
             {

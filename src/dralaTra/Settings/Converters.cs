@@ -30,7 +30,7 @@ namespace evdaro.ReportsWpf
             }
             catch (Exception)
             {
-                return 0;
+                return 0.0;
             }
         }
 
@@ -105,11 +105,11 @@ namespace evdaro.ReportsWpf
         {
             PageSettingsBase s = value as PageSettingsBase;
             if (s == null)
-                return true;
+                return Visibility.Visible;
 
             string showOnFirstPageStr = parameter as string;
             if (showOnFirstPageStr == null)
-                return true;
+                return Visibility.Visible;
 
             PageSettingsBase e = value as PageSettingsBase;
             bool showOnFirstPage = Boolean.Parse(parameter as string);

@@ -83,7 +83,8 @@ namespace evdaro.Printouts
             if (!Visible || string.IsNullOrEmpty(Text) || Text.Contains(_strings.GenericPrint.PLACEHOLDER_LEFT))
                 return;
             parent.sf.Alignment = alignment;
-            parent.pdf.DrawString(Text, font, new SolidBrush(color), RectPoint, parent.sf);
+            using (SolidBrush brush = new SolidBrush(color))
+                parent.pdf.DrawString(Text, font, brush, RectPoint, parent.sf);
         }
     }
 
@@ -110,8 +111,9 @@ namespace evdaro.Printouts
             string[] lines = Lines(Text);
             float height = RectPoint.Height / lines.Length;
             parent.sf.Alignment = alignment;
-            for (int i = 0; i < lines.Length; i++)
-                parent.pdf.DrawString(lines[i], font, new SolidBrush(color), new RectangleF(RectPoint.X, RectPoint.Y + i * height, RectPoint.Width, height), parent.sf);
+            using (SolidBrush brush = new SolidBrush(color))
+                for (int i = 0; i < lines.Length; i++)
+                    parent.pdf.DrawString(lines[i], font, brush, new RectangleF(RectPoint.X, RectPoint.Y + i * height, RectPoint.Width, height), parent.sf);
         }
     }
 
@@ -148,7 +150,8 @@ namespace evdaro.Printouts
         public override void Draw()
         {
             if (Visible)
-                parent.pdf.DrawLine(new Pen(color, (float)strength), RectPoint.Left, RectPoint.Top, RectPoint.Right, RectPoint.Bottom);
+                using (Pen pen = new Pen(color, (float)strength))
+                    parent.pdf.DrawLine(pen, RectPoint.Left, RectPoint.Top, RectPoint.Right, RectPoint.Bottom);
         }
     }
 

@@ -80,6 +80,8 @@ namespace evdaro.Reports
 		{
 			Settings = settings;
 
+			Options.AutosizeColumns = settings.AutoSizeColumns;
+
 			if (isFirst)
 			{
 				this.pdf = new C1PdfDocument(Settings.PaperKind, Settings.Landscape);
