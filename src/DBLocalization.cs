@@ -84,10 +84,11 @@ namespace evdaro.Localization
         {
             string localization = getString(name, sLanguageUII);
 
+            if (arr.Length > 0)
+                localization = string.Format(localization, arr);
             for (int i = 0; i < arr.Length; i++)
             {
                 localization = (localization.Replace("$" + (i + 1).ToString(), arr[i].ToString()));
-                localization = string.Format(localization, arr);
             }
 
             return localization;
@@ -103,10 +104,11 @@ namespace evdaro.Localization
         {
             string localization = getString(name, sLanguagePrintI);
 
+            if (arr.Length > 0)
+                localization = string.Format(localization, arr);
             for (int i = 0; i < arr.Length; i++)
             {
                 localization = (localization.Replace("#" + (i + 1).ToString(), arr[i].ToString()));
-                localization = string.Format(localization, arr);
             }
 
             return localization;

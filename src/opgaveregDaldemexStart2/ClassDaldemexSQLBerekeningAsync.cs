@@ -35,6 +35,8 @@ namespace evdaro.Database
 
         public DbCommand dbCommand;
 
+        private DbCommand imageCommand;
+
         public delegate void StatementsSentSuccessfullyEventHandler(AsyncDatabase db, string info);
 
         public delegate void StatementsSendFailedEventHandler(AsyncDatabase db, Exception ex, string info);
@@ -67,6 +69,7 @@ namespace evdaro.Database
             {
                 da = new DataAbstraction(DataAbstraction.enumDataAccess.MySQL, settings);
                 dbCommand = da.GetCommand("");
+                imageCommand = da.GetCommand("");
                 queueWorker = new Thread(QueueWorker_DoWork)
                 {
                     IsBackground = true,
@@ -84,6 +87,7 @@ namespace evdaro.Database
             {
                 da = null;
                 dbCommand = null;
+                throw;
             }
         }
 
@@ -106,7 +110,10 @@ namespace evdaro.Database
         {
             if (settings.Active)
             {
-                queueImage.Enqueue(imageUpload);
+                lock (queueImage)
+                {
+                    queueImage.Enqueue(imageUpload);
+                }
             }
         }
 
@@ -114,7 +121,10 @@ namespace evdaro.Database
         {
             if (settings.Active)
             {
-                queueMain.Enqueue(command);
+                lock (queueMain)
+                {
+                    queueMain.Enqueue(command);
+                }
             }
         }
 
@@ -130,13 +140,22 @@ namespace evdaro.Database
                 switch (queueNr)
                 {
                     case 1:
-                        queue1.Enqueue(sql);
+                        lock (queue1)
+                        {
+                            queue1.Enqueue(sql);
+                        }
                         break;
                     case 2:
-                        queue2.Enqueue(sql);
+                        lock (queue2)
+                        {
+                            queue2.Enqueue(sql);
+                        }
                         break;
                     case 3:
-                        queue3.Enqueue(sql);
+                        lock (queue3)
+                        {
+                            queue3.Enqueue(sql);
+                        }
                         break;
                     default:
                         break;
@@ -289,21 +308,26 @@ namespace evdaro.Database
                     {
                         Stopwatch.Reset();
                         Stopwatch.Start();
-                        ImageUpload imageUpload = queueImage.Dequeue();
-                        if (dbCommand.Connection.State == ConnectionState.Closed)
+                        ImageUpload imageUpload;
+                        lock (queueImage)
                         {
-                            dbCommand.Connection.Open();
+                            imageUpload = queueImage.Dequeue();
                         }
-                        dbCommand.CommandText = imageUpload.Sql;
-                        dbCommand.Parameters.Clear();
+                        if (imageCommand.Connection.State == ConnectionState.Closed)
+                        {
+                            imageCommand.Connection.Open();
+                        }
+                        imageCommand.CommandText = imageUpload.Sql;
+                        imageCommand.Parameters.Clear();
                         imageUpload.Parameter.Value = imageUpload.Bytes;
                         imageUpload.Parameter.Direction = ParameterDirection.Input;
                         imageUpload.Parameter.IsNullable = false;
-                        dbCommand.Parameters.Add(imageUpload.Parameter);
-                        dbCommand.ExecuteNonQuery();
+                        imageCommand.Parameters.Add(imageUpload.Parameter);
+                        imageCommand.ExecuteNonQuery();
+                        imageCommand.Connection.Close();
                         Stopwatch.Stop();
                         float timePassed = Stopwatch.ElapsedMilliseconds;
-                        float charsPerSec = dbCommand.CommandText.Length / 1000f / (timePassed / 1000f);
+                        float charsPerSec = imageCommand.CommandText.Length / 1000f / (timePassed / 1000f);
                         StatementsSentSuccessfully?.Invoke(this, "ImageUpload " + timePassed.ToString("0.0") + "ms - " + charsPerSec.ToString("0.0") + "Kb/s");
                     }
                 }

@@ -88,7 +88,7 @@ namespace evdaro.Database
 
         public override string ToString()
         {
-            return (description != "" ? description + gb.dic(47312) : "") + host + gb.dic(47316) + user + gb.dic(47324) + password + gb.dic(47269) + timeout.ToString() + gb.dic(47282);
+            return (description != "" ? description + gb.dic(47312) : "") + host + gb.dic(47316) + user + gb.dic(47269) + timeout.ToString() + gb.dic(47282);
         }
     }
 

@@ -98,6 +98,57 @@ namespace QuariRex.Tests
         }
 
         [Fact]
+        public void AsyncDatabaseStartFailsWithoutTheProvider()
+        {
+            var providers = (DataTable)typeof(DbProviderFactories).GetField("_providerTable", BindingFlags.NonPublic | BindingFlags.Static).GetValue(null);
+            var row = providers.Rows.Cast<System.Data.DataRow>().Single(r => (string)r["InvariantName"] == "MySql.Data.MySqlClient");
+            var values = row.ItemArray;
+            // as on a machine whose config does not register the provider
+            providers.Rows.Remove(row);
+            try
+            {
+                Assert.ThrowsAny<Exception>(() => new AsyncDatabase(new DatabaseSettingsAsync { Host = "127.0.0.1", User = "quarirex", Password = "quarirex", Database = "quarirex_test" }, true));
+            }
+            finally { providers.Rows.Add(values); }
+        }
+
+        [Fact]
+        public void DatabaseSettingsTextLeavesOutThePassword()
+        {
+            var settings = new DatabaseSettingsAsync { Host = "127.0.0.1", User = "quarirex", Password = "Secret77", Database = "quarirex_test" };
+            Assert.Contains("quarirex", settings.ToString());
+            Assert.DoesNotContain("Secret77", settings.ToString());
+        }
+
+#pragma warning disable CS0612
+        class BatchCommunication : AsyncMultipleDatabaseCommunication
+        {
+            public BatchCommunication(Form form, AsyncMultipleDatabaseSettings settings) : base(form, new[] { settings }) { }
+            public void Execute(string command) { ExecuteNonQuery(command); }
+        }
+
+        [Fact]
+        public void AsyncMultipleDatabaseRunsACommandWithoutASuccessHandler()
+        {
+            Run(Db(), "DROP TABLE IF EXISTS multiple_times", "CREATE TABLE multiple_times (Bib INT)");
+            using (var form = new Form())
+            {
+                // the events are raised through the form's handle
+                Assert.NotEqual(IntPtr.Zero, form.Handle);
+                var failed = new List<Exception>();
+                var communication = new BatchCommunication(form, new AsyncMultipleDatabaseSettings { Provider = "MySql.Data.MySqlClient", ConnectionString = Db().ConnString, SeperateCommands = true });
+                communication.DBCommandException += (host, command, ex) => failed.Add(ex);
+                communication.Execute("INSERT INTO multiple_times VALUES (1)");
+                var db = communication.databases[0];
+                WaitFor(() => { Application.DoEvents(); return Select(Db(), "SELECT COUNT(*) FROM multiple_times").Rows[0][0].Equals(1L); });
+                // the worker holds the database until it has reported
+                WaitFor(() => { Application.DoEvents(); if (!Monitor.TryEnter(db)) return false; Monitor.Exit(db); return true; });
+                Assert.Empty(failed);
+            }
+        }
+#pragma warning restore CS0612
+
+        [Fact]
         public void DataRowAndDataConversionsReadValuesAndNullsAsDefaults()
         {
             var da = Db();
@@ -134,6 +185,7 @@ namespace QuariRex.Tests
             Thread.CurrentThread.CurrentUICulture = culture;
             Assert.Equal("Start von Anna", lng.GetString("Start", "Anna"));
             Assert.Equal("Start of Anna", lng.GetStringPrintOuts("Start", "Anna"));
+            Assert.Equal("Start von {Anna}", lng.GetString("Start", "{Anna}"));
             Assert.Equal("Ziel", lng.GetString("Finish"));
             Assert.Equal("Lap NOT FOUND", lng.GetString("Lap"));
         }

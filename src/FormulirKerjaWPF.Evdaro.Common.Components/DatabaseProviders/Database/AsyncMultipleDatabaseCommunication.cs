@@ -89,12 +89,12 @@ public class AsyncMultipleDatabaseCommunication
    }
    protected void ExecuteNonQuery(string command, AsyncMultipleDatabase db, DateTime now)
    {
-      db.dbCommand.CommandText = command;
       if (db.Settings.ExecuteAsync)
       {
          new System.Threading.Thread(this.ExecuteInBackground) { Name = gb.dic(48952) + db.Settings.Host, IsBackground = true }.Start(new object[] { db, command, now });
          return;
       }
+      db.dbCommand.CommandText = command;
       if (db.dbConnection.State == System.Data.ConnectionState.Closed)
          db.dbConnection.Open();
       db.dbCommand.ExecuteNonQuery();
@@ -119,7 +119,7 @@ public class AsyncMultipleDatabaseCommunication
                {
                   db.dbCommand.CommandText = commands[i];
                   db.dbCommand.ExecuteNonQuery();
-                  if (form.IsHandleCreated)
+                  if (form.IsHandleCreated && DBCommandSuccess != null)
                      form.Invoke(DBCommandSuccess, db.Settings.Host, commands[i], DateTime.Now.Subtract(start));
                }
                db.dbConnection.Close();
@@ -129,13 +129,13 @@ public class AsyncMultipleDatabaseCommunication
                db.dbCommand.CommandText = gb.dic(48909) + command + gb.dic(49122);
                db.dbCommand.ExecuteNonQuery();
                db.dbConnection.Close();
-               if (form.IsHandleCreated)
+               if (form.IsHandleCreated && DBCommandSuccess != null)
                   form.Invoke(DBCommandSuccess, db.Settings.Host, command, DateTime.Now.Subtract(start));
             }
          }
          catch (Exception ex)
          {
-            if (form.IsHandleCreated)
+            if (form.IsHandleCreated && DBCommandException != null)
                form.Invoke(DBCommandException, db.Settings.Host, command, ex);
          }
       }
