@@ -2,6 +2,7 @@ namespace evdaro.Settings {
 	using System;
 	using System.ComponentModel;
 	using System.Diagnostics;
+	using System.Globalization;
 	using System.IO;
 	using System.Linq;
 	using System.Linq.Expressions;
@@ -152,11 +153,11 @@ namespace evdaro.Settings {
 					else if (raiProp.PropertyType == typeof(int))
 						parsed = Int32.Parse(e.Element.InnerText);
 					else if (raiProp.PropertyType == typeof(decimal))
-						parsed = decimal.Parse(e.Element.InnerText);
+						parsed = decimal.Parse(e.Element.InnerText, CultureInfo.InvariantCulture);
 					else if (raiProp.PropertyType == typeof(double))
-						parsed = double.Parse(e.Element.InnerText);
+						parsed = double.Parse(e.Element.InnerText, CultureInfo.InvariantCulture);
 					else if (raiProp.PropertyType == typeof(float))
-						parsed = float.Parse(e.Element.InnerText);
+						parsed = float.Parse(e.Element.InnerText, CultureInfo.InvariantCulture);
 					else if (raiProp.PropertyType == typeof(bool))
 						parsed = bool.Parse(e.Element.InnerText);
 					else if (raiProp.PropertyType == typeof(string[])) {

@@ -1,9 +1,13 @@
 using System.CodeDom.Compiler;
 using System.ComponentModel;
+using System.Globalization;
 using System.IO;
 using System.Linq;
+using System.Reflection;
+using System.Threading;
 using System.Windows.Forms;
 using System.Windows.Input;
+using System.Xml.Serialization;
 using evdaro.Settings;
 using CommandBinding = evdaro.Settings.CommandBinding;
 using Microsoft.CSharp;
@@ -50,6 +54,29 @@ namespace QuariRex.Tests
                 Assert.Equal("Port 4711", item.PropertyDescriptor.Converter.ConvertToString(item.Value));
                 Assert.Contains(item.GridItems.Cast<GridItem>(), g => g.Label == "Port" && (int)g.Value == 4711);
             }
+        }
+
+        [Fact]
+        public void LegacyRenderSettingsReadTheirNumbersUnderACommaCulture()
+        {
+            var options = new CompilerParameters(new[] { typeof(XMLSettings).Assembly.Location, "System.Xml.dll" });
+            var compiled = new CSharpCodeProvider().CompileAssemblyFromSource(options,
+                "public class RenderManager { public double Brightness { get; set; } }" +
+                " public class DemoSettings : evdaro.Settings.XMLSettings { public RenderManager RenderManager { get; set; } = new RenderManager(); }");
+            var type = compiled.CompiledAssembly.GetType("DemoSettings");
+            // the handler that LoadFromFile gives its XmlSerializer for elements of older files
+            var xml = new XmlSerializer(type);
+            xml.UnknownElement += (XmlElementEventHandler)typeof(XMLSettings).GetMethod("xml_UnknownElement", BindingFlags.NonPublic | BindingFlags.Static).CreateDelegate(typeof(XmlElementEventHandler));
+            var culture = Thread.CurrentThread.CurrentCulture;
+            object settings;
+            try
+            {
+                Thread.CurrentThread.CurrentCulture = new CultureInfo("de-DE");
+                settings = xml.Deserialize(new StringReader("<DemoSettings><Brightness>0.75</Brightness></DemoSettings>"));
+            }
+            finally { Thread.CurrentThread.CurrentCulture = culture; }
+            var renderManager = type.GetProperty("RenderManager").GetValue(settings);
+            Assert.Equal(0.75, renderManager.GetType().GetProperty("Brightness").GetValue(renderManager));
         }
 
         [Fact]
