@@ -23,7 +23,7 @@ namespace evdaro.Settings
 		}
 
 		/// <summary>
-		/// The combination of keys which defines the keyboard shortcut, like "ctrl + z" or "F7"
+		/// The combination of keys which defines the keyboard shortcut, like "control + z" or "F7"
 		/// </summary>
 		public string KeyboardKeys
 		{
@@ -109,13 +109,13 @@ namespace evdaro.Settings
 				{
 					var chunk = chunks[i];
 					ModifierKeys modifier;
-					if (Enum.TryParse(chunk, out modifier))
+					if (Enum.TryParse(chunk, true, out modifier))
 					{
 						ParsedModifierKeys |= modifier;
 						continue;
 					}
 					Key key;
-					if (Enum.TryParse(chunk, out key))
+					if (Enum.TryParse(chunk, true, out key))
 					{
 						ParsedKey = key;
 						continue;
