@@ -7,7 +7,7 @@ namespace evdaro.Serialization {
 	public static class BinarySerialization {
 		public static void ToGraph(this object obj, string filename) {
 			try {
-				using (var fs = File.OpenWrite(filename))
+				using (var fs = File.Create(filename))
 					GraphSerializer.Serialize(obj, fs);
 			} catch (Exception e) {
 				if (System.Diagnostics.Debugger.IsAttached)

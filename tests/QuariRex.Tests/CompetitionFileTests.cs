@@ -69,6 +69,12 @@ namespace QuariRex.Tests
                 Assert.Same(back, back.Athletes[0].Race);
                 Assert.Null(back.Athletes[1].Laps);
                 Assert.Equal("default", back.Note);
+
+                var shorter = new Race { Title = "R" };   // saved over the longer file, it leaves none of it behind
+                shorter.ToGraph(file);
+                var alone = new MemoryStream();
+                GraphSerializer.Serialize(shorter, alone);
+                Assert.Equal(alone.ToArray(), File.ReadAllBytes(file));
             }
             finally { File.Delete(file); }
         }

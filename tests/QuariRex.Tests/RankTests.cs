@@ -48,6 +48,7 @@ namespace QuariRex.Tests
             Assert.Equal("DE", NationsHelper.FromIocToIso("GER"));
             Assert.Equal("FI", NationsHelper.FromIocToIso("FIN"));
             Assert.Equal("CN", NationsHelper.FromIocToIso("chn"));
+            Assert.Equal("GT", NationsHelper.FromIocToIso("GUA"));
             Assert.Equal("XYZ", NationsHelper.FromIocToIso("XYZ"));
         }
     }

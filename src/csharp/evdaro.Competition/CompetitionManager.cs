@@ -95,7 +95,8 @@ namespace evdaro.Competition
                 Directory.CreateDirectory(automaticDirectory);
 
             var filenameBackup = Path.Combine(automaticDirectory, DateTime.Now.ToString("yyyy-MM-dd_HH-mm-ss") + " _ " + filename);
-            File.Copy(_filename, filenameBackup);
+            lock (this)
+                File.Copy(_filename, filenameBackup);
         }
         #endregion
 
@@ -165,10 +166,11 @@ namespace evdaro.Competition
 
         public void Save(string filename)
         {
-            using (var stream = File.Create(filename))
-            {
-                GraphSerializer.Serialize(_competition, stream);
-            }
+            lock (this)
+                using (var stream = File.Create(filename))
+                {
+                    GraphSerializer.Serialize(_competition, stream);
+                }
 
             Filename = filename;
         }

@@ -80,7 +80,7 @@ namespace evdaro.Competition
             _isoIocList.Add("GR", "GRE");
             _isoIocList.Add("GD", "GRN");
             _isoIocList.Add("GW", "GBS");
-            _isoIocList.Add("GU", "GUA");
+            _isoIocList.Add("GT", "GUA");
             _isoIocList.Add("GY", "GUY");
             _isoIocList.Add("HN", "HON");
             _isoIocList.Add("IS", "ISL");
