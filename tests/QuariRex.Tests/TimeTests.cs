@@ -69,6 +69,10 @@ namespace QuariRex.Tests
             Thread.Sleep(2);
             Assert.Equal("0:09", g.CurrentClock.ToString(Precision.p1_1, false, RoundingMode.Trim));
             Assert.Equal("0:10", g.CurrentClockForDisplay.ToString(Precision.p1_1, false, RoundingMode.Trim));
+            g.Stop();
+            g.StartCountdown();
+            Thread.Sleep(2);
+            Assert.Equal("0:09", g.CurrentClock.ToString(Precision.p1_1, false, RoundingMode.Trim));
             g.StartCountdown(new Time(10));
             Thread.Sleep(2);
             Assert.Equal(0, g.CurrentClockForDisplay.Value);
@@ -83,8 +87,12 @@ namespace QuariRex.Tests
             Assert.Matches(@"^1:0[56]$", r.RuntimeWithoutTenths(7));
             r.Pause(7, 10, "PAUSE");
             Assert.Equal("PAUSE", r.Runtime(7));
+            r.Pause(7, 10, "BREAK");
+            Assert.Equal("BREAK", r.Runtime(7));
             r.RemovePause(7);
             Assert.Matches(@"^1:0[56]\.\d$", r.Runtime(7));
+            r.ApplyPenaltySeconds(7, 10);
+            Assert.Matches(@"^1:1[56]\.\d$", r.Runtime(7));
             r.Finish(7);
             Assert.Equal("", r.Runtime(7));
         }

@@ -52,6 +52,7 @@ namespace evdaro.Competition
                 _started[bib] = newdt;
             else
                 _started.Add(bib, newdt);
+            _finished[bib] = newdt;
         }
         public void Start(int bib, DateTime startedAt)
         {
@@ -59,6 +60,7 @@ namespace evdaro.Competition
                 _started[bib] = startedAt;
             else
                 _started.Add(bib, startedAt);
+            _finished[bib] = startedAt;
         }
 
         /// <summary>
@@ -74,14 +76,15 @@ namespace evdaro.Competition
                 _started[bib] = newdt;
             else
                 _started.Add(bib, newdt);
+            _finished[bib] = newdt;
         }
         /// <summary>
         /// Pause the running time
         /// </summary>
         public void Pause(int bib, int delaySeconds, string value)
         {
-            _pause.Add(bib, value);
-            _pausetime.Add(bib, DateTime.Now.AddSeconds(delaySeconds));
+            _pause[bib] = value;
+            _pausetime[bib] = DateTime.Now.AddSeconds(delaySeconds);
         }
 
         public void RemovePause(int bib)

@@ -134,6 +134,8 @@ namespace evdaro.Competition
 
         public virtual void Stop(Time stopTime = null)
         {
+            if (stopTime == null)
+                stopTime = CurrentClock ?? new Time(0);
             _start = null;
             _stopTime = stopTime;
             _pause = null;
