@@ -236,7 +236,7 @@ namespace QuariRex.Communication
                 {
                     strToken += ((int)i.Time.TotalSeconds).ToString(Strings.dic(34203));
                 }
-                for (int i = t.Count; i < valuesPerPacket; i++) // pad with zeroes
+                for (int i = t.Count; i < valuesPerBibPacket; i++) // pad with zeroes
                 {
                     strToken += Strings.dic(34203);
                 }

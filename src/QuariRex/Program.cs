@@ -59,6 +59,8 @@ namespace QuariRex
 
     public override string ToString()
     {
+      if(Interval==null)
+        return Name;
       return Name+" "+Interval.Minutes.ToString()+":"+Interval.Seconds.ToString("00");
     }
   }

@@ -54,9 +54,11 @@ class StartClockCommunication
 
 	public AcknowledgablePacketBase SendPacket(AcknowledgablePacketBase packet) {
 		this.Packets.Insert(0, packet);
-		this.PacketQueue.Enqueue(packet);
+		lock (this.PacketQueue) {
+			this.PacketQueue.Enqueue(packet);
 
-		if (this.PacketQueue.Count == 1 && currentPacket == null) responseEvent.Set();
+			if (this.PacketQueue.Count == 1 && currentPacket == null) responseEvent.Set();
+		}
 		return packet;
 	}
 
@@ -77,7 +79,8 @@ class StartClockCommunication
 			try {
 				var initialCount = this.PacketQueue.Count;
 				if (initialCount > 0) {
-					currentPacket = this.PacketQueue.Dequeue();
+					lock (this.PacketQueue) currentPacket = this.PacketQueue.Dequeue();
+					responseEvent.Reset();
 					currentPacket.TimestampSent = DateTime.Now;
 					currentPacket.State = PacketStates.Sent_WaitingForResponse;
 					SendEncapsulatedSynchronous(currentPacket.LineToSend);

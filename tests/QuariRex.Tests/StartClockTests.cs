@@ -1,6 +1,10 @@
 using System;
+using System.Collections;
+using System.Collections.Generic;
+using System.Linq;
 using System.Reflection;
 using System.Runtime.Serialization;
+using System.Threading;
 using evdaro.Competition;
 using Xunit;
 
@@ -38,9 +42,32 @@ namespace QuariRex.Tests
         }
 
         [Fact]
+        public void StarttimePacketsHoldEightTimesInSeconds()
+        {
+            var type = Program.GetType("QuariRex.Communication.AssassinMachine");
+            var machine = FormatterServices.GetUninitializedObject(type); // a port-less link that only queues
+            foreach (var name in new[] { "PacketQueue", "Packets" })
+                type.GetProperty(name).SetValue(machine, Activator.CreateInstance(type.GetProperty(name).PropertyType));
+            type.BaseType.GetField("responseEvent", BindingFlags.NonPublic | BindingFlags.Instance).SetValue(machine, new AutoResetEvent(false));
+
+            var times = new List<Starttime>();
+            for (int i = 0; i < 9; i++)
+                times.Add(new Starttime { Bib = i + 1, Time = Time.FromSeconds(60 * i) });
+            var packets = (IList)type.GetMethod("GetStarttimes").Invoke(machine, new object[] { times });
+            Assert.Equal(2, packets.Count);
+            Assert.Equal("$8M2801" + "00480" + string.Concat(Enumerable.Repeat("00000", 7)), packets[1].GetType().GetProperty("LineToSend").GetValue(packets[1]));
+        }
+
+        [Fact]
         public void ProgramChoiceShowsItsHelpText()
         {
             Assert.Equal("Prog. 51 (" + QuariRex.Localization.Strings.Program51Help + ")", new StatusProgram { Number = 51 }.ToString());
+        }
+
+        [Fact]
+        public void CountdownsOfANewProgramShowBeforeTheirIntervalsAreRead()
+        {
+            Assert.Equal("CD3", new QuariRex.Program(1).Countdowns[3].ToString());
         }
 
         [Fact]
