@@ -58,10 +58,13 @@ namespace QuariRex
 
             Time startTime = evdaro.Competition.Clock.CurrentTime.AddSeconds(countDown);
 
-            countDownStartTime = new Time(startTime.GetValue(Precision.p1_1), Precision.p1_10000);
+            lock (this)
+            {
+                countDownStartTime = new Time(startTime.GetValue(Precision.p1_1), Precision.p1_10000);
 
-            sTimerOut.Horn = SoftwareTimerOutputs.Off;
-            sTimerOut.StartReglementMode = StartReglementTimerModes.On;
+                sTimerOut.Horn = SoftwareTimerOutputs.Off;
+                sTimerOut.StartReglementMode = StartReglementTimerModes.On;
+            }
         }
 
         internal async void StartStartSequence(int countDown)
@@ -70,16 +73,22 @@ namespace QuariRex
             {
                 for (int i = 0; i < 10; i++)
                 {
-                    sTimerOut.Horn = SoftwareTimerOutputs.Start;
-                    sTimerOut.Relais = true;
-                    sTimerOut.StartReglementMode = StartReglementTimerModes.On;
-                    dtmLastStartTime = DateTime.Now;
+                    lock (this)
+                    {
+                        sTimerOut.Horn = SoftwareTimerOutputs.Start;
+                        sTimerOut.Relais = true;
+                        sTimerOut.StartReglementMode = StartReglementTimerModes.On;
+                        dtmLastStartTime = DateTime.Now;
+                    }
                     Thread.Sleep(countDown);
 
-                    sTimerOut.Horn = SoftwareTimerOutputs.Off;
-                    sTimerOut.Relais = false;
-                    sTimerOut.StartReglementMode = StartReglementTimerModes.Off;
-                    dtmLastStartTime = DateTime.Now;
+                    lock (this)
+                    {
+                        sTimerOut.Horn = SoftwareTimerOutputs.Off;
+                        sTimerOut.Relais = false;
+                        sTimerOut.StartReglementMode = StartReglementTimerModes.Off;
+                        dtmLastStartTime = DateTime.Now;
+                    }
 
                     Thread.Sleep(countDown / 3);
                 }
@@ -93,18 +102,24 @@ namespace QuariRex
 
         internal void clearAction()
         {
-            countDownStartTime = null;
-            delta = 0;
+            lock (this)
+            {
+                countDownStartTime = null;
+                delta = 0;
 
-            sTimerOut.StartReglementMode = StartReglementTimerModes.On;
+                sTimerOut.StartReglementMode = StartReglementTimerModes.On;
+            }
         }
 
         internal void abortAction()
         {
-            countDownStartTime = null;
-            delta = 0;
+            lock (this)
+            {
+                countDownStartTime = null;
+                delta = 0;
 
-            sTimerOut.StartReglementMode = StartReglementTimerModes.Off;
+                sTimerOut.StartReglementMode = StartReglementTimerModes.Off;
+            }
         }
 
         private void ThreadCountingFunc()
@@ -119,97 +134,104 @@ namespace QuariRex
                     string formattedOutput;
                     Time currentTime = evdaro.Competition.Clock.CurrentTime;
 
-                    SoftwareTimerOutputPacket newSTmrOut = new SoftwareTimerOutputPacket(sTimerOut);
-
-                    SoftwareModes mode = swtSet.Mode;
-
-                    if (mode == Communication.SoftwareModes.Formatted)
+                    SoftwareTimerOutputPacket newSTmrOut;
+                    lock (this)
                     {
-                        newSTmrOut.Bib = delta;
-                        if (countDownStartTime != null)
+                        newSTmrOut = new SoftwareTimerOutputPacket(sTimerOut);
+
+                        SoftwareModes mode = swtSet.Mode;
+
+                        if (mode == Communication.SoftwareModes.Formatted)
                         {
-                            newSTmrOut.CountDown = countDownStartTime.Subtract(currentTime);
-                            if (newSTmrOut.CountDown.Value > 0)
+                            newSTmrOut.Bib = delta;
+                            if (countDownStartTime != null)
                             {
-                                newSTmrOut.CountDown = newSTmrOut.CountDown.AddSeconds(1);
+                                newSTmrOut.CountDown = countDownStartTime.Subtract(currentTime);
+                                if (newSTmrOut.CountDown.Value > 0)
+                                {
+                                    newSTmrOut.CountDown = newSTmrOut.CountDown.AddSeconds(1);
+                                }
+                                else if (newSTmrOut.CountDown.Value < 0)
+                                {
+                                    newSTmrOut.CountDown = Time.Zero;
+                                }
                             }
-                            else if (newSTmrOut.CountDown.Value < 0)
+                            else
                             {
-                                newSTmrOut.CountDown = Time.Zero;
+                                newSTmrOut.CountDown = null;
+                            }
+
+                            int newCount = (int)(newSTmrOut.CountDown?.TotalSeconds ?? 0);
+                            if (newCount != (int)(sTimerOut?.CountDown?.TotalSeconds ?? 0) && newCount > 0)
+                            {
+                                if (newCount <= swtSet.StartCadenceBeforeStartSeconds)
+                                {
+                                    hornStartTimePreStart = currentTime;
+                                    newSTmrOut.Horn = SoftwareTimerOutputs.PreStart;
+
+                                    newSTmrOut.StartReglementMode = StartReglementTimerModes.ReglementStarts;
+                                }
+
+                                if (newCount == 10)
+                                {
+                                    hornStartTimePreStart = currentTime;
+                                    newSTmrOut.Horn = SoftwareTimerOutputs.PreStart;
+                                }
+
+                                if (newCount == swtSet.ImpulseOutBeforeStartSeconds)
+                                {
+                                    relaisActiveStartTime = currentTime;
+                                    newSTmrOut.Relais = true;
+                                }
+                            }
+
+                            if (sTimerOut.CountDown != null && newSTmrOut.CountDown != null && sTimerOut.CountDown.Value > 0 && newSTmrOut.CountDown.Value <= 0)
+                            {
+                                relaisActiveStartTime = currentTime;
+                                newSTmrOut.Relais = true;
+
+                                hornStartTimePreStart = currentTime;
+                                newSTmrOut.Horn = SoftwareTimerOutputs.Start;
+
+                                newSTmrOut.StartReglementMode = StartReglementTimerModes.ReglementEnds;
+                            }
+
+                            if (countDownStartTime != null && currentTime.Subtract(countDownStartTime) > swtSet.DelayAfterStart)
+                            {
+                                if (swtSet.StartNewCountdownAutomatically)
+                                {
+                                    delta = numberOfSecondsBefore;
+                                    countDownStartTime = countDownStartTime.AddSeconds(nextBib);
+                                }
+                                newSTmrOut.StartReglementMode = StartReglementTimerModes.On;
+                            }
+
+                            if (hornStartTimePreStart != null)
+                            {
+                                if (currentTime.Subtract(hornStartTimePreStart) > (newCount > 0 ? swtSet.HornDurationPreStart : swtSet.HornDurationStart))
+                                {
+                                    newSTmrOut.Horn = SoftwareTimerOutputs.Off;
+                                    hornStartTimePreStart = null;
+                                }
+                            }
+
+                            if (relaisActiveStartTime != null && currentTime.Subtract(relaisActiveStartTime) > swtSet.RelaisDuration)
+                            {
+                                newSTmrOut.Relais = false;
+                                relaisActiveStartTime = null;
                             }
                         }
                         else
                         {
-                            newSTmrOut.CountDown = null;
-                        }
-
-                        int newCount = (int)(newSTmrOut.CountDown?.TotalSeconds ?? 0);
-                        if (newCount != (int)(sTimerOut?.CountDown?.TotalSeconds ?? 0) && newCount > 0)
-                        {
-                            if (newCount <= swtSet.StartCadenceBeforeStartSeconds)
+                            if (lastTmrStart == dtmLastStartTime)
                             {
-                                hornStartTimePreStart = currentTime;
-                                newSTmrOut.Horn = SoftwareTimerOutputs.PreStart;
-
-                                newSTmrOut.StartReglementMode = StartReglementTimerModes.ReglementStarts;
+                                Monitor.Wait(this, 10); // pauses without holding the lock
+                                continue;
                             }
-
-                            if (newCount == 10)
-                            {
-                                hornStartTimePreStart = currentTime;
-                                newSTmrOut.Horn = SoftwareTimerOutputs.PreStart;
-                            }
-
-                            if (newCount == swtSet.ImpulseOutBeforeStartSeconds)
-                            {
-                                relaisActiveStartTime = currentTime;
-                                newSTmrOut.Relais = true;
-                            }
+                            lastTmrStart = dtmLastStartTime;
                         }
 
-                        if (sTimerOut.CountDown != null && newSTmrOut.CountDown != null && sTimerOut.CountDown.Value > 0 && newSTmrOut.CountDown.Value <= 0)
-                        {
-                            relaisActiveStartTime = currentTime;
-                            newSTmrOut.Relais = true;
-
-                            hornStartTimePreStart = currentTime;
-                            newSTmrOut.Horn = SoftwareTimerOutputs.Start;
-
-                            newSTmrOut.StartReglementMode = StartReglementTimerModes.ReglementEnds;
-                        }
-
-                        if (countDownStartTime != null && currentTime.Subtract(countDownStartTime) > swtSet.DelayAfterStart)
-                        {
-                            if (swtSet.StartNewCountdownAutomatically)
-                            {
-                                delta = numberOfSecondsBefore;
-                                countDownStartTime = countDownStartTime.AddSeconds(nextBib);
-                            }
-                            newSTmrOut.StartReglementMode = StartReglementTimerModes.On;
-                        }
-
-                        if (hornStartTimePreStart != null)
-                        {
-                            if (currentTime.Subtract(hornStartTimePreStart) > (newCount > 0 ? swtSet.HornDurationPreStart : swtSet.HornDurationStart))
-                            {
-                                newSTmrOut.Horn = SoftwareTimerOutputs.Off;
-                                hornStartTimePreStart = null;
-                            }
-                        }
-
-                        if (relaisActiveStartTime != null && currentTime.Subtract(relaisActiveStartTime) > swtSet.RelaisDuration)
-                        {
-                            newSTmrOut.Relais = false;
-                            relaisActiveStartTime = null;
-                        }
-                    }
-                    else
-                    {
-                        if (lastTmrStart == dtmLastStartTime)
-                        {
-                            continue;
-                        }
-                        lastTmrStart = dtmLastStartTime;
+                        this.sTimerOut = newSTmrOut;
                     }
 
                     formattedOutput = app.dln.GetFormattedSoftwareTimerAndStartMsg(currentTime, newSTmrOut.CountDown, newSTmrOut.StartReglementMode, newSTmrOut.Horn, newSTmrOut.Bib, newSTmrOut.Relais);
@@ -227,8 +249,6 @@ namespace QuariRex
                             GeneralUserControl.Instance?.RawShowLive(formattedOutput);
                         });
                     }
-
-                    this.sTimerOut = newSTmrOut;
 
                     Thread.Sleep(10);
                 }

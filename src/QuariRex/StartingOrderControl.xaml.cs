@@ -75,10 +75,13 @@ namespace QuariRex
             {
                 var bib = sheet[i, 0].Value.GetInt();
 
-                var s = new StartingOrder();
-                s.Bib = bib;
-                s.StartPos = list.Count + 1;
-                list.Add(s);
+                if (bib > 0)
+                {
+                    var s = new StartingOrder();
+                    s.Bib = bib;
+                    s.StartPos = list.Count + 1;
+                    list.Add(s);
+                }
 
                 ++i;
             }
