@@ -36,7 +36,7 @@ namespace evdaro.UserInterface
             Font = SystemFonts.DefaultFont;
 
             header.Title = appName;
-            var ver = GetDaldemexVersionInfo();
+            var ver = GetDaldemexVersionInfo(assembly);
              labelVersion.Text = "Version: " + ver;
             linkMail.Text = mail;
             
@@ -89,9 +89,9 @@ namespace evdaro.UserInterface
 		}
 
 
-        public static String GetDaldemexVersionInfo()
+        public static String GetDaldemexVersionInfo(Assembly assembly = null)
         {
-            AssemblyName assemblyName = Assembly.GetEntryAssembly().GetName();
+            AssemblyName assemblyName = (assembly ?? Assembly.GetEntryAssembly()).GetName();
 
             return assemblyName.Version.Major + "." + assemblyName.Version.Minor + "." + assemblyName.Version.Build + "." + assemblyName.Version.Revision;
         }

@@ -84,7 +84,7 @@ namespace evdaro.UserInterface
 
 		private void btnDebug_Click(object sender, System.EventArgs e)
 		{
-			System.Diagnostics.Debugger.Launch();
+			System.Diagnostics.Debugger.Break();
 		}
 
 		/// <summary>

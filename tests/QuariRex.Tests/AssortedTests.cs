@@ -36,6 +36,7 @@ namespace QuariRex.Tests
             Assert.Equal(("Brönnimann", "Renée"), (last, first));
             Assert.Equal("abcdefgh", new string("abcdefgh".Shuffle().OrderBy(c => c).ToArray()));
             Assert.Equal("", "".Shuffle());
+            Assert.Equal("aXYZ", "abc".Replace(1, "XYZ"));
         }
 
         [Fact]
@@ -56,6 +57,9 @@ namespace QuariRex.Tests
             list.Insert(1, 2);
             list.Remove(1);
             Assert.Equal(new[] { 2, 3 }, list.ToArray());
+            foreach (var i in list)
+                list.Add(i);
+            Assert.Equal(new[] { 2, 3, 2, 3 }, list.ToArray());
 
             var table = new DataTable();
             table.Columns.AddNullable("n", typeof(int));
@@ -157,6 +161,7 @@ namespace QuariRex.Tests
             Assert.Equal("x_y", " x/y ".ToSafeFilename());
             Assert.Equal("noname", "".ToSafeFilename());
             Assert.Equal("M_llerA", evdaro.Assorted.Environment.GetSaveStringForDatabaseName("Müller/"));
+            Assert.Equal("nonamedb", evdaro.Assorted.Environment.GetSaveStringForDatabaseName("  "));
             var file = System.IO.Path.GetTempFileName();
             try
             {

@@ -113,7 +113,7 @@ namespace QuariRex.Tests
             ShowAndClose(() => new AboutScreenDALDEMEX("QuariRex", "support@example.org", "EPPlus (LGPL)").ShowDialog(), form =>
             {
                 Assert.Equal("QuariRex", ((FormHeader)Find(form, "header")).Title);
-                Assert.Equal("Version: " + entry.Version, Find(form, "labelVersion").Text);
+                Assert.Equal("Version: " + typeof(ExceptionReportingTests).Assembly.GetName().Version, Find(form, "labelVersion").Text);
                 Assert.Equal("EPPlus (LGPL)", Find(form, "editorLicenses").Text);
                 Assert.Equal("support@example.org", Find(form, "linkMail").Text);
             });

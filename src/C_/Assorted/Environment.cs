@@ -51,7 +51,7 @@ namespace evdaro.Assorted
 		private const int MONITOR_DEFAULTTONEAREST = 0x00000002;
 
 		[DllImport("User32.dll")]
-		static extern IntPtr MonitorFromPoint([In] System.Windows.Point pt, [In] uint dwFlags);
+		static extern IntPtr MonitorFromPoint([In] System.Drawing.Point pt, [In] uint dwFlags);
 
 		[DllImport("Shcore.dll")]
 		static extern IntPtr GetDpiForMonitor([In] IntPtr hmonitor, [In] DpiType dpiType, out uint dpiX, out uint dpiY);
@@ -63,7 +63,7 @@ namespace evdaro.Assorted
 
 		public static string GetSafeFilename(string str, string defaultIfEmpty = "noname", char replaceChar = '_')
 		{
-			if (string.IsNullOrEmpty(str))
+			if (string.IsNullOrWhiteSpace(str))
 				return GetSafeFilename(defaultIfEmpty);
 
 			str = str.Trim();
@@ -79,7 +79,7 @@ namespace evdaro.Assorted
 
 		public static string ToSafeFilename(this string str, string defaultIfEmpty = "noname", char replaceChar = '_')
 		{
-			if (string.IsNullOrEmpty(str))
+			if (string.IsNullOrWhiteSpace(str))
 				return GetSafeFilename(defaultIfEmpty);
 
 			str = str.Trim();
@@ -246,7 +246,7 @@ namespace evdaro.Assorted
 
 		public static void GetDpi(this System.Windows.Forms.Screen screen, DpiType dpiType, out uint dpiX, out uint dpiY)
 		{
-			var pnt = new System.Windows.Point(screen.Bounds.Left + 1, screen.Bounds.Top + 1);
+			var pnt = new System.Drawing.Point(screen.Bounds.Left + 1, screen.Bounds.Top + 1);
 			IntPtr hmonitor = MonitorFromPoint(pnt, MONITOR_DEFAULTTONEAREST);
 
 			try
@@ -268,7 +268,7 @@ namespace evdaro.Assorted
 
 		public static void GetDpi(System.Windows.Point pt, DpiType dpiType, out uint dpiX, out uint dpiY)
 		{
-			IntPtr hmonitor = MonitorFromPoint(new System.Windows.Point(pt.X + 1, pt.Y + 1), MONITOR_DEFAULTTONEAREST);
+			IntPtr hmonitor = MonitorFromPoint(new System.Drawing.Point((int)pt.X + 1, (int)pt.Y + 1), MONITOR_DEFAULTTONEAREST);
 
 			try
 			{

@@ -69,6 +69,7 @@ namespace evdaro.Assorted
 
 						var font = new Font(f.FontName, f.FontSize, f.Bold ? FontStyle.Bold : FontStyle.Regular);
 						var size = Size.Ceiling(g.MeasureString(valueString + "MM", font));
+						font.Dispose();
 
 						if (size.Width > colWidth)
 							colWidth = size.Width;
@@ -112,6 +113,7 @@ namespace evdaro.Assorted
 
 						var font = new System.Drawing.Font(f.Name, f.Size, f.Bold ? System.Drawing.FontStyle.Bold : System.Drawing.FontStyle.Regular);
 						var size = System.Drawing.Size.Ceiling(g.MeasureString(valueString + "MMメートル", font));
+						font.Dispose();
 
 						if (size.Width > colWidth)
 							colWidth = size.Width;
@@ -155,6 +157,7 @@ namespace evdaro.Assorted
 
 						var font = new System.Drawing.Font(f.FontName, f.FontSize, f.Bold ? System.Drawing.FontStyle.Bold : System.Drawing.FontStyle.Regular);
 						var size = System.Drawing.Size.Ceiling(g.MeasureString(valueString + "MMメートル", font));
+						font.Dispose();
 
 						if (size.Width > colWidth)
 							colWidth = size.Width;

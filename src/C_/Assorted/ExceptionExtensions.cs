@@ -14,7 +14,7 @@ namespace evdaro.Assorted
 				retVal += System.Environment.NewLine + paddingLeft + ToCombinedString(ex.InnerException, paddingLeft + "   ", includeStackTrace: false, stackTraceCountCharacters: int.MaxValue);
 
 			if (includeStackTrace)
-				retVal += System.Environment.NewLine + System.Environment.NewLine + (stackTraceCountCharacters == int.MaxValue ? ex.StackTrace : ex.StackTrace.Substring(0, Math.Min(ex.StackTrace.Length, stackTraceCountCharacters)));
+				retVal += System.Environment.NewLine + System.Environment.NewLine + (stackTraceCountCharacters == int.MaxValue ? ex.StackTrace : ex.StackTrace?.Substring(0, Math.Min(ex.StackTrace.Length, stackTraceCountCharacters)));
 
 			return retVal;
 		}

@@ -76,11 +76,11 @@ public class ConcurrentList<T> : IList<T>
 
     public IEnumerator<T> GetEnumerator()
     {
-        lock (ccr) return ccr.GetEnumerator();
+        lock (ccr) return new List<T>(ccr).GetEnumerator();
     }
 
     System.Collections.IEnumerator System.Collections.IEnumerable.GetEnumerator()
     {
-        lock (ccr) return ccr.GetEnumerator();
+        lock (ccr) return new List<T>(ccr).GetEnumerator();
     }
 }

@@ -63,24 +63,26 @@ namespace evdaro.UserInterface
                     title = Parent.Text;
 
                 // Titel
+                var brush = new SolidBrush(foreColor);
                 sf.Alignment = StringAlignment.Near;
-                e.Graphics.DrawString(title, fontTitle, new SolidBrush(foreColor),
+                e.Graphics.DrawString(title, fontTitle, brush,
                     new RectangleF(x, offsetY, Right - 2 * x, Height + offsetY), sf);
                 sf.Alignment = StringAlignment.Far;
-                e.Graphics.DrawString(title2, fontTitle, new SolidBrush(foreColor),
+                e.Graphics.DrawString(title2, fontTitle, brush,
                     new RectangleF(x, offsetY, Right - 2 * x, Height + offsetY), sf);
+                brush.Dispose();
 
 
                 // Line
                 if (dockingAtTop)
                 {
-                    e.Graphics.DrawLine(new Pen(Color.Silver), 0, Height - 2, Right, Height - 2);
-                    e.Graphics.DrawLine(new Pen(Color.White), 0, Height - 1, Right, Height - 1);
+                    e.Graphics.DrawLine(Pens.Silver, 0, Height - 2, Right, Height - 2);
+                    e.Graphics.DrawLine(Pens.White, 0, Height - 1, Right, Height - 1);
                 }
                 else
                 {
-                    e.Graphics.DrawLine(new Pen(Color.White), 0, 0, Right, 0);
-                    e.Graphics.DrawLine(new Pen(Color.Silver), 0, 1, Right, 1);
+                    e.Graphics.DrawLine(Pens.White, 0, 0, Right, 0);
+                    e.Graphics.DrawLine(Pens.Silver, 0, 1, Right, 1);
                 }
             }
             catch (Exception) { }

@@ -43,11 +43,12 @@ namespace evdaro.Assorted
 
 		public static void Click(ClickTypes clickType)
 		{
-			Click(clickType, 0, 0);
+			Click(clickType, System.Windows.Forms.Cursor.Position.X, System.Windows.Forms.Cursor.Position.Y);
 		}
 
 		public static void Click(ClickTypes clickType, int x, int y)
 		{
+			SetCursorPos(x, y);
 			switch (clickType)
 			{
 				case ClickTypes.Left:

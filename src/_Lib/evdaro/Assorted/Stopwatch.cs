@@ -24,24 +24,20 @@ namespace evdaro.Assorted
 
 		public static double Elapsed(string id = "")
 		{
-			if (stopWatches.ContainsKey(id))
+			System.Diagnostics.Stopwatch stopWatch = null;
+			lock(threadSaveLock)
 			{
-				System.Diagnostics.Stopwatch stopWatch = null;
-				lock(threadSaveLock)
+				if (!stopWatches.TryGetValue(id, out stopWatch))
 				{
-					stopWatch = stopWatches[id];
+					return 0;
 				}
-				if (stopWatch == null)
-				{
-					return -1;
-				}
-				TimeSpan sw = stopWatch.Elapsed;
-				return sw.TotalMilliseconds;
 			}
-			else
+			if (stopWatch == null)
 			{
-				return 0;
+				return -1;
 			}
+			TimeSpan sw = stopWatch.Elapsed;
+			return sw.TotalMilliseconds;
 		}
 
 		/// <summary>

@@ -32,7 +32,7 @@ namespace evdaro.Assorted
 				}
 				len = i;
 			}
-			if (len > 1)
+			if (len > 0)
 			{
 				beginning = strA.Substring(0, len);
 			}
@@ -351,7 +351,8 @@ namespace evdaro.Assorted
 				result += originalString.Substring(0, startIndex);
 			}
 			result += replaceString;
-			result += originalString.Substring(startIndex + replaceString.Length);
+			if (startIndex + replaceString.Length < originalString.Length)
+				result += originalString.Substring(startIndex + replaceString.Length);
 			return result;
 		}
 	}
