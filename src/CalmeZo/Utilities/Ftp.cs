@@ -210,16 +210,18 @@ namespace evdaro.NetworkCommunication.Ftp
 
 				s.Write(bytefile, 0, bytefile.Length);
 				s.Close();
+
+				FtpWebResponse response = (FtpWebResponse)ftpData.ftpRequest.GetResponse();
+				response.Close();
 			}
 			catch (Exception e)
 			{
-				if (m_frm.IsHandleCreated)
+				if (m_frm.IsHandleCreated && FtpUploadException != null)
 					m_frm.Invoke(this.FtpUploadException, new object[] {ftpData.ftpServer, ftpData.localFile, ftpData.remoteUri, e});
 				return;
 			}
 
-			FtpWebResponse response = (FtpWebResponse)ftpData.ftpRequest.GetResponse();
-			if (m_frm.IsHandleCreated)
+			if (m_frm.IsHandleCreated && FtpUploadSuccess != null)
 				m_frm.Invoke(this.FtpUploadSuccess, new object[] {ftpData.ftpServer, ftpData.localFile, ftpData.remoteUri});
 		}
 
