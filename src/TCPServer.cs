@@ -119,7 +119,10 @@ namespace evdaro.NetworkCommunication
         #region Send
         public void Send(string line)
         {
-            foreach (var c in clients)
+            TCPServerClient[] copy;
+            lock (clients)
+                copy = clients.ToArray(); // a client that fails is removed while the others are sent to
+            foreach (var c in copy)
                 c.Send(line);
         }
         #endregion
@@ -145,12 +148,20 @@ namespace evdaro.NetworkCommunication
             client.ConnectionClosed += client_ConnectionClosed;
             client.LineReceived += client_LineReceived;
             client.LineSent += client_LineSent;
-            clients.Add(client);
+            lock (clients)
+                clients.Add(client);
             OnClientConnected(client);
+            client.StartReceiving();
 
-            if (serverSocket == null) return;
+            System.Net.Sockets.Socket listener = serverSocket;
+            if (listener == null) return;
             // Accept next
-            serverSocket.BeginAccept(new AsyncCallback(ConnectionAccepted), null);
+            try
+            {
+                listener.BeginAccept(new AsyncCallback(ConnectionAccepted), null);
+            }
+            catch (ObjectDisposedException)
+            { } // StopListening closed the socket meanwhile
         }
 
         #region helper for Client Event Handling
@@ -172,7 +183,8 @@ namespace evdaro.NetworkCommunication
 
         void client_ConnectionClosed(TCPServerClient sender)
         {
-            clients.Remove(sender);
+            lock (clients)
+                clients.Remove(sender);
             OnClientDisconnected(sender);
         }
 
@@ -181,10 +193,13 @@ namespace evdaro.NetworkCommunication
 
         public string[] GetClientNames()
         {
-            var names = new string[clients.Count];
-            for (int i = 0; i < clients.Count; i++)
-                names[i] = clients[i].Name;
-            return names;
+            lock (clients)
+            {
+                var names = new string[clients.Count];
+                for (int i = 0; i < clients.Count; i++)
+                    names[i] = clients[i].Name;
+                return names;
+            }
         }
 
         #endregion

@@ -55,8 +55,10 @@ namespace evdaro.NetworkCommunication
 
             
             remoteEP = new IPEndPoint(0, 0);
+		}
 
-
+        public void StartReceiving() // called by the server once it handles the client's events
+        {
             // Ask for first Receive (rest is done by callbacks)
             try
             {
@@ -64,10 +66,10 @@ namespace evdaro.NetworkCommunication
             }
             catch (Exception)
             {
-                OnConnectionClosed();
+                Disconnect();
 
             }
-		}
+        }
         void DnsCallback(IAsyncResult iar)
         {
             try
@@ -101,10 +103,19 @@ namespace evdaro.NetworkCommunication
         {
             Socket mySocket = socket;
             if (mySocket == null) return;
-            if (!socket.Connected) return;
+            if (!mySocket.Connected) return;
 
             var send = codePage.GetBytes(line + codePage.GetString(new[] { rxNL }));
-            socket.Send(send);
+            try
+            {
+                mySocket.Send(send);
+            }
+            catch (Exception)
+            {
+                Disconnect(); // the peer reset the connection
+                return;
+            }
+            OnLineSent(line);
         }
 
 
@@ -194,7 +205,7 @@ namespace evdaro.NetworkCommunication
             }
             catch (Exception)
             {
-                OnConnectionClosed();
+                Disconnect(); // after a local Disconnect() the socket is gone and Closed was already raised
             }
 
 

@@ -29,6 +29,12 @@ namespace evdaro.NetworkCommunication
             
         }
 
+        protected override void OnLineSent(string line)
+        {
+            if (line != gb.dic(42788)) // the server's PONG stays hidden like the PING
+                base.OnLineSent(line);
+        }
+
         private void timerCpt_Elapsed(object sender, ElapsedEventArgs e)
         {
             Disconnect();

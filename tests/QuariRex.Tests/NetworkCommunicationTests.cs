@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.Diagnostics;
 using System.Net;
 using System.Net.Sockets;
+using System.Text;
 using System.Threading;
 using System.Windows.Forms;
 using evdaro.NetworkCommunication;
@@ -76,6 +77,108 @@ namespace QuariRex.Tests
             finally { client.Disconnect(); server.StopListening(); }
         }
 
+        // a derived server that does its own work on each new client before the server handles the client's events
+        class SlowTCPServer : TCPServer
+        {
+            public SlowTCPServer(Form parent, int port) : base(parent, port, true) { }
+
+            protected override TCPServerClient GetNewClient(Socket socket)
+            {
+                var client = base.GetNewClient(socket);
+                Thread.Sleep(300);
+                return client;
+            }
+        }
+
+        [Fact]
+        public void ServerReadsALineSentRightAfterConnecting()
+        {
+            int port = FreeTcpPort();
+            var server = new SlowTCPServer(form, port);
+            var lines = new List<string>();
+            server.LineReceived += (c, l) => lines.Add(l);
+            var peer = new TcpClient();
+            try
+            {
+                peer.Connect(IPAddress.Loopback, port);
+                peer.GetStream().Write(Encoding.UTF8.GetBytes("start\r"), 0, 6);
+                Assert.True(Pump(() => lines.Count == 1));
+                Assert.Equal("start", lines[0]);
+            }
+            finally { peer.Close(); server.StopListening(); }
+        }
+
+        [Fact]
+        public void ServerSendDropsAResetClientAndReportsTheLineSentToTheOther()
+        {
+            int port = FreeTcpPort();
+            var server = new TCPServer(form, port, true);
+            var connected = new List<TCPServerClient>();
+            var sent = new List<string>();
+            server.ClientConnected += c => connected.Add(c);
+            server.LineReceived += (c, l) => { };
+            server.LineSent += (c, l) => sent.Add(l);
+            var reset = new TcpClient();
+            var alive = new TcpClient { ReceiveTimeout = 3000 };
+            try
+            {
+                reset.Connect(IPAddress.Loopback, port);
+                Assert.True(Pump(() => connected.Count == 1));
+                alive.Connect(IPAddress.Loopback, port);
+                Assert.True(Pump(() => connected.Count == 2));
+                // the server's receive of this line waits for the form, so only the Send meets the reset
+                reset.GetStream().Write(Encoding.UTF8.GetBytes("bye\r"), 0, 4);
+                Thread.Sleep(200);
+                reset.Client.LingerState = new LingerOption(true, 0);
+                reset.Close();
+                Thread.Sleep(200);
+
+                server.Send("start");
+                Assert.Equal(1, server.CountClients);
+                Assert.Equal(new[] { "start" }, sent);
+                var buffer = new byte[6];
+                Assert.Equal("start\r", Encoding.UTF8.GetString(buffer, 0, alive.GetStream().Read(buffer, 0, 6)));
+            }
+            finally { alive.Close(); server.StopListening(); }
+        }
+
+        [Fact]
+        public void TCPClientConnectsByNameAndAgainAfterADisconnect()
+        {
+            int port = FreeTcpPort();
+            var server = new TCPServer(form, port, true);
+            var client = new TCPClient(form);
+            try
+            {
+                client.Connect("localhost", port);
+                Assert.True(Pump(() => client.State == enumConnectionState.Connected));
+                client.Disconnect();
+                Pump(() => false, 300); // the pending receive ends
+                client.Connect("localhost", port);
+                Assert.True(Pump(() => client.State == enumConnectionState.Connected));
+                server.StopListening(); // the peer closes; Disconnect() turned AutoReconnect off
+                Assert.True(Pump(() => client.State == enumConnectionState.Disconnected));
+            }
+            finally { client.Disconnect(); server.StopListening(); }
+        }
+
+        [Fact]
+        public void TCPClient2ConnectsAgainWhenThePongsStop()
+        {
+            var listener = new TcpListener(IPAddress.Loopback, 0);
+            listener.Start();
+            var client2 = new TCPClient2(form);
+            TcpClient peer = null;
+            try
+            {
+                client2.Connect("127.0.0.1", ((IPEndPoint)listener.LocalEndpoint).Port);
+                peer = listener.AcceptTcpClient();
+                peer.GetStream().Write(Encoding.ASCII.GetBytes("PONG\r"), 0, 5); // one PONG, then silence
+                Assert.True(Pump(() => listener.Pending(), 7000)); // 4 s on, the client gives up the link and connects again
+            }
+            finally { client2.Disconnect(); peer?.Close(); listener.Stop(); }
+        }
+
         [Fact]
         public void KeepAliveKeepsTCPClient2AndDropsAPlainClient()
         {
@@ -137,5 +240,6 @@ namespace QuariRex.Tests
                 socket.StopListening(false); socketSender.StopListening(false);
             }
         }
+
     }
 }

@@ -1,4 +1,5 @@
 using System.IO;
+using System.Linq;
 using System.Net;
 using System.Net.Sockets;
 using System.Text;
@@ -107,7 +108,7 @@ namespace evdaro.NetworkCommunication
             this.State = enumConnectionState.Connected;
             try
             {
-                sock.BeginReceiveFrom(buffer, 0, buffer.Length, SocketFlags.None, ref ep, new AsyncCallback(ReceiveCallback), null);
+                sock.BeginReceiveFrom(buffer, 0, buffer.Length, SocketFlags.None, ref ep, new AsyncCallback(ReceiveCallback), sock);
             }
             catch (Exception)
             {
@@ -129,11 +130,11 @@ namespace evdaro.NetworkCommunication
             if (this.State != enumConnectionState.Disconnected)
                 return;
 
-            this.State = enumConnectionState.Connecting;
             Console.WriteLine("Parsing IP ");
           
-                ep = new IPEndPoint(IPAddress.Parse(host), port);
+                ep = new IPEndPoint(Dns.GetHostAddresses(host).First(a => a.AddressFamily == AddressFamily.InterNetwork), port);
             Console.WriteLine("Parsing IP " + ep.ToString());
+            this.State = enumConnectionState.Connecting;
 
             this.Connect();
         }
@@ -192,6 +193,7 @@ namespace evdaro.NetworkCommunication
         void ReceiveCallback(IAsyncResult iar)
         {
             int rec;
+            if (iar.AsyncState != sock) return; // the socket was closed by Disconnect() or replaced by Connect()
             try
             {
                 rec = sock.EndReceiveFrom(iar, ref ep);
@@ -205,6 +207,8 @@ namespace evdaro.NetworkCommunication
                     this.State = enumConnectionState.Connecting;
                     this.Connect();
                 }
+                else
+                    this.State = enumConnectionState.Disconnected;
                 return;
             }
 
@@ -228,7 +232,7 @@ namespace evdaro.NetworkCommunication
             }
             try
             {
-                sock.BeginReceiveFrom(buffer, 0, buffer.Length, SocketFlags.None, ref ep, new AsyncCallback(ReceiveCallback), null);
+                sock.BeginReceiveFrom(buffer, 0, buffer.Length, SocketFlags.None, ref ep, new AsyncCallback(ReceiveCallback), sock);
             }
             catch (Exception)
             {

@@ -40,9 +40,11 @@ namespace evdaro.NetworkCommunication
                 case enumConnectionState.Connected:
                     responsetimer.Stop();
                     responsetimer.Start();
+                    disconnecttimer.Start();
                     break;
                 default:
                     responsetimer.Stop();
+                    disconnecttimer.Stop();
                     break;
             }
             base.OnStateChanged();
@@ -53,6 +55,7 @@ namespace evdaro.NetworkCommunication
             if (line == "PONG")
             {
                 responsetimer.Stop();
+                responsetimer.Start(); // the next PONG is due within 4 s
             }
             else
             {
@@ -68,9 +71,11 @@ namespace evdaro.NetworkCommunication
 
         void responseTimedOut(object sender, ElapsedEventArgs e)
         {
-            Disconnect();
-            if (AutoReconnect)
+            bool reconnect = AutoReconnect;
+            Disconnect(); // clears AutoReconnect
+            if (reconnect)
             {
+                AutoReconnect = true;
                 State = enumConnectionState.Connecting;
                 Connect();
             }
