@@ -241,5 +241,18 @@ namespace QuariRex.Tests
             }
         }
 
+        [Fact]
+        public void UdpWithoutListenPortReportsTheLineItCannotSend()
+        {
+            var udp = new UDP(form, 0);
+            Exception error = null;
+            udp.ExceptionThrown += ex => error = ex;
+            try
+            {
+                udp.SendLine("start 1");
+                Assert.NotNull(error);
+            }
+            finally { udp.StopListening(false); }
+        }
     }
 }

@@ -1,4 +1,5 @@
 using System;
+using System.Linq;
 using System.Net;
 using System.Net.Sockets;
 using System.Text;
@@ -137,6 +138,11 @@ namespace evdaro.NetworkCommunication
         /// <param name="line">Line to send</param>
         public void SendLine(string line)
         {
+            if (groupEP == null) // created with portListen zero: no port to send to
+            {
+                RaiseExceptionThrownEvent(new System.Exception(gb.dic(42944) + line, null));
+                return;
+            }
             this.SendLine(line, new IPEndPoint(IPAddress.Broadcast, groupEP.Port));
         }
 
@@ -161,7 +167,7 @@ namespace evdaro.NetworkCommunication
             IPAddress destinationIpAddress;
             try
             {
-                destinationIpAddress = Dns.GetHostEntry(destinationHost).AddressList[0];
+                destinationIpAddress = Dns.GetHostEntry(destinationHost).AddressList.First(a => a.AddressFamily == AddressFamily.InterNetwork); // the socket is IPv4
             }
             catch (System.Exception ex)
             {
@@ -206,9 +212,14 @@ namespace evdaro.NetworkCommunication
             {
                 recBuffer = udpClient.EndReceive(ar, ref sender);
             }
+            catch (SocketException ex)
+            {
+                RaiseExceptionThrownEvent(ex);
+                recBuffer = new byte[0]; // receive again below
+            }
             catch (System.Exception)
             {
-                return;
+                return; // closed by StopListening
             }
             if (recBuffer.Length > 0 && (LineReceived != null || LineReceivedDirect != null))
             {

@@ -1,4 +1,5 @@
 using System;
+using System.Linq;
 using System.Net;
 using System.Net.Sockets;
 using System.Text;
@@ -161,7 +162,7 @@ namespace evdaro.NetworkCommunication
             IPAddress destinationIpAddress;
             try
             {
-                destinationIpAddress = Dns.GetHostEntry(destinationHost).AddressList[0];
+                destinationIpAddress = Dns.GetHostEntry(destinationHost).AddressList.First(a => a.AddressFamily == AddressFamily.InterNetwork); // the socket is IPv4
             }
             catch (System.Exception ex)
             {
@@ -206,9 +207,14 @@ namespace evdaro.NetworkCommunication
             {
                 recBytes = udpSocket.EndReceiveFrom(ar, ref epFrom);
             }
+            catch (SocketException ex)
+            {
+                RaiseExceptionThrownEvent(ex);
+                recBytes = 0; // receive again below
+            }
             catch (System.Exception)
             {
-                return;
+                return; // closed by StopListening
             }
 
             if (recBytes > 0 && LineReceived != null)
