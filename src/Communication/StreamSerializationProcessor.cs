@@ -1,9 +1,12 @@
 using System;
 using System.Collections.Generic;
 using System.IO;
+using System.Linq;
+using System.Runtime.Serialization;
 using System.Runtime.Serialization.Formatters.Binary;
 using System.Text;
 using Newtonsoft.Json;
+using Newtonsoft.Json.Serialization;
 
 namespace evdaro.Communication
 {
@@ -73,7 +76,7 @@ namespace evdaro.Communication
     /// </summary>
     public class BinaryStreamSerializationProcessor : StreamSerializationProcessor
     {
-        private BinaryFormatter formatter = new BinaryFormatter();
+        private BinaryFormatter formatter = new BinaryFormatter { Binder = new ProgramTypesBinder() };
 
         public BinaryStreamSerializationProcessor(CommunicationSettings settings) : base(settings) { }
 
@@ -95,7 +98,7 @@ namespace evdaro.Communication
     /// </summary>
     public class JsonStreamSerializationProcessor : StreamSerializationProcessor
     {
-        private JsonSerializerSettings jsonSettings = new JsonSerializerSettings { TypeNameHandling = TypeNameHandling.All };
+        private JsonSerializerSettings jsonSettings = new JsonSerializerSettings { TypeNameHandling = TypeNameHandling.All, SerializationBinder = new ProgramTypesBinder() };
 
         public JsonStreamSerializationProcessor(CommunicationSettings settings) : base(settings) { }
 
@@ -107,6 +110,41 @@ namespace evdaro.Communication
         protected override object Deserialize(byte[] bytes)
         {
             return JsonConvert.DeserializeObject(Encoding.UTF8.GetString(bytes), jsonSettings);
+        }
+    }
+
+    /// <summary>
+    /// Lets the BinaryFormatter and Json.NET build from received data only the program's own types and
+    /// mscorlib's primitives, strings and generic collections (also as arrays and generic arguments);
+    /// any other type named by the data is refused with a SerializationException. Names are written as before.
+    /// </summary>
+    public class ProgramTypesBinder : SerializationBinder, ISerializationBinder
+    {
+        private static readonly DefaultSerializationBinder resolver = new DefaultSerializationBinder();
+
+        public override Type BindToType(string assemblyName, string typeName)
+        {
+            Type type = resolver.BindToType(assemblyName, typeName);
+            if (!IsAllowed(type))
+                throw new SerializationException("Type not allowed: " + type.AssemblyQualifiedName);
+            return type;
+        }
+
+        void ISerializationBinder.BindToName(Type serializedType, out string assemblyName, out string typeName)
+        {
+            resolver.BindToName(serializedType, out assemblyName, out typeName);
+        }
+
+        private static bool IsAllowed(Type type)
+        {
+            if (type.IsArray)
+                return IsAllowed(type.GetElementType());
+            if (type.IsGenericType && !type.IsGenericTypeDefinition)
+                return IsAllowed(type.GetGenericTypeDefinition()) && type.GetGenericArguments().All(IsAllowed);
+            if (type.Assembly == typeof(ProgramTypesBinder).Assembly)
+                return true;
+            return type.Assembly == typeof(object).Assembly && (type.IsPrimitive || type.IsEnum || type == typeof(string) || type == typeof(decimal)
+                || type == typeof(DateTime) || type == typeof(TimeSpan) || type == typeof(Guid) || type == typeof(Nullable<>) || type.Namespace == "System.Collections.Generic");
         }
     }
 }

@@ -84,6 +84,39 @@ namespace QuariRex.Tests
             Assert.NotNull(Take(errors));
         }
 
+        [Serializable]
+        public class Foreign { public int Value; }
+
+        [Theory]
+        [InlineData(StreamSerializationModes.Binary)]
+        [InlineData(StreamSerializationModes.Json)]
+        public void ObjectOfAForeignTypeIsRefusedAndReported(StreamSerializationModes mode)
+        {
+            var errors = new BlockingCollection<Exception>();
+            ConnectBoth(mode);
+            server.DeserializationException += (s, e) => errors.Add(e.Exception);
+            server.ObjectReceived += (s, e) => objects.Add(e.Object);
+
+            client.Send(new Foreign { Value = 1 });
+            client.Send(new Time(2));
+            Assert.NotNull(Take(errors));
+            Assert.Equal(2, ((Time)Take(objects)).Value);
+        }
+
+        [Theory]
+        [InlineData(StreamSerializationModes.Binary)]
+        [InlineData(StreamSerializationModes.Json)]
+        public void ServerSideClientThatSentFirstReportsCorruptData(StreamSerializationModes mode)
+        {
+            var errors = new BlockingCollection<Exception>();
+            ConnectBoth(mode);
+            server.DeserializationException += (s, e) => errors.Add(e.Exception);
+
+            server.ConnectedClients[0].Send(new Time(1));
+            client.SendBytes(new byte[] { (byte)'{', 9 }.Concat(Communication.Delimiter).ToArray());
+            Assert.NotNull(Take(errors));
+        }
+
         [Fact]
         public void FedTextGivesLinesAndALoadedFileGivesObjects()
         {

@@ -359,6 +359,7 @@ namespace evdaro.Communication.Tcp
                         if (binaryStreamSerialization == null)
                         {
                             binaryStreamSerialization = new BinaryStreamSerializationProcessor(settings);
+                            binaryStreamSerialization.DeserializationException += DeserializationExceptionEventHandler;
                         }
 
                         bytesToSend = binaryStreamSerialization.GetSerializedObject(obj);
@@ -368,6 +369,7 @@ namespace evdaro.Communication.Tcp
                         if (jsonStreamSerialization == null)
                         {
                             jsonStreamSerialization = new JsonStreamSerializationProcessor(settings);
+                            jsonStreamSerialization.DeserializationException += DeserializationExceptionEventHandler;
                         }
 
                         bytesToSend = jsonStreamSerialization.GetSerializedObject(obj);
@@ -570,6 +572,8 @@ namespace evdaro.Communication.Tcp
             {
                 return ((TcpServerSettings)value).ToString();
             }
+            if (destinationType == typeof(TcpServerSettings) && value is TcpServerSettings)
+                return value;
             return base.ConvertTo(context, culture, value, destinationType);
         }
 
