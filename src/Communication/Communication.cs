@@ -855,6 +855,11 @@ namespace evdaro.Communication
                     if (Serial != null) Serial.Send(xbytes);
 
                     break;
+                case CommunicationSettings.enumLayer.UdpReceiver:
+
+                    if (UdpReceive != null) UdpReceive.SendSynchronous(xbytes, this.Settings.UdpReceiveSettings.RemoteHostOnly, settings.UdpReceiveSettings.ListeningPort);
+
+                    break;
                 case CommunicationSettings.enumLayer.UdpSender:
 
                     if (UdpSender != null) UdpSender.Send(xbytes);
@@ -868,6 +873,16 @@ namespace evdaro.Communication
                 case CommunicationSettings.enumLayer.TcpServer:
 
                     if (TcpServer != null) TcpServer.SendBytes(xbytes);
+
+                    break;
+                case CommunicationSettings.enumLayer.BroadcastClient:
+
+                    if (BroadcastClient != null) BroadcastClient.Send(xbytes);
+
+                    break;
+                case CommunicationSettings.enumLayer.BroadcastServer:
+
+                    if (BroadcastServer != null) BroadcastServer.SendBytes(xbytes);
 
                     break;
             }
@@ -996,8 +1011,8 @@ namespace evdaro.Communication
                     DateTime now = DateTime.Now;
                     if (now.Subtract(lastSent).TotalSeconds >= 1)
                     {
-                        this.Send(new Packets.Ping());
                         lastSent = now;
+                        this.Send(new Packets.Ping());
                     }
                 }
                 catch (ThreadAbortException) { return; }

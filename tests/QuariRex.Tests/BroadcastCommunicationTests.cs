@@ -66,6 +66,8 @@ namespace QuariRex.Tests
             Assert.Equal("Start 5", Take(atClient));
             client.SendEncapsulated("Ziel 5");
             Assert.Equal("Ziel 5", Take(atServer));
+            server.SendBytes(System.Text.Encoding.UTF8.GetBytes("[Start 6\r]"), 1, 8);
+            Assert.Equal("Start 6", Take(atClient));
         }
     }
 }

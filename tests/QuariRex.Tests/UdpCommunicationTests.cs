@@ -4,6 +4,8 @@ using System.Net;
 using System.Net.Sockets;
 using System.Text;
 using evdaro.Communication;
+using evdaro.Communication.Udp;
+using evdaro.Competition;
 using Xunit;
 
 namespace QuariRex.Tests
@@ -96,6 +98,59 @@ namespace QuariRex.Tests
             Assert.Equal("Ziel 7", Take(lines));
             Assert.Equal("127.0.0.2", ((IPEndPoint)receiver.LastReceivedUdpEndpoint).Address.ToString());
             Assert.Empty(lines);
+        }
+
+        [Fact]
+        public void ReceiverGoesOnAfterAnEmptyPacketAndEndsEachPacketWithTheWholeLineEnd()
+        {
+            receiver.Settings.LineEndDelimiter = new[] { 13, 10 };
+            receiver.Settings.UdpReceiveSettings.AppendLineEndOnNewPacket = true;
+            receiver.ApplySettings();
+            receiver.Connect();
+
+            using (var u = new UdpClient())
+            {
+                u.Send(new byte[0], 0, new IPEndPoint(IPAddress.Loopback, port));
+                u.Send(Encoding.UTF8.GetBytes("Ziel 7"), 6, new IPEndPoint(IPAddress.Loopback, port));
+            }
+            Assert.Equal(Encoding.UTF8.GetBytes("Ziel 7\r\n"), Take(bytes));
+            Assert.Equal("Ziel 7", Take(lines));
+        }
+
+        [Fact]
+        public void BinaryReceiverTakesOnlyTheProgramsTypes()
+        {
+            var objects = new BlockingCollection<object>();
+            receiver.Settings.SerializationMode = StreamSerializationModes.Binary;
+            receiver.ObjectReceived += (s, e) => objects.Add(e.Object);
+            receiver.Connect();
+
+            UdpSend.Send(new SerializedCommunicationTests.Foreign { Value = 1 }, "127.0.0.1", port);
+            System.Threading.Thread.Sleep(200);
+            UdpSend.Send(new Time(2), "127.0.0.1", port);
+            Assert.Equal(2, ((Time)Take(objects)).Value);
+        }
+
+        [Fact]
+        public void ReceiverSendsPartOfABufferToItsRemoteHost()
+        {
+            receiver.Settings.UdpReceiveSettings.RemoteHostOnly = "127.0.0.1";
+            receiver.Connect();
+            receiver.SendBytes(Encoding.UTF8.GetBytes("[pong\r]"), 1, 5);
+            Assert.Equal("pong", Take(lines));
+        }
+
+        [Fact]
+        public void SenderLayerConnectsAgainAfterADisconnect()
+        {
+            var layer = new UdpSend(null, sender.Settings);
+            receiver.Connect();
+            layer.Connect();
+            layer.Disconnect();
+            layer.Connect();
+            layer.Send(Encoding.UTF8.GetBytes("again\r"));
+            Assert.Equal("again", Take(lines));
+            layer.Disconnect();
         }
 
         [Fact]

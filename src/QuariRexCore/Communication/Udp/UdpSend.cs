@@ -66,8 +66,7 @@ namespace evdaro.Communication.Udp
 							System.Net.IPAddress ip = ipInfo.Address;
 							if (ip.AddressFamily == System.Net.Sockets.AddressFamily.InterNetwork)
 							{
-								// Last adress should be the gloabl IPv4  one
-								System.Net.IPAddress mask = ipProps.UnicastAddresses[ipProps.UnicastAddresses.Count - 1].IPv4Mask;
+								System.Net.IPAddress mask = ipInfo.IPv4Mask;
 								if (mask != null)
 								{
 									System.Net.IPAddress addressBroadcast = GetBroadCast(ip, mask);
@@ -115,7 +114,8 @@ namespace evdaro.Communication.Udp
 					this.endpoint = new System.Net.IPEndPoint(System.Net.IPAddress.Loopback, this.settings.UdpSendSettings.RemotePort);
 				}
 
-				this.handle.Bind(new System.Net.IPEndPoint(System.Net.IPAddress.Any, 0));
+				if (!this.handle.IsBound)
+					this.handle.Bind(new System.Net.IPEndPoint(System.Net.IPAddress.Any, 0));
 			}
 			catch (System.Exception ex)
 			{
@@ -132,6 +132,7 @@ namespace evdaro.Communication.Udp
 				try
 				{
 					this.handle.Close();
+					this.handle = new System.Net.Sockets.Socket(System.Net.Sockets.AddressFamily.InterNetwork, System.Net.Sockets.SocketType.Dgram, System.Net.Sockets.ProtocolType.Udp) { EnableBroadcast = true }; // a new one for the next Connect
 				}
 				catch (System.Exception ex)
 				{
@@ -236,6 +237,10 @@ namespace evdaro.Communication.Udp
 			if ((destinationType == typeof(string)) && (value is UdpSendSettings))
 			{
 				return ((UdpSendSettings)value).ToString();
+			}
+			if ((destinationType == typeof(UdpSendSettings)) && (value is UdpSendSettings))
+			{
+				return value;
 			}
 
 			return base.ConvertTo(context, culture, value, destinationType);

@@ -21,7 +21,7 @@ namespace evdaro.Communication.Udp
         private EndPoint remoteEndpoint = new IPEndPoint(0, 0);
         private MemoryStream memoryStream = new MemoryStream();
         private byte[] buffer = new byte[0x1000];
-        private BinaryFormatter binaryFormatter = new BinaryFormatter();
+        private BinaryFormatter binaryFormatter = new BinaryFormatter { Binder = new ProgramTypesBinder() };
 
         public UdpReceive(ISynchronizeInvoke synchronizationObject, CommunicationSettings settings)
         {
@@ -101,40 +101,39 @@ namespace evdaro.Communication.Udp
             {
                 this.OnDebugOccured(gb.dic(60201) + exception.Message);
             }
-            if (count == 0)
+            if (count > 0)
             {
-                return;
-            }
-            switch (this.settings.SerializationMode)
-            {
-                case StreamSerializationModes.None: // plain lines, the default of Communication and its factories
-                case StreamSerializationModes.String:
-                    IPEndPoint endpoint = (IPEndPoint)this.ReceivedRemoteEndpoint;
-                    string hostNameOrAddress = endpoint.Address.ToString();
-                    if ((settings.UdpReceiveSettings.RemoteHostOnly == "") || (hostNameOrAddress == settings.UdpReceiveSettings.RemoteHostOnly))
-                    {
-                        int num2;
-                        if (settings.UdpReceiveSettings.AppendLineEndOnNewPacket && (settings.lineEndParsed.Length > 0))
+                switch (this.settings.SerializationMode)
+                {
+                    case StreamSerializationModes.None: // plain lines, the default of Communication and its factories
+                    case StreamSerializationModes.String:
+                        IPEndPoint endpoint = (IPEndPoint)this.ReceivedRemoteEndpoint;
+                        string hostNameOrAddress = endpoint.Address.ToString();
+                        if ((settings.UdpReceiveSettings.RemoteHostOnly == "") || (hostNameOrAddress == settings.UdpReceiveSettings.RemoteHostOnly))
                         {
-                            num2 = 1;
+                            int num2;
+                            if (settings.UdpReceiveSettings.AppendLineEndOnNewPacket && (settings.lineEndParsed.Length > 0))
+                            {
+                                num2 = settings.encodingParsed.GetBytes(settings.lineEndParsed).Length;
+                            }
+                            else
+                            {
+                                num2 = 0;
+                            }
+                            byte[] destinationArray = new byte[count + num2];
+                            Buffer.BlockCopy(this.buffer, 0, destinationArray, 0, count);
+                            if (settings.UdpReceiveSettings.AppendLineEndOnNewPacket && (settings.lineEndParsed.Length > 0))
+                            {
+                                settings.encodingParsed.GetBytes(settings.lineEndParsed).CopyTo(destinationArray, count);
+                            }
+                            this.OnBytesReceived(destinationArray, endpoint);
                         }
-                        else
-                        {
-                            num2 = 0;
-                        }
-                        byte[] destinationArray = new byte[count + num2];
-                        Buffer.BlockCopy(this.buffer, 0, destinationArray, 0, count);
-                        if (settings.UdpReceiveSettings.AppendLineEndOnNewPacket && (settings.lineEndParsed.Length > 0))
-                        {
-                            destinationArray[destinationArray.Length - 1] = settings.encodingParsed.GetBytes(settings.lineEndParsed)[0];
-                        }
-                        this.OnBytesReceived(destinationArray, endpoint);
-                    }
-                    break;
+                        break;
 
-                default:
-                    this.parseObject(count);
-                    break;
+                    default:
+                        this.parseObject(count);
+                        break;
+                }
             }
 
             try
