@@ -50,6 +50,27 @@ namespace QuariRex.Tests
         }
 
         [Fact]
+        public void UnreadableAndEmptyDatagramsAreSkippedAndAMessageWithoutHeaderKeepsItsFields()
+        {
+            var comm = new MainBackupCommunication(null, new MainBackupCommunicationSettings { InstanceName = "A" });
+            var got = new System.Collections.Concurrent.BlockingCollection<DataReceivedEventArgs>();
+            comm.DataReceived += (s, e) => got.Add(e);
+            var time = Time.FromDateTime(DateTime.Now);
+            try
+            {
+                using (var udp = new UdpClient())
+                    foreach (var text in new[] { "", "OTHER\tB\tRelay\t" + time + "\tline", "OTHER\tB\tMain\t" + time + "\t\tline\tmore" })
+                    {
+                        var bytes = Encoding.UTF8.GetBytes(text);
+                        udp.Send(bytes, bytes.Length, "127.0.0.1", 9999);
+                    }
+                Assert.True(got.TryTake(out var e, 3000));
+                Assert.Equal(new object[] { MainBackupTypes.Main, null, "line\tmore" }, new object[] { e.Type, e.MessageHeader, e.Line });
+            }
+            finally { Call(comm, "Disconnect"); }
+        }
+
+        [Fact]
         public void SwitchAndDeactivateChangeTheType()
         {
             var settings = new MainBackupCommunicationSettings { Enabled = false };

@@ -120,12 +120,12 @@ namespace evdaro.Communication.MainBackup
             try
             {
                 // MachineName\tInstanceName\tType\tTime\tMessageHeader\tMessage
-                text = string.Format("{0}\t{1}\t{2}\t{3}\t{4}{5}",
+                text = string.Format("{0}\t{1}\t{2}\t{3}\t{4}\t{5}",
                     Environment.MachineName,
                     Settings.InstanceName,
                     CurrentType,
                     Time.FromDateTime(DateTime.Now),
-                    !string.IsNullOrEmpty(header) ? header + "\t" : "",
+                    header,
                     text);
                 byte[] sendBytes = System.Text.Encoding.UTF8.GetBytes(text);
                 IPEndPoint remoteEndpoint = new IPEndPoint(System.Net.IPAddress.Broadcast, Port);
@@ -155,13 +155,13 @@ namespace evdaro.Communication.MainBackup
                     
                     string[] split = message.Split(new string[] { "\t" }, StringSplitOptions.None);
                     
-                    if (split.Length >= 4)
+                    if (split.Length >= 5 && Enum.TryParse(split[2], out MainBackupTypes type))
                     {
                         var dre = new DataReceivedEventArgs()
                         {
                             MachineName = split[0],
                             InstanceName = split[1],
-                            Type = (MainBackupTypes)Enum.Parse(typeof(MainBackupTypes), split[2]),
+                            Type = type,
                             Timestamp = new Time(split[3], true)
                         };
 
@@ -169,9 +169,9 @@ namespace evdaro.Communication.MainBackup
                         {
                             string messageHeaderItems = string.Join("\t", new string[] { split[0], split[1], split[2], split[3] });
 
-                            dre.MessageHeader = (split.Length >= 6) ? split[4] : null;
-                            if (!string.IsNullOrEmpty(dre.MessageHeader))
-                                messageHeaderItems += "\t" + dre.MessageHeader;
+                            dre.MessageHeader = (split.Length >= 6 && split[4] != "") ? split[4] : null;
+                            if (split.Length >= 6)
+                                messageHeaderItems += "\t" + split[4];
                             string messageLine = message.Substring(messageHeaderItems.Length + 1);
                             string[] messageArray = messageLine.Split(new string[] { "\t" }, StringSplitOptions.None);
 
@@ -183,8 +183,6 @@ namespace evdaro.Communication.MainBackup
                     }
                 }
             }
-            else
-                return;
             try
             {
                 udpClient.BeginReceive(new AsyncCallback(ReceiveCallback), null);
