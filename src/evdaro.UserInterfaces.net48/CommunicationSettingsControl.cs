@@ -72,6 +72,9 @@ namespace evdaro.UserInterfaces
 
 		public void SaveCommunicationSettings()
 		{
+			if (communicationSettings is null)
+				return;
+
 			communicationSettings.Layer = (global::evdaro.Communication.CommunicationSettings.enumLayer)comBoxLayer.SelectedIndex;
 
 			if (communicationSettings.Layer == CommunicationSettings.enumLayer.Serial)

@@ -101,6 +101,33 @@ namespace QuariRex.Tests
         }
 
         [Fact]
+        public void WinFormsEditorWithoutSettingsSavesNothing()
+        {
+            using (var editor = new CommunicationSettingsControl())
+            {
+                editor.SetCommunicationSettings(null);
+                Find<ComboBox>(editor, "comBoxLayer").SelectedIndex = 1;
+                Assert.Null(editor.GetCommunicationSettings());
+            }
+        }
+
+        [Fact]
+        public void CollectionDialogFollowsTheSelectionAfterAChangeReportedWithoutOne()
+        {
+            var first = CommunicationSettings.CreateTcpServer(9101, false);
+            var second = CommunicationSettings.CreateSerial("/dev/ttyS0", 2400, false);
+            using (var dialog = new CommunicationSettingsCollection(new[] { first, second }))
+            {
+                dialog.Show();
+                var editor = Find<CommunicationSettingsControl>(dialog, "cssc");
+                editor.OnPropertyChanged();
+                Find<ListBox>(dialog, "serverListBox").SelectedIndex = 1;
+                Assert.Same(second, editor.GetCommunicationSettings());
+                dialog.Close();
+            }
+        }
+
+        [Fact]
         public void CollectionDialogAddsAndRemovesEntries()
         {
             var first = CommunicationSettings.CreateTcpServer(9101, false);

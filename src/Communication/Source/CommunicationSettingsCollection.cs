@@ -96,6 +96,10 @@ namespace evdaro.UserInterfaces
             if (selectLastItemInList && s >=0 && s < serverListBox.Items.Count)
             {
                 serverListBox.SelectedIndex = s;
+            }
+
+            if (selectLastItemInList)
+            {
                 serverListBox.SelectedIndexChanged += EventHandlerChanged;
             }
         }
