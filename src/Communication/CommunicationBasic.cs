@@ -133,13 +133,13 @@ namespace evdaro.Communication.Wpf
             var formatText = GetText(resourceKey);
             formatText = formatText.Replace(dic["040d7fbe_0"], dic["040d7faf_0"]);
             formatText = formatText.Replace(dic["040d7fba_0"], dic["040d7fb7_0"]);
-            if (arr != null)
+            if (arr != null && arr.Length > 0)
             {
+                formatText = string.Format(formatText, arr);
                 int i = 0;
                 while (i < arr.Length)
                 {
                     formatText = formatText.Replace(dic["040d7fbb_0"] + (i + 1).ToString(), arr[i].ToString());
-                    formatText = string.Format(formatText, arr);
 
                     i++;
                 }

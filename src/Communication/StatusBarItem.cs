@@ -371,7 +371,7 @@ namespace evdaro.Communication.Wpf
 
                 if (this.lstPorts != null)
                 {
-                    var p = enumConnectionState.Connected;
+                    var p = enumConnectionState.Connecting; // some connected, some not: as MultipleCommunication.ConnectionState
                     if (this.lstPorts.All(x => x.ConnectionState == enumConnectionState.Connected))
                     {
                         p = enumConnectionState.Connected;

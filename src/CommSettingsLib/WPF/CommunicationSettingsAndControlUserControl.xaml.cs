@@ -47,6 +47,8 @@ namespace evdaro.Communication.Wpf
 
         private void UserControl_DataContextChanged(object sender, DependencyPropertyChangedEventArgs e)
         {
+            if (e.OldValue is Communication oldPort)
+                oldPort.PortConnectionStateChanged -= portConnectionStateChanged;
 
             if (Port != null)
                 Port.PortConnectionStateChanged += portConnectionStateChanged;

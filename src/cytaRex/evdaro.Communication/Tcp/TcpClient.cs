@@ -371,6 +371,8 @@ namespace evdaro.Communication.Tcp
             {
                 return ((TcpClientSettings)value).ToString();
             }
+            if (destinationType == typeof(TcpClientSettings) && value is TcpClientSettings)
+                return value;
             return base.ConvertTo(context, culture, value, destinationType);
         }
 
