@@ -121,13 +121,12 @@ namespace QuariRex.Tests
         public void BinaryReceiverTakesOnlyTheProgramsTypes()
         {
             var objects = new BlockingCollection<object>();
-            receiver.Settings.SerializationMode = StreamSerializationModes.Binary;
+            receiver.Settings.SerializationMode = sender.Settings.SerializationMode = StreamSerializationModes.Binary;
             receiver.ObjectReceived += (s, e) => objects.Add(e.Object);
-            receiver.Connect();
+            ConnectBoth();
 
-            UdpSend.Send(new SerializedCommunicationTests.Foreign { Value = 1 }, "127.0.0.1", port);
-            System.Threading.Thread.Sleep(200);
-            UdpSend.Send(new Time(2), "127.0.0.1", port);
+            sender.Send(new SerializedCommunicationTests.Foreign { Value = 1 });
+            sender.Send(new Time(2));
             Assert.Equal(2, ((Time)Take(objects)).Value);
         }
 

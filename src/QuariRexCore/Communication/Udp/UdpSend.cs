@@ -114,8 +114,13 @@ namespace evdaro.Communication.Udp
 					this.endpoint = new System.Net.IPEndPoint(System.Net.IPAddress.Loopback, this.settings.UdpSendSettings.RemotePort);
 				}
 
-				if (!this.handle.IsBound)
-					this.handle.Bind(new System.Net.IPEndPoint(System.Net.IPAddress.Any, 0));
+				if (this.handle.IsBound) // connected before (and maybe closed by Disconnect): start on a new socket
+				{
+					this.handle.Close();
+					this.handle = new System.Net.Sockets.Socket(System.Net.Sockets.AddressFamily.InterNetwork, System.Net.Sockets.SocketType.Dgram, System.Net.Sockets.ProtocolType.Udp) { EnableBroadcast = true };
+				}
+
+				this.handle.Bind(new System.Net.IPEndPoint(System.Net.IPAddress.Any, 0));
 			}
 			catch (System.Exception ex)
 			{
@@ -132,7 +137,6 @@ namespace evdaro.Communication.Udp
 				try
 				{
 					this.handle.Close();
-					this.handle = new System.Net.Sockets.Socket(System.Net.Sockets.AddressFamily.InterNetwork, System.Net.Sockets.SocketType.Dgram, System.Net.Sockets.ProtocolType.Udp) { EnableBroadcast = true }; // a new one for the next Connect
 				}
 				catch (System.Exception ex)
 				{
