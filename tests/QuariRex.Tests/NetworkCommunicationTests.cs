@@ -180,6 +180,25 @@ namespace QuariRex.Tests
         }
 
         [Fact]
+        public void TCPClient2ConnectsAgainAfterEachPongTimeout()
+        {
+            int port = FreeTcpPort();
+            var server = new TCPServer(form, port, true); // a peer that never answers PING
+            int connects = 0;
+            server.ClientConnected += c => connects++;
+            var client2 = new TCPClient2(form);
+            var states = new List<enumConnectionState>();
+            client2.StateChanged += states.Add;
+            try
+            {
+                client2.Connect("127.0.0.1", port);
+                Assert.True(Pump(() => connects >= 5, 30000)); // a new link after each 4 s without a PONG
+                Assert.DoesNotContain(enumConnectionState.Disconnecting, states); // no attempt cut off by another
+            }
+            finally { client2.Disconnect(); server.StopListening(); }
+        }
+
+        [Fact]
         public void KeepAliveKeepsTCPClient2AndDropsAPlainClient()
         {
             int port = FreeTcpPort();

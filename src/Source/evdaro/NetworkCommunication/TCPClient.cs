@@ -64,13 +64,14 @@ namespace evdaro.NetworkCommunication
             this.State = enumConnectionState.Connecting;
             sock = new Socket(AddressFamily.InterNetwork, SocketType.Stream, ProtocolType.Tcp);
             sock.NoDelay = true;
-            sock.BeginConnect(ep, new AsyncCallback(ConnectCallback), null);
+            sock.BeginConnect(ep, new AsyncCallback(ConnectCallback), sock);
         }
 
         void ConnectCallback(IAsyncResult iar)
         {
             string v = "ConnectCallback error: ";
             Console.WriteLine(v);
+            if (iar.AsyncState != sock) return; // the socket was closed by Disconnect() or replaced by Connect()
             try
             {
                 sock.EndConnect(iar);
@@ -84,7 +85,7 @@ namespace evdaro.NetworkCommunication
                     if (sock != null)
                     {
                         this.State = enumConnectionState.Connecting;
-                        sock.BeginConnect(ep, new AsyncCallback(ConnectCallback), null);
+                        sock.BeginConnect(ep, new AsyncCallback(ConnectCallback), sock);
                     }
                     else
                         this.State = enumConnectionState.Disconnected;
@@ -99,7 +100,7 @@ namespace evdaro.NetworkCommunication
                 if (this.AutoReconnect)
                 {
                     this.State = enumConnectionState.Connecting;
-                    sock.BeginConnect(ep, new AsyncCallback(ConnectCallback), null);
+                    sock.BeginConnect(ep, new AsyncCallback(ConnectCallback), sock);
                 }
                 return;
             }
@@ -116,7 +117,7 @@ namespace evdaro.NetworkCommunication
                 if (this.AutoReconnect)
                 {
                     this.State = enumConnectionState.Connecting;
-                    sock.BeginConnect(ep, new AsyncCallback(ConnectCallback), null);
+                    sock.BeginConnect(ep, new AsyncCallback(ConnectCallback), sock);
                 }
             }
         }
@@ -141,12 +142,13 @@ namespace evdaro.NetworkCommunication
 
         void Close()
         {
-            if (sock != null)
+            Socket closed = sock;
+            sock = null; // first, so that the callbacks of the closed socket find it gone
+            if (closed != null)
             {
                 this.State = enumConnectionState.Disconnecting;
-                sock.Close();
+                closed.Close();
             }
-            sock = null;
 
         }
 
@@ -157,11 +159,12 @@ namespace evdaro.NetworkCommunication
         {
             this.AutoReconnect = false;
 
-            if (sock == null)
+            Socket closed = sock;
+            if (closed == null)
                 return;
+            sock = null; // first, so that the callbacks of the closed socket find it gone
             this.State = enumConnectionState.Disconnected;
-            sock.Close();
-            sock = null;
+            closed.Close();
         }
 
         /// <summary>
