@@ -1,6 +1,8 @@
 using System;
+using System.Collections.Concurrent;
 using System.Collections.Generic;
 using System.IO;
+using System.Threading;
 using evdaro.Competition;
 using evdaro.Serialization;
 using Xunit;
@@ -49,6 +51,42 @@ namespace QuariRex.Tests
                 Assert.Equal(File.ReadAllBytes(file), File.ReadAllBytes(backup));
             }
             finally { Directory.Delete(dir, true); }
+        }
+
+        // a UI thread's context: what is sent to it runs when that thread takes it
+        class UiThread : SynchronizationContext
+        {
+            public readonly BlockingCollection<Action> Calls = new BlockingCollection<Action>();
+
+            public override void Send(SendOrPostCallback d, object state)
+            {
+                var done = new ManualResetEventSlim();
+                Calls.Add(() => { d(state); done.Set(); });
+                done.Wait();
+            }
+        }
+
+        [Fact]
+        public void CompetitionManagerBacksUpOnTheThreadThatEditsTheCompetition()
+        {
+            var dir = Path.Combine(Path.GetTempPath(), Guid.NewGuid().ToString("N"));
+            var file = Path.Combine(dir, "race.cmp");
+            Directory.CreateDirectory(dir);
+            var ui = new UiThread();
+            var previous = SynchronizationContext.Current;
+            SynchronizationContext.SetSynchronizationContext(ui);
+            try
+            {
+                var manager = new CompetitionManager<Race>(); // backs up and saves periodically
+                manager.Create(file);
+                manager.Competition.Athletes.Add(new Athlete { Name = "Anna" }); // no backup walks the list meanwhile
+                Assert.True(ui.Calls.TryTake(out var backup, 5000));
+                backup();
+
+                Assert.Single(Directory.GetFiles(Path.Combine(dir, "AutomaticBackup")));
+                Assert.Equal("Anna", BinarySerialization.FromGraph<Race>(file).Athletes[0].Name);
+            }
+            finally { SynchronizationContext.SetSynchronizationContext(previous); Directory.Delete(dir, true); }
         }
 
         [Fact]

@@ -57,6 +57,9 @@ namespace evdaro.Competition
 
         Thread _threadBackup;
 
+        // the thread that creates the manager (the UI thread) edits the competition: the backup runs there too
+        readonly SynchronizationContext _owner = SynchronizationContext.Current ?? new SynchronizationContext();
+
         private void StartBackupThread()
         {
             _threadBackup = new Thread(BackupThreadMethod);
@@ -69,15 +72,18 @@ namespace evdaro.Competition
         {
             while (true)
             {
-                try
+                _owner.Send(delegate
                 {
-                    CreateAutomaticBackup();
-                    Save();
+                    try
+                    {
+                        CreateAutomaticBackup();
+                        Save();
 
-                }
-                catch (Exception)
-                {
-                }
+                    }
+                    catch (Exception)
+                    {
+                    }
+                }, null);
 
                 Thread.Sleep(_backupInterval);
             }
@@ -167,9 +173,10 @@ namespace evdaro.Competition
         public void Save(string filename)
         {
             lock (this)
-                using (var stream = File.Create(filename))
+                using (var stream = new MemoryStream()) // a throw midway leaves the file as it was
                 {
                     GraphSerializer.Serialize(_competition, stream);
+                    File.WriteAllBytes(filename, stream.ToArray());
                 }
 
             Filename = filename;

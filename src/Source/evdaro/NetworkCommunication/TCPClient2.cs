@@ -26,7 +26,8 @@ namespace evdaro.NetworkCommunication
         {
             disconnecttimer.AutoReset = true;
             disconnecttimer.Elapsed += new ElapsedEventHandler(disconnectMaintain);
-            disconnecttimer.Start();
+            if (State == enumConnectionState.Connected) // else OnStateChanged starts it once connected
+                disconnecttimer.Start();
             responsetimer.AutoReset = false;
             responsetimer.Elapsed += new ElapsedEventHandler(responseTimedOut);
         }
