@@ -22,10 +22,10 @@ namespace evdaro.Communication.Wpf
             { "040d7fa1_0", " (" }, { "040d7fa6_0", ")" },      // Language: FriendlyName (Name)
             { "040d7fdd_0", "Description" },        // description key = display name key + this
             // StatusBarItem: context menu headers and icons, the TCP client count "text (n)"
-            { "040d7fa7_0", "Connect" }, { "040d7fb4_0", "pack://application:,,,/QuariRex;component/Communication/Images/connect.png" },
-            { "040d7fb0_0", "Disconnect" }, { "040d7fa9_0", "pack://application:,,,/QuariRex;component/Communication/Images/disconnect.png" },
-            { "040d701a_0", "Settings" }, { "040d6ff0_0", "pack://application:,,,/QuariRex;component/Communication/Images/settings.png" },
-            { "040d7056_0", "Communication window" }, { "040d702f_0", "pack://application:,,,/QuariRex;component/Communication/Images/communicationwindow.png" },
+            { "040d7fa7_0", "Connect" }, { "040d7fb4_0", "pack://application:,,,/QuariRex;component/evdaro/Communication/Images/connect.png" },
+            { "040d7fb0_0", "Disconnect" }, { "040d7fa9_0", "pack://application:,,,/QuariRex;component/evdaro/Communication/Images/disconnect.png" },
+            { "040d701a_0", "Settings" }, { "040d6ff0_0", "pack://application:,,,/QuariRex;component/evdaro/Communication/Images/settings.png" },
+            { "040d7056_0", "Communication window" }, { "040d702f_0", "pack://application:,,,/QuariRex;component/evdaro/Communication/Images/communicationwindow.png" },
             { "040d7846_0", " (" }, { "040d7969_0", ")" },
         };
     }
