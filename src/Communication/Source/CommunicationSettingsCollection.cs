@@ -191,7 +191,7 @@ namespace evdaro.UserInterfaces
             // dsmMinus
             // 
             dsmMinus.Enabled = false;
-            dsmMinus.Image = Communication.Properties.Resources.dnn;
+            dsmMinus.Image = Communication.Properties.Resources.Remove;
             dsmMinus.Location = new Point(40, 144);
             dsmMinus.Name = "dsmMinus";
             dsmMinus.Size = new Size(24, 24);
@@ -201,7 +201,7 @@ namespace evdaro.UserInterfaces
             // 
             // dsmPlus
             // 
-            dsmPlus.Image = Communication.Properties.Resources.dnm;
+            dsmPlus.Image = Communication.Properties.Resources.Add;
             dsmPlus.Location = new Point(8, 144);
             dsmPlus.Name = "dsmPlus";
             dsmPlus.Size = new Size(24, 24);

@@ -99,7 +99,7 @@ namespace evdaro.Communication
         {
             if (tempCommunication == null)
             {
-                tempCommunication = new Communication(synchronizationObject, CommunicationSettings.CreateUdpReceiver((settings as BroadcastClientSettings).BroadcastUdpPort, false, "", true));
+                tempCommunication = new Communication(synchronizationObject, CommunicationSettings.CreateUdpReceiver(Settings.BroadcastUdpPort, false, "", true));
                 tempCommunication.ObjectReceived += tempCommunication_ObjectReceived;
                 tempCommunication.Connect();
             }

@@ -116,7 +116,7 @@ namespace evdaro.Communication
     /// <summary>
     /// Lets the BinaryFormatter and Json.NET build from received data only the program's own types and
     /// mscorlib's primitives, strings and generic collections (also as arrays and generic arguments);
-    /// any other type named by the data is refused with a SerializationException. Names are written as before.
+    /// any other type named by the data is refused with a SerializationException.
     /// </summary>
     public class ProgramTypesBinder : SerializationBinder, ISerializationBinder
     {

@@ -215,9 +215,7 @@ namespace evdaro.Communication.MainBackup
 
         private void OnDataReceived_Intern(DataReceivedEventArgs e)
         {
-            var length = e.Array.Length;
-            var index = 1;
-            if (length >= index && e.Array[index-1] == "@Point")
+            if (e.Array.Length >= 1 && e.Array[0] == "@Point")
             {
                 if (CurrentType == MainBackupTypes.Main)
                     ChangeType(MainBackupTypes.Backup);
@@ -384,7 +382,7 @@ namespace evdaro.Communication.MainBackup
 
             var cm = new System.Windows.Controls.ContextMenu();
             var mi = new System.Windows.Controls.MenuItem();
-            int menuIndex = cm.Items.Add(mi);
+            cm.Items.Add(mi);
             mi.Header = "Switch";
             mi.Click += ModeSwitch_Click;
             mi = new System.Windows.Controls.MenuItem();

@@ -17,9 +17,9 @@ namespace evdaro.Communication.Properties {
         internal static global::System.Globalization.CultureInfo Culture { get; set; }
         
         /// <summary>"add" button image (CommunicationSettingsCollection)</summary>
-        internal static global::System.Drawing.Bitmap dnm => (global::System.Drawing.Bitmap)ResourceManager.GetObject("dnm", Culture);
+        internal static global::System.Drawing.Bitmap Add => (global::System.Drawing.Bitmap)ResourceManager.GetObject("Add", Culture);
         
         /// <summary>"remove" button image (CommunicationSettingsCollection)</summary>
-        internal static global::System.Drawing.Bitmap dnn => (global::System.Drawing.Bitmap)ResourceManager.GetObject("dnn", Culture);
+        internal static global::System.Drawing.Bitmap Remove => (global::System.Drawing.Bitmap)ResourceManager.GetObject("Remove", Culture);
     }
 }

@@ -238,9 +238,9 @@ namespace evdaro.Communication.Tcp
                     if (lineSerialization == null)
                        lineSerialization = new LineDecoder(settings);
 
-                    foreach (LineReceivedEventArgs position in lineSerialization.GetLines(bytes, bytes.Length))
+                    foreach (LineReceivedEventArgs eLine in lineSerialization.GetLines(bytes, bytes.Length))
                     {
-                        OnLineReceived(position);
+                        OnLineReceived(eLine);
                     }
                     break;
                 case StreamSerializationModes.Binary:

@@ -111,16 +111,16 @@ namespace evdaro.Communication.Udp
                         string hostNameOrAddress = endpoint.Address.ToString();
                         if ((settings.UdpReceiveSettings.RemoteHostOnly == "") || (hostNameOrAddress == settings.UdpReceiveSettings.RemoteHostOnly))
                         {
-                            int num2;
+                            int lineEndLength;
                             if (settings.UdpReceiveSettings.AppendLineEndOnNewPacket && (settings.lineEndParsed.Length > 0))
                             {
-                                num2 = settings.encodingParsed.GetBytes(settings.lineEndParsed).Length;
+                                lineEndLength = settings.encodingParsed.GetBytes(settings.lineEndParsed).Length;
                             }
                             else
                             {
-                                num2 = 0;
+                                lineEndLength = 0;
                             }
-                            byte[] destinationArray = new byte[count + num2];
+                            byte[] destinationArray = new byte[count + lineEndLength];
                             Buffer.BlockCopy(this.buffer, 0, destinationArray, 0, count);
                             if (settings.UdpReceiveSettings.AppendLineEndOnNewPacket && (settings.lineEndParsed.Length > 0))
                             {
@@ -209,19 +209,19 @@ namespace evdaro.Communication.Udp
 
         private void parseObject(int length)
         {
-            object obj2 = null;
+            object obj = null;
             try
             {
                 this.memoryStream.Write(this.buffer, 0, length);
                 this.memoryStream.Position = 0L;
-                obj2 = this.binaryFormatter.Deserialize(this.memoryStream);
+                obj = this.binaryFormatter.Deserialize(this.memoryStream);
             }
             catch (Exception)
             {
             }
-            if (obj2 != null)
+            if (obj != null)
             {
-                this.OnObjectReceived(obj2);
+                this.OnObjectReceived(obj);
             }
             this.memoryStream.SetLength(0L);
         }

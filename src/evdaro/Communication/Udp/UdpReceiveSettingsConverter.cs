@@ -14,8 +14,7 @@ namespace evdaro.Communication.Udp {
         public override object ConvertTo(ITypeDescriptorContext context, System.Globalization.CultureInfo culture, object value, Type destinationType) {
             if (((destinationType == typeof(string))
                         && (value is UdpReceiveSettings))) {
-                UdpReceiveSettings setting = ((UdpReceiveSettings)(value));
-                return setting.ToString();
+                return ((UdpReceiveSettings)value).ToString();
             }
             return base.ConvertTo(context, culture, value, destinationType);
         }
