@@ -25,7 +25,7 @@ namespace evdaro.UserInterfaces
         #endregion
 
         #region Events
-        private void CSDMSettingsEditor_Load(object sender, EventArgs e)
+        private void CommunicationSettingsCollection_Load(object sender, EventArgs e)
         {
             RefreshListBox(false);
         }
@@ -36,7 +36,7 @@ namespace evdaro.UserInterfaces
         {
             return cs.ToArray();
         }
-        private void CSDMSettingsEditor_KeyUp(object sender, KeyEventArgs e)
+        private void CommunicationSettingsCollection_KeyUp(object sender, KeyEventArgs e)
         {
             if (e.KeyCode == Keys.Escape)
             {
@@ -52,8 +52,7 @@ namespace evdaro.UserInterfaces
         /// </summary>
         private void EventHandlerChanged(object sender, EventArgs e)
         {
-            bool serverUpdate = (cssc.Enabled);
-            if (serverUpdate)
+            if (cssc.Enabled)
             {
                 cssc.SaveCommunicationSettings();
             }
@@ -64,7 +63,7 @@ namespace evdaro.UserInterfaces
         /// <summary>
         /// Removes the currently selected entry.
         /// </summary>
-        private void dsmPlus_Click(object sender, EventArgs e)
+        private void dsmMinus_Click(object sender, EventArgs e)
         {
             RemoveSelectedItem();
         }
@@ -107,7 +106,7 @@ namespace evdaro.UserInterfaces
         /// <summary>
         /// Creates a new entry.
         /// </summary>
-        private void dsmMinus_Click(object sender, EventArgs e)
+        private void dsmPlus_Click(object sender, EventArgs e)
         {
             AddNewItem();
         }
@@ -197,7 +196,7 @@ namespace evdaro.UserInterfaces
             dsmMinus.Size = new Size(24, 24);
             dsmMinus.TabIndex = 5;
             dsmMinus.UseVisualStyleBackColor = true;
-            dsmMinus.Click += dsmPlus_Click;
+            dsmMinus.Click += dsmMinus_Click;
             // 
             // dsmPlus
             // 
@@ -207,7 +206,7 @@ namespace evdaro.UserInterfaces
             dsmPlus.Size = new Size(24, 24);
             dsmPlus.TabIndex = 4;
             dsmPlus.UseVisualStyleBackColor = true;
-            dsmPlus.Click += dsmMinus_Click;
+            dsmPlus.Click += dsmPlus_Click;
             // 
             // cssc
             // 
@@ -235,8 +234,8 @@ namespace evdaro.UserInterfaces
             Name = "CommunicationSettingsCollection";
             StartPosition = FormStartPosition.CenterParent;
             Text = "Communication Settings";
-            Load += CSDMSettingsEditor_Load;
-            KeyUp += CSDMSettingsEditor_KeyUp;
+            Load += CommunicationSettingsCollection_Load;
+            KeyUp += CommunicationSettingsCollection_KeyUp;
             ResumeLayout(false);
         }
 

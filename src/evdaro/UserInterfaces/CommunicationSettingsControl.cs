@@ -29,7 +29,7 @@ namespace evdaro.UserInterfaces
 			// first comBoxLayer than the other CBoxes are set because they are not available before it is set
 			// if text is set the text changed event is fired that can cause a failer if comBoxLayer is not set yet
 			Enabled = true;
-			isPropertyChanged = true;
+			suppressPropertyChanged = true;
 			comBoxLayer.SelectedIndex = (int)settings.Layer;
 
 			// fill the combobox serial settings with Port names
@@ -61,7 +61,7 @@ namespace evdaro.UserInterfaces
 
 			txtBroadcastClientReceiveSendPortUdp.Text = settings.BroadcastClientSettings.BroadcastUdpPort.ToString();
 
-			isPropertyChanged = false;
+			suppressPropertyChanged = false;
 		}
 
 		public CommunicationSettings GetCommunicationSettings()
@@ -130,7 +130,7 @@ namespace evdaro.UserInterfaces
 
 		private void comBoxLayer_SelectedIndexChanged(object sender, System.EventArgs e)
 		{
-			switch ((int)comBoxLayer.SelectedIndex)
+			switch (comBoxLayer.SelectedIndex)
 			{
 				case (int)CommunicationSettings.enumLayer.Serial:
 					{
@@ -232,7 +232,7 @@ namespace evdaro.UserInterfaces
 			OnPropertyChanged();
 		}
 
-		bool isPropertyChanged = false;
+		bool suppressPropertyChanged = false;
 
 		public delegate void PropertyChangedEventHandler();
 
@@ -240,7 +240,7 @@ namespace evdaro.UserInterfaces
 
 		public void OnPropertyChanged()
 		{
-			if (isPropertyChanged)
+			if (suppressPropertyChanged)
 				return;
 
 			SaveCommunicationSettings();

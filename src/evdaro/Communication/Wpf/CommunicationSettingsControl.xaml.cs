@@ -26,7 +26,7 @@ namespace evdaro.Communication.Wpf
             }
         }
 
-        private Boolean _isFirstLoad = false;
+        private Boolean _isLoaded = false;
 
         private void UserControl_Initialized(Object sender, EventArgs e)
         {
@@ -34,46 +34,40 @@ namespace evdaro.Communication.Wpf
 
         private void UserControl_Loaded(Object sender, RoutedEventArgs e)
         {
-            if (_isFirstLoad) return;
+            if (_isLoaded) return;
             CommunicationSettings settings = this.Settings;
             this.DataContext = settings;
             if (settings == null) return;
             // Layers
-            String[] layerStrings;
-            foreach (String layerString in layerStrings = Enum.GetNames(typeof(CommunicationSettings.enumLayer)))
+            foreach (String layerString in Enum.GetNames(typeof(CommunicationSettings.enumLayer)))
             {
                 this.LayerComboBox.Items.Add(Localization.GetText(layerString));
             }
-            String[] serialPortStrings;
-            foreach (String serialPortString in serialPortStrings = Serial.SerialPort.AvailablePorts)
+            foreach (String serialPortString in Serial.SerialPort.AvailablePorts)
             {
                 this.SerialPortComboBox.Items.Add(serialPortString);
             }
-            Int32[] baudrateValues;
-            foreach (Int32 baudrateValue in baudrateValues = Serial.SerialPort.ValidBaudrates)
+            foreach (Int32 baudrateValue in Serial.SerialPort.ValidBaudrates)
             {
                 this.SerialBaudrateComboBox.Items.Add(baudrateValue);
             }
-            String[] handshakeStrings;
-            foreach (String handshakeString in handshakeStrings = Enum.GetNames(typeof(Handshake)))
+            foreach (String handshakeString in Enum.GetNames(typeof(Handshake)))
             {
                 this.SerialHandshakeComboBox.Items.Add(Localization.GetText(handshakeString));
             }
-            foreach (Int32 dataBitValue in baudrateValues = Serial.SerialPort.ValidDatabits)
+            foreach (Int32 dataBitValue in Serial.SerialPort.ValidDatabits)
             {
                 this.SerialDataBitsComboBox.Items.Add(dataBitValue);
             }
-            String[] parityStrings;
-            foreach (String parityString in parityStrings = Enum.GetNames(typeof(Parity)))
+            foreach (String parityString in Enum.GetNames(typeof(Parity)))
             {
                 this.SerialParityComboBox.Items.Add(Localization.GetText(parityString));
             }
-            String[] stopBitStrings;
-            foreach (String stopBitString in stopBitStrings = Enum.GetNames(typeof(StopBits)))
+            foreach (String stopBitString in Enum.GetNames(typeof(StopBits)))
             {
                 this.SerialStopBitsComboBox.Items.Add(Localization.GetText(stopBitString));
             }
-            this._isFirstLoad = true;
+            this._isLoaded = true;
         }
 
         private void UserControl_Unloaded(Object sender, RoutedEventArgs e)

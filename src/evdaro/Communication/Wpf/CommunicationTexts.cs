@@ -3,8 +3,7 @@ using System.Collections.Generic;
 
 namespace evdaro.Communication.Wpf
 {
-    // The table that the obfuscated partial classes of evdaro.Communication.Wpf read as dic["..."]:
-    // one table, each value worked out from its call site.
+    // The texts that the partial classes of evdaro.Communication.Wpf read as dic["..."].
     public partial class Localization
     {
         internal static readonly Dictionary<string, string> dic = new Dictionary<string, string>

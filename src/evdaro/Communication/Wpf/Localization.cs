@@ -34,8 +34,7 @@ namespace evdaro.Communication.Wpf
 
         public Language GetLanguageByName(string name)
         {
-            string cultureName = name;
-            Language language = Languages.FirstOrDefault(x => x.Name.ToLower() == cultureName.ToLower());
+            Language language = Languages.FirstOrDefault(x => x.Name.ToLower() == name.ToLower());
 
             if (language != null)
             {
@@ -47,8 +46,7 @@ namespace evdaro.Communication.Wpf
 
         public Language GetLanguageByCulture(CultureInfo ci)
         {
-            CultureInfo cultureInfo = ci;
-            Language language = Languages.FirstOrDefault(x => x.Name.ToLower() == cultureInfo.Name.ToLower());
+            Language language = Languages.FirstOrDefault(x => x.Name.ToLower() == ci.Name.ToLower());
 
             if (language != null)
             {

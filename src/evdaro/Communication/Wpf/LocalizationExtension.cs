@@ -104,8 +104,7 @@ namespace evdaro.Communication.Wpf
             string stringValue;
             if (destinationType == typeof(string))
             {
-                var enumObj = value;
-                if (enumObj == null)
+                if (value == null)
                 {
                     return string.Empty;
                 }

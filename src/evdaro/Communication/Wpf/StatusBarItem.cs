@@ -107,8 +107,7 @@ namespace evdaro.Communication.Wpf
         /// <param name="e"></param>
         private void ShowContextMenu(object sender, MouseButtonEventArgs e)
         {
-            var mouseButtonEventArgs = e;
-            if (mouseButtonEventArgs.RightButton == MouseButtonState.Pressed)
+            if (e.RightButton == MouseButtonState.Pressed)
             {
                 ContextMenu ctx = CreateContextMenu();
                 element.ContextMenu = ctx;
@@ -122,9 +121,8 @@ namespace evdaro.Communication.Wpf
         /// <returns></returns>
         private ContextMenu CreateContextMenu()
         {
-            var contextMenu = this.ctx;
             // Since the ContextMenu bind Resource, therefore, use singleton pattern
-            if (contextMenu == null)
+            if (this.ctx == null)
             {
                 this.ctx = new ContextMenu();
                 ContextMenu oldctx = this.element.ContextMenu;
@@ -170,8 +168,7 @@ namespace evdaro.Communication.Wpf
                 menuItem.Icon = new System.Windows.Controls.Image() { Source = new BitmapImage(new Uri(dic["040d702f_0"])) };
                 menuItem.Click += (a, b) =>
                 {
-                    Communication port = this.port;
-                    if (port != null)
+                    if (this.port != null)
                     {
                         var form = new CommunicationWindow(this.port, this.text);
                         form.Show();
@@ -197,8 +194,7 @@ namespace evdaro.Communication.Wpf
 
         private void mnuEdit_Click(object sender, RoutedEventArgs e)
         {
-            Communication port = this.port;
-            if (port != null)
+            if (this.port != null)
             {
                 var form = new UserInterface.EditSettings(this.text, this.port.Settings);
                 form.Show();
@@ -221,8 +217,7 @@ namespace evdaro.Communication.Wpf
 
         private void mnuDisconn_Click(object sender, RoutedEventArgs e)
         {
-            Communication port = this.port;
-            if (port != null)
+            if (this.port != null)
             {
                 this.port.Disconnect();
                 return;
@@ -242,8 +237,7 @@ namespace evdaro.Communication.Wpf
 
         private void mnuConn_Click(object sender, RoutedEventArgs e)
         {
-            Communication port = this.port;
-            if (port != null)
+            if (this.port != null)
             {
                 this.port.Connect();
                 return;
@@ -289,8 +283,7 @@ namespace evdaro.Communication.Wpf
             bool isInMasterThread = this.element.Dispatcher.CheckAccess();
             if (isInMasterThread)
             {
-                Communication port = this.port;
-                if (port != null)
+                if (this.port != null)
                 {
                     bool enabled = this.port.Settings.Enabled;
                     if (this.port.Settings.Enabled)
@@ -319,25 +312,25 @@ namespace evdaro.Communication.Wpf
 
                                 break;
                             case CommunicationSettings.enumLayer.TcpServer:
-                                string carry = "";
+                                string clientCount = "";
                                 switch (this.port.ConnectionState)
                                 {
                                     case enumConnectionState.Connected:
                                         SetStatusBarItemSourceForeground(this.brushConnected);
-                                        carry = this.port.ConnectedClientsCount.ToString();
+                                        clientCount = this.port.ConnectedClientsCount.ToString();
 
                                         break;
                                     case enumConnectionState.Connecting:
                                         SetStatusBarItemSourceForeground(this.brushConnecting);
-                                        carry = "";
+                                        clientCount = "";
                                         break;
                                     case enumConnectionState.Disconnected:
                                         SetStatusBarItemSourceForeground(this.brushDisconnected);
-                                        carry = "";
+                                        clientCount = "";
                                         break;
                                 }
 
-                                SetStatusBarItemSourceText(text + (!string.IsNullOrEmpty(carry) ? dic["040d7846_0"] + carry + dic["040d7969_0"] : ""));
+                                SetStatusBarItemSourceText(text + (!string.IsNullOrEmpty(clientCount) ? dic["040d7846_0"] + clientCount + dic["040d7969_0"] : ""));
                                 break;
                         }
                     }
@@ -371,21 +364,21 @@ namespace evdaro.Communication.Wpf
 
                 if (this.lstPorts != null)
                 {
-                    var p = enumConnectionState.Connecting; // some connected, some not: as MultipleCommunication.ConnectionState
+                    var state = enumConnectionState.Connecting; // some connected, some not: as MultipleCommunication.ConnectionState
                     if (this.lstPorts.All(x => x.ConnectionState == enumConnectionState.Connected))
                     {
-                        p = enumConnectionState.Connected;
+                        state = enumConnectionState.Connected;
                     }
                     else if (this.lstPorts.All(x => x.ConnectionState == enumConnectionState.Disconnected))
                     {
-                        p = enumConnectionState.Disconnected;
+                        state = enumConnectionState.Disconnected;
                     }
                     else if (this.lstPorts.Any(x => x.ConnectionState == enumConnectionState.Connecting))
                     {
-                        p = enumConnectionState.Connecting;
+                        state = enumConnectionState.Connecting;
                     }
 
-                    switch (p)
+                    switch (state)
                     {
                         case enumConnectionState.Connected:
                             SetStatusBarItemSourceForeground(this.brushConnected);
@@ -430,23 +423,20 @@ namespace evdaro.Communication.Wpf
             TextBlock tb = this.element as TextBlock;
             if (tb != null)
             {
-                TextBlock t = this.element as TextBlock;
-                bool b = isEnabled;
-                if (b)
+                if (isEnabled)
                 {
-                    t.ClearValue(TextBlock.ForegroundProperty);
+                    tb.ClearValue(TextBlock.ForegroundProperty);
                     return;
                 }
 
-                t.Foreground = new SolidColorBrush(Colors.Silver);
+                tb.Foreground = new SolidColorBrush(Colors.Silver);
                 return;
             }
 
             if (this.element is Control)
             {
                 var c = this.element as Control;
-                var enabled = isEnabled;
-                if (enabled)
+                if (isEnabled)
                 {
                     c.ClearValue(TextBlock.ForegroundProperty);
                     return;
@@ -462,11 +452,10 @@ namespace evdaro.Communication.Wpf
         /// <param name="brush"></param>
         private void SetStatusBarItemSourceForeground(Brush brush)
         {
-            TextBlock tb;
-            tb = this.element as TextBlock;
+            TextBlock tb = this.element as TextBlock;
             if (tb != null)
             {
-                (this.element as TextBlock).Background = brush;
+                tb.Background = brush;
                 return;
             }
 
@@ -485,7 +474,7 @@ namespace evdaro.Communication.Wpf
             TextBlock tb = this.element as TextBlock;
             if (tb != null)
             {
-                (this.element as TextBlock).Text =text;
+                tb.Text =text;
                 return;
             }
 
