@@ -69,8 +69,7 @@ namespace evdaro.NetworkCommunication
 
         void ConnectCallback(IAsyncResult iar)
         {
-            string v = "ConnectCallback error: ";
-            Console.WriteLine(v);
+            Console.WriteLine("ConnectCallback error: ");
             if (iar.AsyncState != sock) return; // the socket was closed by Disconnect() or replaced by Connect()
             try
             {

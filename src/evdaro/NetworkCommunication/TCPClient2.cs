@@ -7,7 +7,7 @@ namespace evdaro.NetworkCommunication
 {
     public class TCPClient2 : TCPClient
     {
-        private System.Timers.Timer disconnecttimer = new System.Timers.Timer(1000);
+        private System.Timers.Timer pingtimer = new System.Timers.Timer(1000);
         private System.Timers.Timer responsetimer = new System.Timers.Timer(4000);
 
         public TCPClient2(Form parent)
@@ -24,10 +24,10 @@ namespace evdaro.NetworkCommunication
 
         private void init()
         {
-            disconnecttimer.AutoReset = true;
-            disconnecttimer.Elapsed += new ElapsedEventHandler(disconnectMaintain);
+            pingtimer.AutoReset = true;
+            pingtimer.Elapsed += new ElapsedEventHandler(sendPing);
             if (State == enumConnectionState.Connected) // else OnStateChanged starts it once connected
-                disconnecttimer.Start();
+                pingtimer.Start();
             responsetimer.AutoReset = false;
             responsetimer.Elapsed += new ElapsedEventHandler(responseTimedOut);
         }
@@ -41,11 +41,11 @@ namespace evdaro.NetworkCommunication
                 case enumConnectionState.Connected:
                     responsetimer.Stop();
                     responsetimer.Start();
-                    disconnecttimer.Start();
+                    pingtimer.Start();
                     break;
                 default:
                     responsetimer.Stop();
-                    disconnecttimer.Stop();
+                    pingtimer.Stop();
                     break;
             }
             base.OnStateChanged();
@@ -82,7 +82,7 @@ namespace evdaro.NetworkCommunication
             }
         }
 
-        void disconnectMaintain(object sender, ElapsedEventArgs e)
+        void sendPing(object sender, ElapsedEventArgs e)
         {
                 Send("PING");
         }

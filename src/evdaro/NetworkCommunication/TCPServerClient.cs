@@ -19,7 +19,7 @@ namespace evdaro.NetworkCommunication
         #region Private class members
         private StringBuilder RxData = new StringBuilder();
 
-        private byte[] RxEOL = new byte[1024];
+        private byte[] RxBuffer = new byte[1024];
         private byte rxNL = 13;
 
         #endregion
@@ -62,7 +62,7 @@ namespace evdaro.NetworkCommunication
             // Ask for first Receive (rest is done by callbacks)
             try
             {
-                socket.BeginReceiveFrom(RxEOL, 0, RxEOL.Length,SocketFlags.None, ref remoteEP, ClientDataReceived, null);
+                socket.BeginReceiveFrom(RxBuffer, 0, RxBuffer.Length,SocketFlags.None, ref remoteEP, ClientDataReceived, null);
             }
             catch (Exception)
             {
@@ -155,7 +155,7 @@ namespace evdaro.NetworkCommunication
             try
             {
                 // Complete Receive data
-                bytesReceived = socket.EndReceiveFrom(result, ref remoteEP); ;
+                bytesReceived = socket.EndReceiveFrom(result, ref remoteEP);
             }
             catch (Exception)
             {
@@ -179,11 +179,11 @@ namespace evdaro.NetworkCommunication
                 for (i = 0; i < bytesReceived; i++)
                 {
                     // test for Line Terminiator Character
-                    if (RxEOL[i] == rxNL)
+                    if (RxBuffer[i] == rxNL)
                     {
                         // if LT found, process entire line
                         if (i > 0)
-                            OnLineReceived(RxData.ToString() + codePage.GetString(RxEOL, start, i - start));
+                            OnLineReceived(RxData.ToString() + codePage.GetString(RxBuffer, start, i - start));
                         else
                             OnLineReceived(RxData.ToString()); // do not append anything extra if LT is first char
 
@@ -195,13 +195,13 @@ namespace evdaro.NetworkCommunication
                 // rest of the new character is appended to RxData
                 // will be processed completely when LT is received
                 if (start < bytesReceived)
-                    RxData.Append(codePage.GetString(RxEOL, start, bytesReceived - start));
+                    RxData.Append(codePage.GetString(RxBuffer, start, bytesReceived - start));
             }
 
             try
             {
                 // get the next block of data from the client
-                socket.BeginReceiveFrom(RxEOL, 0, RxEOL.Length, SocketFlags.None, ref remoteEP, ClientDataReceived, null);
+                socket.BeginReceiveFrom(RxBuffer, 0, RxBuffer.Length, SocketFlags.None, ref remoteEP, ClientDataReceived, null);
             }
             catch (Exception)
             {

@@ -159,7 +159,7 @@ namespace evdaro.NetworkCommunication.Ftp
 	/// </summary>
 	public class Ftp
 	{
-		public event FtpUploaddExceptionEventHandler FtpUploadException;
+		public event FtpUploadExceptionEventHandler FtpUploadException;
 		public event FtpUploadSuccessEventHandler FtpUploadSuccess;
 
 		public Ftp(System.Windows.Forms.Form frm, FtpSettings[] ftpServers)
@@ -274,8 +274,7 @@ namespace evdaro.NetworkCommunication.Ftp
 			b.UserName = user;
 			b.Path = Path.Combine(directory, remoteFilename);
 
-			var uri = b.Uri;
-			return uri;
+			return b.Uri;
 		}
 
 		public override string ToString()

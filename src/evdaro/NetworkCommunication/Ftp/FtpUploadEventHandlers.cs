@@ -4,6 +4,6 @@ namespace evdaro.NetworkCommunication.Ftp
 {
     #region delegates and interfaces
     public delegate void FtpUploadSuccessEventHandler(FtpSettings ftpServer, string localFile, Uri remoteUri);
-    public delegate void FtpUploaddExceptionEventHandler(FtpSettings ftpServer, string localFile, Uri remoteUri, Exception ex);
+    public delegate void FtpUploadExceptionEventHandler(FtpSettings ftpServer, string localFile, Uri remoteUri, Exception ex);
     #endregion
 }
