@@ -18,7 +18,7 @@ namespace QuariRex
 
         public Data daldemexClockData;
 
-        internal AssassinMachine dln;
+        internal AssassinMachine startClock;
 
         public No_AS_Control no_AS ;
 
@@ -63,7 +63,7 @@ namespace QuariRex
             Settings = XMLSettings.LoadFromMyDocuments<Settings>("QuariRex", e.Args.FirstOrDefault());
             evdaro.Assorted.Environment.SetLanguage(Settings.Language);
 
-            dln = new AssassinMachine();
+            startClock = new AssassinMachine();
 
             exchangePort = new ClockCommunication();
             exchangePort.Connect();
@@ -71,7 +71,7 @@ namespace QuariRex
             softwareCountdown = new SoftwareCountdown();
 
             MainWindow = mainWindow = new MainWindow();
-            dln.Connect();
+            startClock.Connect();
             mainWindow.Show();
         }
 
@@ -79,7 +79,7 @@ namespace QuariRex
         {
             Settings.Save();
             exchangePort?.Disconnect();
-            dln?.Disconnect();
+            startClock?.Disconnect();
             base.OnExit(e);
         }
     }

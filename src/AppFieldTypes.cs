@@ -1,4 +1,4 @@
-// Types of App's fields that nothing else uses (App.cs): declared with what is used, which is nothing.
+// Types of App's fields that nothing else uses (App.cs).
 namespace QuariRex
 {
     public class QuariRexData { }

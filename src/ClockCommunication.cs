@@ -23,7 +23,7 @@ class ClockCommunication : Communication
                     if (c.Length < 2) return;
                     int v;
                     if (!int.TryParse(c[1], out v)) return;
-                    app.dln.SetStartClockVersion(v);
+                    app.startClock.SetStartClockVersion(v);
                     break;
                 }
             case "R":
@@ -33,17 +33,17 @@ class ClockCommunication : Communication
                     if (!int.TryParse(c[1], out nrOfRelais)) return;
                     int hooterDuration;
                     if (!int.TryParse(c[2], out hooterDuration)) return;
-                    app.dln.RefreshRelaisHooter(nrOfRelais, hooterDuration);
+                    app.startClock.RefreshRelaisHooter(nrOfRelais, hooterDuration);
                     break;
                 }
             case "OK":
                 {
-                    app.dln.SaveAck();
+                    app.startClock.SaveAck();
                     break;
                 }
             case "NOK":
                 {
-                    app.dln.SaveNak();
+                    app.startClock.SaveNak();
                     break;
                 }
             case "A":
@@ -51,7 +51,7 @@ class ClockCommunication : Communication
                     if (c.Length < 2) return;
                     int p;
                     if (!int.TryParse(c[1], out p)) return;
-                    app.dln.SetStartClockMode(p);
+                    app.startClock.SetStartClockMode(p);
                     break;
                 }
             case "S":
@@ -60,7 +60,7 @@ class ClockCommunication : Communication
                     try
                     {
                         var ss = c[1].Split(new string[] { "|" }, StringSplitOptions.RemoveEmptyEntries).Select(n => int.Parse(n)).ToList();
-                        app.dln.SetStarted(ss);
+                        app.startClock.SetStarted(ss);
                     }
                     catch (Exception)
                     {
@@ -71,7 +71,7 @@ class ClockCommunication : Communication
             default:
                 {
                     if (c.Length < 2) return;
-                    app.dln.SendEncapsulated(c[1]);
+                    app.startClock.SendEncapsulated(c[1]);
                     break;
                 }
         }

@@ -12,7 +12,6 @@ using evdaro.Communication;
 using evdaro.Communication.Wpf;
 using evdaro.Competition;
 
-using Clipboard = evdaro.Assorted.Environment;
 
 namespace QuariRex
 {
@@ -61,8 +60,8 @@ namespace QuariRex
             _App = Application.Current as App;
             if (_App != null)
             {
-                PortControl.DataContext = _App.dln;
-                _App.dln.LineReceived += new EventHandler<LineReceivedEventArgs>(Communicator_LineReceived);
+                PortControl.DataContext = _App.startClock;
+                _App.startClock.LineReceived += new EventHandler<LineReceivedEventArgs>(Communicator_LineReceived);
 
                 for (int n = 0; n < 10; n++)
                 {
@@ -185,7 +184,7 @@ namespace QuariRex
 
                     string time = line.Substring(8, 12);
                     LastStartedBibTextBlock.Text = bib;
-                    LastStartedtTimeTextBlock.Text = time;
+                    LastStartedTimeTextBlock.Text = time;
                 }
             }
         }
@@ -248,7 +247,7 @@ namespace QuariRex
                 }
                 catch (Exception)
                 {
-                    Clipboard.CopyToClipboard(line);
+                    evdaro.Assorted.Environment.CopyToClipboard(line);
                     System.Windows.MessageBox.Show("Fehler beim Start-Signal" + System.Environment.NewLine + line );
                 }
             }
@@ -327,20 +326,20 @@ namespace QuariRex
 
         private void BrightnessSlider_ValueChanged(object sender, RoutedPropertyChangedEventArgs<double> e)
         {
-            _App.dln.SendEncapsulated(_App.dln.GetBrightnessPacket((int)(sender as Slider).Value), BrightnessStatusControl, null);
+            _App.startClock.SendEncapsulated(_App.startClock.GetBrightnessPacket((int)(sender as Slider).Value), BrightnessStatusControl, null);
         }
 
         private void MasterMode_Checked(object sender, RoutedEventArgs e)
         {
             if (_App != null)
             {
-                _App.dln.SetMasterMode(true);
+                _App.startClock.SetMasterMode(true);
             }
         }
 
         private void SlaveMode_Checked(object sender, RoutedEventArgs e)
         {
-            _App.dln.SetMasterMode(false);
+            _App.startClock.SetMasterMode(false);
         }
 
         private void SetClock_Click(object sender, RoutedEventArgs e)
@@ -348,30 +347,30 @@ namespace QuariRex
             Time t = new Time(ClockTextBox.Text, true);
             if (t.Value > 0)
             {
-                _App.dln.SendEncapsulated(_App.dln.GetSetClockPacket(t), SetClockStatusControl, new Control[] { SetClockButton });
+                _App.startClock.SendEncapsulated(_App.startClock.GetSetClockPacket(t), SetClockStatusControl, new Control[] { SetClockButton });
             }
         }
 
         private void ReadProgram_Click(object sender, RoutedEventArgs e)
         {
-            _App.dln.SendEncapsulated(_App.dln.GetReadProgramStatusPacket(), ReadProgramStatusControl, new Control[] { sender as Control });
+            _App.startClock.SendEncapsulated(_App.startClock.GetReadProgramStatusPacket(), ReadProgramStatusControl, new Control[] { sender as Control });
         }
 
         private void AnyCountdownComboBoxSelection(object sender, SelectionChangedEventArgs e)
         {
-            _App.dln.SendEncapsulated(_App.dln.GetSetCountdownPacket((((sender as ComboBox).SelectedItem) as StatusCountdown).Number), CountdownStatusControl, new Control[] { sender as Control });
-            _App.dln.SendEncapsulated(_App.dln.GetReadProgramStatusPacket(), CountdownStatusControl, new Control[] { sender as Control });
+            _App.startClock.SendEncapsulated(_App.startClock.GetSetCountdownPacket((((sender as ComboBox).SelectedItem) as StatusCountdown).Number), CountdownStatusControl, new Control[] { sender as Control });
+            _App.startClock.SendEncapsulated(_App.startClock.GetReadProgramStatusPacket(), CountdownStatusControl, new Control[] { sender as Control });
         }
 
         private void AnyProgramComboBoxSelection(object sender, SelectionChangedEventArgs e)
         {
-            _App.dln.SendEncapsulated( _App.dln.GetSetProgramPacket((((sender as ComboBox).SelectedItem) as StatusProgram).Number), ProgramStatusControl, new Control[] { sender as Control });
-            _App.dln.SendEncapsulated(_App.dln.GetReadProgramStatusPacket(), ProgramStatusControl, new Control[] { sender as Control });
+            _App.startClock.SendEncapsulated( _App.startClock.GetSetProgramPacket((((sender as ComboBox).SelectedItem) as StatusProgram).Number), ProgramStatusControl, new Control[] { sender as Control });
+            _App.startClock.SendEncapsulated(_App.startClock.GetReadProgramStatusPacket(), ProgramStatusControl, new Control[] { sender as Control });
         }
 
         private void PcClock_Click(object sender, RoutedEventArgs e)
         {
-            _App.dln.SendEncapsulated(_App.dln.GetSetClockPacket(Time.FromDateTime(DateTime.Now)), SetPcClockStatusControl, new Control[] { sender as Control });
+            _App.startClock.SendEncapsulated(_App.startClock.GetSetClockPacket(Time.FromDateTime(DateTime.Now)), SetPcClockStatusControl, new Control[] { sender as Control });
         }
 
         private void ClockTextBox_KeyUp(object sender, System.Windows.Input.KeyEventArgs e)
@@ -387,7 +386,7 @@ namespace QuariRex
 
         private void ShowLive_Event(object sender, RoutedEventArgs e)
         {
-            QuariRex.Communication.AcknowledgablePacketBase temp = _App.dln.ShowLive();
+            _App.startClock.ShowLive();
 
             ShowLiveButton.IsEnabled = false;
             Task.Factory.StartNew(() => WaitForShowLiveEnabled());
@@ -409,9 +408,9 @@ namespace QuariRex
 
         private void SetAddress_Click( object sender, RoutedEventArgs e )
         {
-            _App.dln.SendEncapsulated( _App.dln.GetSetDeviceAddressPacket(AddressComboBox.SelectedIndex ), SetAddressProcessingControl, new Control[] { sender as Control, AddressComboBox } );
-            _App.dln.SendEncapsulated( _App.dln.SetMasterMode( false ), SetAddressProcessingControl, new Control[] { sender as Control, AddressComboBox } );
-            _App.dln.SendEncapsulated( _App.dln.GetMasterModePacket(), SetAddressProcessingControl, new Control[] { sender as Control, AddressComboBox } );
+            _App.startClock.SendEncapsulated( _App.startClock.GetSetDeviceAddressPacket(AddressComboBox.SelectedIndex ), SetAddressProcessingControl, new Control[] { sender as Control, AddressComboBox } );
+            _App.startClock.SendEncapsulated( _App.startClock.SetMasterMode( false ), SetAddressProcessingControl, new Control[] { sender as Control, AddressComboBox } );
+            _App.startClock.SendEncapsulated( _App.startClock.GetMasterModePacket(), SetAddressProcessingControl, new Control[] { sender as Control, AddressComboBox } );
         }
 
         private void SetRelaisDelay_Click( object sender, RoutedEventArgs e )
@@ -419,13 +418,13 @@ namespace QuariRex
             decimal value;
             if( decimal.TryParse( RelaisTextBox.Text, out value ) )
             {
-                _App.dln.SendEncapsulated( _App.dln.GetSetRelaisPacket( value ), SetRelaisStatusControl, new Control[] { sender as Control, SetRelaisDelayButton } );
+                _App.startClock.SendEncapsulated( _App.startClock.GetSetRelaisPacket( value ), SetRelaisStatusControl, new Control[] { sender as Control, SetRelaisDelayButton } );
             }
         }
 
         private void ReadRelay_Click( object sender, RoutedEventArgs e )
         {
-            _App.dln.SendEncapsulated( _App.dln.GetReadRelaisPacket(), ReadRelaisStatusControl, new Control[] { sender as Control } );
+            _App.startClock.SendEncapsulated( _App.startClock.GetReadRelaisPacket(), ReadRelaisStatusControl, new Control[] { sender as Control } );
         }
     }
 

@@ -30,12 +30,12 @@ namespace QuariRex
       if(this.app==null)
         return;
 
-      app.dln.LineReceived+=dln_LineReceived;
+      app.startClock.LineReceived+=startClock_LineReceived;
 
       this.MemoryTimesDataGrid.ItemsSource=this.times;
     }
 
-    void dln_LineReceived(object sender,LineReceivedEventArgs e)
+    void startClock_LineReceived(object sender,LineReceivedEventArgs e)
     {
       if(e.Line==Protocol.MemoryErrorLine)
       {
@@ -56,7 +56,7 @@ namespace QuariRex
       this.ReadMemoryButton.Visibility=Visibility.Hidden;
       this.times.Clear();
       this.lastTime=DateTime.Now;
-      app.dln.ReadMemory();
+      app.startClock.ReadMemory();
 
       new Task(CheckTimerDaemon).Start();
     }
@@ -89,7 +89,7 @@ namespace QuariRex
 
     void Button_Click(object sender,RoutedEventArgs e)
     {
-      app.dln.ClearMemory();
+      app.startClock.ClearMemory();
     }
 
     void CheckTimerDaemon()

@@ -33,7 +33,7 @@ namespace QuariRex
                 return;
             }
 
-            app.dln.LineReceived += LineReceived;
+            app.startClock.LineReceived += LineReceived;
             ProgramComboBox.ItemsSource = app.Settings.Programs;
         }
 
@@ -94,7 +94,7 @@ namespace QuariRex
             }
             
             // Set ProgressBar
-            ProgressBar.Value = ProgressBar.Maximum - app.dln.PacketQueue.Count;
+            ProgressBar.Value = ProgressBar.Maximum - app.startClock.PacketQueue.Count;
 
             // Enable buttons when ready
             if (ProgressBar.Maximum == ProgressBar.Value)
@@ -127,19 +127,19 @@ namespace QuariRex
                 // Loop all programs
                 for (int i = 0; i < 31; i++)
                 {
-                    app.dln.SendLine("$8D12" + program.Number.ToString() + i.ToString("00"), "$7G12" + program.Number.ToString() + i.ToString("00"));
+                    app.startClock.SendLine("$8D12" + program.Number.ToString() + i.ToString("00"), "$7G12" + program.Number.ToString() + i.ToString("00"));
                 }
 
                 // Loop all countdowns
                 foreach (Countdown countdown in program.Countdowns)
                 {
-                    app.dln.SendLine("$8D11" + program.Number.ToString() + countdown.Number.ToString(), "$7G11" + program.Number.ToString() + countdown.Number.ToString());
+                    app.startClock.SendLine("$8D11" + program.Number.ToString() + countdown.Number.ToString(), "$7G11" + program.Number.ToString() + countdown.Number.ToString());
                 }
             }
 
             // Set progressbar
             ProgressBar.Minimum = 0;
-            ProgressBar.Maximum = app.dln.PacketQueue.Count;
+            ProgressBar.Maximum = app.startClock.PacketQueue.Count;
         }
 
         private void Clear()
@@ -171,18 +171,18 @@ namespace QuariRex
 
                     if (detail != null)
                     {
-                        requests.Add(app.dln.SendLine("$8M12" + p.Number.ToString() + (10 - detail.Seconds).ToString("000") + ((int)detail.Light).ToString() + ((int)detail.Horn).ToString(), "$7M12"));
+                        requests.Add(app.startClock.SendLine("$8M12" + p.Number.ToString() + (10 - detail.Seconds).ToString("000") + ((int)detail.Light).ToString() + ((int)detail.Horn).ToString(), "$7M12"));
                     }
                 }
 
                 // Upload countdowns
                 foreach (Countdown countdown in p.Countdowns)
                 {
-                    requests.Add(app.dln.SendLine("$8M11" + p.Number.ToString() + countdown.Number.ToString() + (countdown.Interval.Value > 0 ? countdown.Interval.Minutes.ToString() + countdown.Interval.Seconds.ToString("000") : ""), "$7M11"));
+                    requests.Add(app.startClock.SendLine("$8M11" + p.Number.ToString() + countdown.Number.ToString() + (countdown.Interval.Value > 0 ? countdown.Interval.Minutes.ToString() + countdown.Interval.Seconds.ToString("000") : ""), "$7M11"));
                 }
 
                 // Run request
-                app.dln.SendEncapsulated(requests, SaveStatusControl, SaveToStartClockButton);
+                app.startClock.SendEncapsulated(requests, SaveStatusControl, SaveToStartClockButton);
             }
         }
     }

@@ -15,10 +15,10 @@ namespace QuariRex
         Communication.SoftwareCountdownSettings swtSet;
 
         Thread thtTimer;
-        int delta;
+        int currentBib;
 
 
-        int nextBib = 0;
+        int countDownSeconds = 0;
         Time countDownStartTime = null;
         DateTime dtmLastStartTime = DateTime.MinValue;
 
@@ -33,11 +33,11 @@ namespace QuariRex
         public SoftwareCountdown()
         {
             app = System.Windows.Application.Current as App;
-            swtSet = (System.Windows.Application.Current as App).Settings.SoftwareCountdown;
+            swtSet = app.Settings.SoftwareCountdown;
 
             if (swtSet.Enabled)
             {
-                app.dln.PortConnectionStateChanged += ComPort_PortConnectionStateChanged;
+                app.startClock.PortConnectionStateChanged += ComPort_PortConnectionStateChanged;
 
                 thtTimer = new Thread(ThreadCountingFunc);
                 thtTimer.IsBackground = true;
@@ -48,13 +48,13 @@ namespace QuariRex
 
         private void ComPort_PortConnectionStateChanged(object sender, PortConnectionStateChangedEventArgs e)
         {
-            app.dln.GetSoftwareStartMode(false);
+            app.startClock.GetSoftwareStartMode(false);
         }
 
         internal void startCountDownForFrame(int countDown, int bib)
         {
-            delta = bib;
-            nextBib = countDown;
+            currentBib = bib;
+            countDownSeconds = countDown;
 
             Time startTime = evdaro.Competition.Clock.CurrentTime.AddSeconds(countDown);
 
@@ -105,7 +105,7 @@ namespace QuariRex
             lock (this)
             {
                 countDownStartTime = null;
-                delta = 0;
+                currentBib = 0;
 
                 sTimerOut.StartReglementMode = StartReglementTimerModes.On;
             }
@@ -116,7 +116,7 @@ namespace QuariRex
             lock (this)
             {
                 countDownStartTime = null;
-                delta = 0;
+                currentBib = 0;
 
                 sTimerOut.StartReglementMode = StartReglementTimerModes.Off;
             }
@@ -139,11 +139,9 @@ namespace QuariRex
                     {
                         newSTmrOut = new SoftwareTimerOutputPacket(sTimerOut);
 
-                        SoftwareModes mode = swtSet.Mode;
-
-                        if (mode == Communication.SoftwareModes.Formatted)
+                        if (swtSet.Mode == Communication.SoftwareModes.Formatted)
                         {
-                            newSTmrOut.Bib = delta;
+                            newSTmrOut.Bib = currentBib;
                             if (countDownStartTime != null)
                             {
                                 newSTmrOut.CountDown = countDownStartTime.Subtract(currentTime);
@@ -200,8 +198,8 @@ namespace QuariRex
                             {
                                 if (swtSet.StartNewCountdownAutomatically)
                                 {
-                                    delta = numberOfSecondsBefore;
-                                    countDownStartTime = countDownStartTime.AddSeconds(nextBib);
+                                    currentBib = numberOfSecondsBefore;
+                                    countDownStartTime = countDownStartTime.AddSeconds(countDownSeconds);
                                 }
                                 newSTmrOut.StartReglementMode = StartReglementTimerModes.On;
                             }
@@ -234,15 +232,15 @@ namespace QuariRex
                         this.sTimerOut = newSTmrOut;
                     }
 
-                    formattedOutput = app.dln.GetFormattedSoftwareTimerAndStartMsg(currentTime, newSTmrOut.CountDown, newSTmrOut.StartReglementMode, newSTmrOut.Horn, newSTmrOut.Bib, newSTmrOut.Relais);
+                    formattedOutput = app.startClock.GetFormattedSoftwareTimerAndStartMsg(currentTime, newSTmrOut.CountDown, newSTmrOut.StartReglementMode, newSTmrOut.Horn, newSTmrOut.Bib, newSTmrOut.Relais);
 
                     if (formattedOutput != sLastOutput)
                     {
-                        app.dln.SendEncapsulated(formattedOutput);
+                        app.startClock.SendEncapsulated(formattedOutput);
 
                         sLastOutput = formattedOutput;
 
-                        formattedOutput = app.dln.GetFormattedRelaisMsg(currentTime, newSTmrOut.CountDown, newSTmrOut.StartReglementMode, newSTmrOut.Horn, newSTmrOut.Bib, newSTmrOut.Relais);
+                        formattedOutput = app.startClock.GetFormattedRelaisMsg(currentTime, newSTmrOut.CountDown, newSTmrOut.StartReglementMode, newSTmrOut.Horn, newSTmrOut.Bib, newSTmrOut.Relais);
 
                         System.Windows.Application.Current.Dispatcher.Invoke(() =>
                         {
@@ -254,7 +252,7 @@ namespace QuariRex
                 }
                 catch (ThreadAbortException)
                 {
-                    app.dln.SendEncapsulated(Strings.dic(34287));
+                    app.startClock.SendEncapsulated(Strings.dic(34287));
                     break;
                 }
                 catch (Exception)

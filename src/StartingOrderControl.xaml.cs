@@ -29,7 +29,7 @@ namespace QuariRex
     /// </summary>
     public partial class StartingOrderControl : UserControl
     {
-        App p;
+        App app;
         ObservableCollection<StartingOrder> list = new ObservableCollection<StartingOrder>();
         #region Constructor
         /// <summary>
@@ -43,7 +43,7 @@ namespace QuariRex
 
         private void UserControl_Initialized(object sender, EventArgs e)
         {
-            p = Application.Current as App;
+            app = Application.Current as App;
             StartingOrderDataGrid.ItemsSource = list;
         }
         private void LoadExcelButton_Click(object sender, RoutedEventArgs e)
@@ -91,8 +91,8 @@ namespace QuariRex
         private void SaveSender_Click(object sender, RoutedEventArgs e) /*Save startingOrders to DB*/
         {
             // Save Starting order
-            List<int> listBibs = new List<int>(list.Select(s => s.Bib).ToList());
-            p.dln.SendEncapsulated(p.dln.GetNameMessages(listBibs)
+            List<int> listBibs = list.Select(s => s.Bib).ToList();
+            app.startClock.SendEncapsulated(app.startClock.GetNameMessages(listBibs)
                     , SaveStatusControl
                     , sender as Control
                 );

@@ -32,7 +32,7 @@ namespace QuariRex
     /// </summary>
     public partial class StartingTimesControl : UserControl
     {
-        App p;
+        App app;
         ObservableCollection<Starttime> list = new ObservableCollection<Starttime>();
         CollectionView lv;
         #region Constructor
@@ -47,7 +47,7 @@ namespace QuariRex
 
         private void UserControl_Initialized(object sender, EventArgs e)
         {
-            p = Application.Current as App;
+            app = Application.Current as App;
             lv = CollectionViewSource.GetDefaultView(list) as CollectionView;
             StartingOrderDataGrid.ItemsSource = lv;
         }
@@ -149,7 +149,7 @@ namespace QuariRex
             }
             var predicate = FilterPredicate();
             var startTimes = list.Where(s => predicate(s)).ToList();
-            p.dln.SendEncapsulated(p.dln.GetStarttimes(startTimes)
+            app.startClock.SendEncapsulated(app.startClock.GetStarttimes(startTimes)
                     , SaveStarttimesStatusControl
                     , sender as Control
                 );
@@ -161,7 +161,7 @@ namespace QuariRex
         private void SaveStarttimeSender2_Click(object sender, RoutedEventArgs e)
         {
             Time time = new Time(FirstStarttimeTextBox.Text, true);
-            p.dln.SendEncapsulated(p.dln.GetTimeTimeOfDay(time)
+            app.startClock.SendEncapsulated(app.startClock.GetTimeTimeOfDay(time)
                     , SaveStarttimeStatusControl
                     , sender as Control
                 );
@@ -170,8 +170,8 @@ namespace QuariRex
         // Save Starttimes to database
         void SaveStarttimes(object sender, IEnumerable<Starttime> startTimes, ProcessingIconControl statusControl)
         {
-            List<int> listBibs = new List<int>(startTimes.Select(s => s.Bib).ToList());
-            p.dln.SendEncapsulated(p.dln.GetNameMessages(listBibs)
+            List<int> listBibs = startTimes.Select(s => s.Bib).ToList();
+            app.startClock.SendEncapsulated(app.startClock.GetNameMessages(listBibs)
                     , statusControl
                     , sender as Control
                 );

@@ -1,5 +1,4 @@
-// The string table that the obfuscated code reads as gb.dic(id): each text is worked out
-// from the places that use its id. One block of entries for each part of the code.
+// The string table that the code reads as gb.dic(id). One block of entries for each part of the code.
 using System.Collections.Generic;
 
 internal static class gb
