@@ -89,7 +89,7 @@ namespace evdaro.Competition
             if (Value == 0)
                 return "";
             else if (!Equal)
-                return "" + Value.ToString();
+                return Value.ToString();
             else
                 return ExAequoSign + Value.ToString();
         }
@@ -98,7 +98,7 @@ namespace evdaro.Competition
             if (Value == 0)
                 return "";
             else if (!Equal)
-                return "" + Value.ToString() + (withPoint ? "." : "");
+                return Value.ToString() + (withPoint ? "." : "");
             else
                 return ExAequoSign + Value.ToString() + (withPoint ? "." : "");
         }

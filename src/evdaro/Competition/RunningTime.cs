@@ -90,7 +90,7 @@ namespace evdaro.Competition
         public void RemovePause(int bib)
         {
             if (!_pause.ContainsKey(bib))
-                return;;
+                return;
             _pause.Remove(bib);
             _pausetime.Remove(bib);
         }
