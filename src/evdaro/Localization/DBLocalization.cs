@@ -15,8 +15,8 @@ namespace evdaro.Localization
 
         private enumLanguage languageUI;
         private enumLanguage languagePrint;
-        private string sLanguageUII;
-        private string sLanguagePrintI;
+        private string sLanguageUI;
+        private string sLanguagePrint;
 
         /// <summary>
         /// Konstruktor
@@ -36,21 +36,21 @@ namespace evdaro.Localization
             this.languageUI = languageUI;
             this.languagePrint = languagePrint;
 
-            getLang(ref this.languageUI, ref this.sLanguageUII, true);
-            getLang(ref this.languagePrint, ref this.sLanguagePrintI, false);
+            getLang(ref this.languageUI, ref this.sLanguageUI, true);
+            getLang(ref this.languagePrint, ref this.sLanguagePrint, false);
         }
 
-        private void getLang(ref enumLanguage language, ref string sLanguage, bool setThreadUII)
+        private void getLang(ref enumLanguage language, ref string sLanguage, bool setThreadUI)
         {
 
             switch (language)
             {
                 case enumLanguage.German:
-                    if (setThreadUII) Thread.CurrentThread.CurrentUICulture = new CultureInfo("de");
+                    if (setThreadUI) Thread.CurrentThread.CurrentUICulture = new CultureInfo("de");
                     sLanguage = "DE";
                     break;
                 case enumLanguage.English:
-                    if (setThreadUII) Thread.CurrentThread.CurrentUICulture = new CultureInfo("en");
+                    if (setThreadUI) Thread.CurrentThread.CurrentUICulture = new CultureInfo("en");
                     sLanguage = "EN";
                     break;
                 case enumLanguage.DefaultWindows:
@@ -67,7 +67,7 @@ namespace evdaro.Localization
                         return;
                     }
                 default:
-                    if (setThreadUII) Thread.CurrentThread.CurrentUICulture = new CultureInfo("en");
+                    if (setThreadUI) Thread.CurrentThread.CurrentUICulture = new CultureInfo("en");
                     language = enumLanguage.English;
                     sLanguage = "EN";
                     break;
@@ -82,7 +82,7 @@ namespace evdaro.Localization
         /// <returns>localization oder LNGXX</returns>
         public override string GetString(string name, params object[] arr)
         {
-            string localization = getString(name, sLanguageUII);
+            string localization = getString(name, sLanguageUI);
 
             if (arr.Length > 0)
                 localization = string.Format(localization, arr);
@@ -102,7 +102,7 @@ namespace evdaro.Localization
         /// <returns>localization oder LNGXX</returns>
         public override string GetStringPrintOuts(string name, params object[] arr)
         {
-            string localization = getString(name, sLanguagePrintI);
+            string localization = getString(name, sLanguagePrint);
 
             if (arr.Length > 0)
                 localization = string.Format(localization, arr);

@@ -444,12 +444,10 @@ namespace evdaro.Logging
 
 		private void LogException(StreamWriter sw, Exception ex, int level = 0)
 		{
-			var log = sw;
-
 			string levelStr = $"<{level}> ";
 
-			log.WriteLine($"{levelStr}{ex.Message}");
-			log.WriteLine($"{levelStr}{ex.StackTrace}");
+			sw.WriteLine($"{levelStr}{ex.Message}");
+			sw.WriteLine($"{levelStr}{ex.StackTrace}");
 			if (ex.InnerException != null)
 				LogException(sw, ex.InnerException, ++level);
 		}

@@ -48,7 +48,6 @@ namespace evdaro.Settings
 		{
 			if (Settings.PositionPersistanceEnabled)
 			{
-				var rectangle = Settings.Rectangle;
 				Window.WindowState = Settings.State;
 			}
 		}

@@ -128,7 +128,6 @@ namespace evdaro.Settings {
 		}
 
 		private static void xml_UnknownElement(object sender, XmlElementEventArgs e) {
-			var isAttached = Debugger.IsAttached;
 			switch(e.Element.Name) {
 				case "RenderScreenWidth":
 				case "RenderScreenHeight":
@@ -164,7 +163,7 @@ namespace evdaro.Settings {
 						parsed = e.Element.InnerText.Split(new[] { Environment.NewLine }, System.StringSplitOptions.None);
 					} else {
 						var layoutmodeSerializer = new XmlSerializer(raiProp.PropertyType);
-						string raiPropXml = e.Element.InnerXml.ToString();
+						string raiPropXml = e.Element.InnerXml;
 						raiPropXml = string.Format("<?xml version=\"1.0\" encoding=\"utf-8\"?><{0} xmlns:xsd=\"http://www.w3.org/2001/XMLSchema\" xmlns:xsi=\"http://www.w3.org/2001/XMLSchema-instance\">{1}</{0}>", raiProp.PropertyType.Name, raiPropXml);
 						var sr = new StringReader(raiPropXml);
 						parsed = layoutmodeSerializer.Deserialize(sr);
