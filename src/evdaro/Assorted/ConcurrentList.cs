@@ -4,60 +4,60 @@ namespace evdaro.Assorted;
 
 public class ConcurrentList<T> : IList<T>
 {
-    private readonly List<T> ccr = new();
+    private readonly List<T> list = new();
 
     public int IndexOf(T item)
     {
-        lock (ccr) return ccr.IndexOf(item);
+        lock (list) return list.IndexOf(item);
     }
 
     public void Insert(int index, T item)
     {
-        lock (ccr) ccr.Insert(index, item);
+        lock (list) list.Insert(index, item);
     }
 
     public void RemoveAt(int index)
     {
-        lock (ccr) ccr.RemoveAt(index);
+        lock (list) list.RemoveAt(index);
     }
 
     public T this[int index]
     {
         get
         {
-            lock (ccr) return ccr[index];
+            lock (list) return list[index];
         }
         set
         {
-            lock (ccr) ccr[index] = value;
+            lock (list) list[index] = value;
         }
     }
 
     public void Add(T item)
     {
-        lock (ccr) ccr.Add(item);
+        lock (list) list.Add(item);
     }
 
     public void Clear()
     {
-        lock (ccr) ccr.Clear();
+        lock (list) list.Clear();
     }
 
     public bool Contains(T item)
     {
-        lock (ccr) return ccr.Contains(item);
+        lock (list) return list.Contains(item);
     }
 
     public void CopyTo(T[] array, int arrayIndex)
     {
-        lock (ccr) ccr.CopyTo(array, arrayIndex);
+        lock (list) list.CopyTo(array, arrayIndex);
     }
 
     public int Count
     {
         get
         {
-            lock (ccr) return ccr.Count;
+            lock (list) return list.Count;
         }
     }
 
@@ -65,22 +65,22 @@ public class ConcurrentList<T> : IList<T>
     {
         get
         {
-            lock (ccr) return false;
+            lock (list) return false;
         }
     }
 
     public bool Remove(T item)
     {
-        lock (ccr) return ccr.Remove(item);
+        lock (list) return list.Remove(item);
     }
 
     public IEnumerator<T> GetEnumerator()
     {
-        lock (ccr) return new List<T>(ccr).GetEnumerator();
+        lock (list) return new List<T>(list).GetEnumerator();
     }
 
     System.Collections.IEnumerator System.Collections.IEnumerable.GetEnumerator()
     {
-        lock (ccr) return new List<T>(ccr).GetEnumerator();
+        lock (list) return new List<T>(list).GetEnumerator();
     }
 }

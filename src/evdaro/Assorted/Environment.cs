@@ -98,17 +98,16 @@ namespace evdaro.Assorted
 			var validName = GetSafeFilename(str, "nonamedb");
 
 			var chars = validName.ToCharArray();
-			int replaceChar = '_';
-			char c1 = (char)replaceChar;
+			char replaceChar = '_';
 
 			for (int i = 0; i < chars.Length; i++)
 			{
 				if (chars[i] > 127)
 				{
-					chars[i] = c1;
+					chars[i] = replaceChar;
 				}
 			}
-			if (chars[chars.Length - 1] == c1)
+			if (chars[chars.Length - 1] == replaceChar)
 				chars[chars.Length - 1] = 'A';
 
 			return new string(chars);

@@ -44,9 +44,9 @@ namespace evdaro.Assorted
 			Bitmap newBitmap = new Bitmap(rect.Width, rect.Height, PixelFormat.Format32bppArgb);
          try
          {
-            Graphics NewImage = Graphics.FromImage(newBitmap);
-            NewImage.CopyFromScreen(rect.X, rect.Y, 0, 0, rect.Size, CopyPixelOperation.SourceCopy);
-            NewImage.Dispose();
+            Graphics graphics = Graphics.FromImage(newBitmap);
+            graphics.CopyFromScreen(rect.X, rect.Y, 0, 0, rect.Size, CopyPixelOperation.SourceCopy);
+            graphics.Dispose();
          }
          catch (Exception)
          {

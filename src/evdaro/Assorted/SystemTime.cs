@@ -104,6 +104,6 @@ namespace evdaro.Assorted
 		}
 
 		[DllImport("kernel32.dll")]
-		private static extern bool SetLocalTime(ref SystemTime p0);
+		private static extern bool SetLocalTime(ref SystemTime systemTime);
 	}
 }

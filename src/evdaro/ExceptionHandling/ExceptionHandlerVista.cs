@@ -66,18 +66,18 @@ namespace evdaro.ExceptionHandling
             tsk.DetailsCollapsedLabel = "Show Details";
             tsk.DetailsExpandedText = ex.ToCombinedString();
             tsk.ExpansionMode = TaskDialogExpandedDetailsLocation.ExpandFooter;
-            var link5 = new TaskDialogCommandLink("Save", (isTerminating ? "Save" : "Close") + " Application and save details");
-            link5.Click += (o, e) => saveException();
-            link5.Default = true;
-            tsk.Controls.Add(link5);
-            var link4 = new TaskDialogCommandLink("Cancel", (isTerminating ? "Save" : "Close") + " Application without saving details");
-            link4.Click += (o, a) => cancel();
-            tsk.Controls.Add(link4);
+            var saveLink = new TaskDialogCommandLink("Save", (isTerminating ? "Save" : "Close") + " Application and save details");
+            saveLink.Click += (o, e) => saveException();
+            saveLink.Default = true;
+            tsk.Controls.Add(saveLink);
+            var cancelLink = new TaskDialogCommandLink("Cancel", (isTerminating ? "Save" : "Close") + " Application without saving details");
+            cancelLink.Click += (o, a) => cancel();
+            tsk.Controls.Add(cancelLink);
             if (!isTerminating)
             {
-                var link6 = new TaskDialogCommandLink("Abort", "Close Application");
-                link6.Click += (o, e) => Application.Exit();
-                tsk.Controls.Add(link6);
+                var abortLink = new TaskDialogCommandLink("Abort", "Close Application");
+                abortLink.Click += (o, e) => Application.Exit();
+                tsk.Controls.Add(abortLink);
             }
 
             if (isTerminating)

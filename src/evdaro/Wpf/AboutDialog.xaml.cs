@@ -9,20 +9,20 @@ namespace evdaro.Wpf {
 	/// <summary>
 	/// Interaction logic for AboutDialog.xaml
 	/// </summary>
-	public partial class AboutDialogIxvomex : Window {
+	public partial class AboutDialog : Window {
 
 		#region Variables
 
-		AboutScreenInformation1 information;
+		AboutScreenInformation information;
 
 		#endregion
 
 		#region Constructor and Destructor
 
-		public AboutDialogIxvomex(string appName, string mail) : this(new AboutScreenInformation1() { ApplicationName = appName, Mail = mail }) {
+		public AboutDialog(string appName, string mail) : this(new AboutScreenInformation() { ApplicationName = appName, Mail = mail }) {
 		}
 
-		public AboutDialogIxvomex(AboutScreenInformation1 info) {
+		public AboutDialog(AboutScreenInformation info) {
 			this.information = info;
 			if (info.Assembly == null) info.Assembly = Assembly.GetCallingAssembly();
 			InitializeComponent();

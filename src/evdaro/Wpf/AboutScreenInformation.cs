@@ -1,7 +1,7 @@
 using System.Reflection;
 
 namespace evdaro.Wpf {
-	public class AboutScreenInformation1 {
+	public class AboutScreenInformation {
 		public string ApplicationName { get; set; }
 		public Assembly Assembly { get; set; }
 		public string Mail { get; set; }

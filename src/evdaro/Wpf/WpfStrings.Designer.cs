@@ -1,5 +1,5 @@
 // Strongly typed access to the evdaro.Wpf string resources (WpfStrings.resx, embedded as evdaro.Wpf.Strings),
-// with the members that src/ reads: WindowPosition, the About dialog and the evdaro.Localization attributes.
+// with the members that the program reads: WindowPosition, the About dialog and the evdaro.Localization attributes.
 namespace evdaro.Wpf {
     
     public class Strings {
