@@ -30,19 +30,19 @@ namespace evdaro.Printouts
                     
                     if (c.Text.Contains(evdaro.Printouts._strings.GenericPrint.PAGE) || c.Text.Contains(evdaro.Printouts._strings.GenericPrint.PAGE_2))
                     {
-                        this.PageElement = (ElementText)e;
+                        this.PageElement = c;
                     }
                     if (c.Text.Contains(evdaro.Printouts._strings.GenericPrint.TIME) || c.Text.Contains(evdaro.Printouts._strings.GenericPrint.TIME_SHORT))
                     {
-                        this.CreationTimeElement = (ElementText)e;
+                        this.CreationTimeElement = c;
                     }
                     if (c.Text.Contains(evdaro.Printouts._strings.GenericPrint.DATE) || c.Text.Contains(evdaro.Printouts._strings.GenericPrint.DATE_FULL))
                     {
-                        this.CreationDateElement = (ElementText)e;
+                        this.CreationDateElement = c;
                     }
                     if (c.Text.Contains(evdaro.Printouts._strings.GenericPrint.LICENSE) || c.Text.Contains(evdaro.Printouts._strings.GenericPrint.LICENSE_2))
                     {
-                        this.LicenseElement = (ElementText)e;
+                        this.LicenseElement = c;
                     }
 
                     foreach (System.Collections.Generic.KeyValuePair<string, string> pair in this.PlaceholderReplacements)

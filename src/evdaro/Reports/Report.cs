@@ -262,10 +262,10 @@ namespace evdaro.Reports
 			// Draw unofficial
 			y = DrawUnofficialIfNeeded(y);
 
-			float yBottom = (float)PrintableArea.Bottom - 2 * this.Settings.FooterLineHeight -
+			float yBottom = PrintableArea.Bottom - 2 * this.Settings.FooterLineHeight -
 				this.Settings.FooterImageHeight;
 
-			return new RectangleF((float)this.Settings.MarginLeft, y, this.PrintableArea.Width, yBottom - y);
+			return new RectangleF(this.Settings.MarginLeft, y, this.PrintableArea.Width, yBottom - y);
 		}
 
 		private float DrawHeader(float y)
@@ -756,8 +756,7 @@ namespace evdaro.Reports
 			float w,
 			float h)
 		{
-			int width = image.Width;
-			if (width > 1 && image.Height > 1)
+			if (image.Width > 1 && image.Height > 1)
 			{
 				this.pdf.DrawImage(
 					image,
@@ -782,9 +781,9 @@ namespace evdaro.Reports
 			int i = (int)originalFont.Size;
 			while (i >= 1)
 			{
-				Font candidateFont = new Font(originalFont.Name, (float)i, originalFont.Style, GraphicsUnit.Pixel);
+				Font candidateFont = new Font(originalFont.Name, i, originalFont.Style, GraphicsUnit.Pixel);
 				sourceDimension = this.pdf.MeasureString(text, candidateFont, availableSize.Width);
-				if (availableSize.Height > (int)Convert.ToInt32(sourceDimension.Height))
+				if (availableSize.Height > Convert.ToInt32(sourceDimension.Height))
 					return candidateFont;
 				i--;
 			}

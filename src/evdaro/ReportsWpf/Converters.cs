@@ -111,12 +111,11 @@ namespace evdaro.ReportsWpf
             if (showOnFirstPageStr == null)
                 return Visibility.Visible;
 
-            PageSettingsBase e = value as PageSettingsBase;
-            bool showOnFirstPage = Boolean.Parse(parameter as string);
+            bool showOnFirstPage = Boolean.Parse(showOnFirstPageStr);
 
-            if (e.Page == 1 && showOnFirstPage)
+            if (s.Page == 1 && showOnFirstPage)
                 return Visibility.Visible;
-            else if (e.Page > 1 && !showOnFirstPage)
+            else if (s.Page > 1 && !showOnFirstPage)
                 return Visibility.Visible;
             else
                 return Visibility.Collapsed;

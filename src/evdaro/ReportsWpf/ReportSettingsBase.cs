@@ -63,10 +63,10 @@ namespace evdaro.ReportsWpf
             get
             {
                 LengthConverter converter = new LengthConverter();
-                return new Thickness((double)converter.Convert(this.MarginLeft),
-                    (double)converter.Convert(this.MarginTop),
-                    (double)converter.Convert(this.MarginRight),
-                    (double)converter.Convert(this.MarginBottom));
+                return new Thickness(converter.Convert(this.MarginLeft),
+                    converter.Convert(this.MarginTop),
+                    converter.Convert(this.MarginRight),
+                    converter.Convert(this.MarginBottom));
             }
         }
 

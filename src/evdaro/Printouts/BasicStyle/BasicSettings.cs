@@ -188,14 +188,14 @@ namespace evdaro.Printouts.BasicStyle
         [System.ComponentModel.Category("Header")]
         public int HeaderColumnHeight
         {
-            get { return _ColumnHeaders;  }
-            set { _ColumnHeaders = value; }
+            get { return _HeaderColumnHeight;  }
+            set { _HeaderColumnHeight = value; }
         }
         [System.ComponentModel.Category("Header")]
         public float HeaderColumnLineHeight
         {
-            get { return _ColumnHeadersLines; }
-            set { _ColumnHeadersLines = value; }
+            get { return _HeaderColumnLineHeight; }
+            set { _HeaderColumnLineHeight = value; }
         }
 
 
@@ -246,8 +246,8 @@ namespace evdaro.Printouts.BasicStyle
         private SerializableFont _HFLine2 = new SerializableFont( new System.Drawing.Font(evdaro.Printouts._strings.GenericPrint.FONT_COURIER_NEW, 14, FontStyle.Italic));
         private int _HColHeight = 4;
         private int _HColSpaces = 2;
-        private int _ColumnHeaders = 20;
-        private float _ColumnHeadersLines = 3;
+        private int _HeaderColumnHeight = 20;
+        private float _HeaderColumnLineHeight = 3;
         public string Title = "";
 
         private SerializableFont _TextFont = new SerializableFont(new System.Drawing.Font(evdaro.Printouts._strings.GenericPrint.FONT_ARIAL, 8, FontStyle.Regular));
