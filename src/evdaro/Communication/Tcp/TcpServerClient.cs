@@ -57,6 +57,33 @@ namespace evdaro.Communication.Tcp
         /// </summary>
         protected BinaryStreamSerializationProcessor binaryStreamSerialization = null;
         protected JsonStreamSerializationProcessor jsonStreamSerialization = null;
+
+        // The processors are made on first use, by the receive path or by Send(object), and report corrupt data.
+        BinaryStreamSerializationProcessor BinaryStreamSerialization
+        {
+            get
+            {
+                if (binaryStreamSerialization == null)
+                {
+                    binaryStreamSerialization = new BinaryStreamSerializationProcessor(settings);
+                    binaryStreamSerialization.DeserializationException += DeserializationExceptionEventHandler;
+                }
+                return binaryStreamSerialization;
+            }
+        }
+
+        JsonStreamSerializationProcessor JsonStreamSerialization
+        {
+            get
+            {
+                if (jsonStreamSerialization == null)
+                {
+                    jsonStreamSerialization = new JsonStreamSerializationProcessor(settings);
+                    jsonStreamSerialization.DeserializationException += DeserializationExceptionEventHandler;
+                }
+                return jsonStreamSerialization;
+            }
+        }
         private LineDecoder lineSerialization = null;
 
         /// <summary>
@@ -244,27 +271,17 @@ namespace evdaro.Communication.Tcp
                     }
                     break;
                 case StreamSerializationModes.Binary:
-                    if (binaryStreamSerialization == null)
-                    {
-                        binaryStreamSerialization = new BinaryStreamSerializationProcessor(settings);
-                        binaryStreamSerialization.DeserializationException += DeserializationExceptionEventHandler;
-                    }
                     // Buffer the bytes received to lookup eventual indicated length of the serialized object.
                     // Returns a list of deserialized objects.
-                    foreach (object serializedObject in binaryStreamSerialization.GetClassesFromBytes(bytes, bytesRec))
+                    foreach (object serializedObject in BinaryStreamSerialization.GetClassesFromBytes(bytes, bytesRec))
                     {
                         OnObjectReceived(serializedObject);
                     }
                     break;
                 case StreamSerializationModes.Json:
-                    if (jsonStreamSerialization == null)
-                    {
-                        jsonStreamSerialization = new JsonStreamSerializationProcessor(settings);
-                        jsonStreamSerialization.DeserializationException += DeserializationExceptionEventHandler;
-                    }
                     // Buffer the bytes received to lookup eventual indicated length of the serialized object.
                     // Returns a list of deserialized objects.
-                    foreach (object serializedObject in jsonStreamSerialization.GetClassesFromBytes(bytes, bytesRec))
+                    foreach (object serializedObject in JsonStreamSerialization.GetClassesFromBytes(bytes, bytesRec))
                     {
                         OnObjectReceived(serializedObject);
                     }
@@ -356,23 +373,11 @@ namespace evdaro.Communication.Tcp
                 {
                     case StreamSerializationModes.Binary:
 
-                        if (binaryStreamSerialization == null)
-                        {
-                            binaryStreamSerialization = new BinaryStreamSerializationProcessor(settings);
-                            binaryStreamSerialization.DeserializationException += DeserializationExceptionEventHandler;
-                        }
-
-                        bytesToSend = binaryStreamSerialization.GetSerializedObject(obj);
+                        bytesToSend = BinaryStreamSerialization.GetSerializedObject(obj);
                         break;
                     case StreamSerializationModes.Json:
 
-                        if (jsonStreamSerialization == null)
-                        {
-                            jsonStreamSerialization = new JsonStreamSerializationProcessor(settings);
-                            jsonStreamSerialization.DeserializationException += DeserializationExceptionEventHandler;
-                        }
-
-                        bytesToSend = jsonStreamSerialization.GetSerializedObject(obj);
+                        bytesToSend = JsonStreamSerialization.GetSerializedObject(obj);
                         break;
                 }
 
