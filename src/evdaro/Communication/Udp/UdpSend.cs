@@ -25,8 +25,12 @@ namespace evdaro.Communication.Udp
 			this.synchronizationObject = synchronizationObject;
 			this.settings = settings;
 			
-			handle = new System.Net.Sockets.Socket(System.Net.Sockets.AddressFamily.InterNetwork, System.Net.Sockets.SocketType.Dgram, System.Net.Sockets.ProtocolType.Udp);
-			handle.EnableBroadcast = true;
+			handle = NewSocket();
+		}
+
+		private static System.Net.Sockets.Socket NewSocket()
+		{
+			return new System.Net.Sockets.Socket(System.Net.Sockets.AddressFamily.InterNetwork, System.Net.Sockets.SocketType.Dgram, System.Net.Sockets.ProtocolType.Udp) { EnableBroadcast = true };
 		}
 		#endregion
 		#region "declare events"
@@ -117,7 +121,7 @@ namespace evdaro.Communication.Udp
 				if (this.handle.IsBound) // connected before (and maybe closed by Disconnect): start on a new socket
 				{
 					this.handle.Close();
-					this.handle = new System.Net.Sockets.Socket(System.Net.Sockets.AddressFamily.InterNetwork, System.Net.Sockets.SocketType.Dgram, System.Net.Sockets.ProtocolType.Udp) { EnableBroadcast = true };
+					this.handle = NewSocket();
 				}
 
 				this.handle.Bind(new System.Net.IPEndPoint(System.Net.IPAddress.Any, 0));
